@@ -1,0 +1,9 @@
+/*
+ * Holds the app's version as a compile-time constant.
+ */
+using UnityEngine;
+
+public class App : MonoBehaviour
+{
+    public const string Version = "1.0.0";
+}

@@ -1,0 +1,63 @@
+/*
+ * Deserializes any XmlSerializer-compatible type, such as a level, from a file path or a caller's
+ * stream, and the file is opened only when Load runs.
+ */
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace Match3Engine
+{
+    public sealed class LevelLoaderXML
+    {
+        private string _filename;
+        private Stream _inputStream;
+
+
+        public LevelLoaderXML(string filename)
+        {
+            if(filename == null){
+                throw new ArgumentNullException("filename");
+            }
+            _filename    = filename;
+            _inputStream = null;
+        }
+
+
+        public LevelLoaderXML(Stream stream)
+        {
+            if(stream == null){
+                throw new ArgumentNullException("stream");
+            }
+            _filename    = null;
+            _inputStream = stream;
+        }
+
+
+        public T Load<T>()
+        {
+            // do NOT cache XmlSerializer as seen here:
+            // http://msdn.microsoft.com/en-us/library/system.xml.serialization.xmlserializer.aspx
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
+            
+            if(_inputStream == null){
+                _inputStream = new FileStream(_filename, FileMode.Open);
+            }
+
+            // Prohibiting DTDs and removing the resolver makes a document with a DTD fail instead
+            // of being expanded, and keeps external resources from being fetched.
+            var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+            T obj;
+            using (XmlReader reader = XmlReader.Create(_inputStream, settings)) {
+                obj = (T) xmlSerializer.Deserialize(reader);
+            }
+            // With default settings, disposing the reader leaves the stream open, so it is closed
+            // here, and this includes a caller-supplied stream; if Deserialize throws, this line
+            // is skipped.
+            _inputStream.Close();
+
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+/*
+ * Quit confirmation: Yes closes the popup as accepted and then quits the application, and No
+ * closes it as denied.
+ */
+using UnityEngine;
+
+public class UIQuitGamePopup : UIPopupWindow
+{
+	public void OnYesButtonClick()
+	{
+		CloseWindow(new PopupCallbackParameters
+		{
+			CallbackType = PopupCallbackType.Accepted
+		});
+
+		Application.Quit();
+	}
+
+	public void OnNoButtonClick()
+	{
+		CloseWindow(new PopupCallbackParameters
+		{
+			CallbackType = PopupCallbackType.Denied
+		});
+	}
+}

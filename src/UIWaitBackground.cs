@@ -1,0 +1,6 @@
+/// <summary>
+/// Window type with no behaviour beyond its base window.
+/// </summary>
+public class UIWaitBackground : UIBaseWindow
+{
+}
