@@ -1,0 +1,196 @@
+// Stand-in for DOTween's chained settings (SetEase, SetDelay, SetLoops, OnComplete...), Play/Pause,
+// and the shortcuts the game calls on Transform, RectTransform, UI graphics, CanvasGroup and
+// TextMesh Pro texts. Each shortcut targets its component, so DOKill on that component stops it.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            return t;
+        }
+
+        /// <summary>Only before the tween starts; a nested tween keeps the place it was given.</summary>
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            if (t.parent == null)
+            {
+                t.delay = delay;
+            }
+            return t;
+        }
+
+        /// <summary>-1 loops forever (OnComplete then never runs).</summary>
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            return SetLoops(t, loops, t.loopType);
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            if (t.parent == null)
+            {
+                t.loops = loops == 0 ? 1 : loops;
+                t.loopType = loopType;
+            }
+            return t;
+        }
+
+        /// <summary>True runs the tween on the unscaled clock.</summary>
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            t.SetClock(isIndependentUpdate);
+            return t;
+        }
+
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
+        {
+            t.autoKill = autoKillOnCompletion;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
+        /// <summary>The end value becomes an offset from the value at the start.</summary>
+        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
+        {
+            t.relative = isRelative;
+            return t;
+        }
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onStart = action;
+            return t;
+        }
+
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onUpdate = action;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onKill = action;
+            return t;
+        }
+
+        public static T Play<T>(this T t) where T : Tween
+        {
+            t.SetPlaying(true);
+            return t;
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            t.SetPlaying(false);
+            return t;
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        private static Vector3 Add(Vector3 a, Vector3 b)
+        {
+            return a + b;
+        }
+
+        private static Vector2 Add(Vector2 a, Vector2 b)
+        {
+            return a + b;
+        }
+
+        private static float Add(float a, float b)
+        {
+            return a + b;
+        }
+
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.position, v => target.position = v, endValue, duration, Add);
+        }
+
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Add);
+        }
+
+        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.localScale, v => target.localScale = v, endValue, duration, Add);
+        }
+
+        public static Tweener DOScale(this Transform target, float endValue, float duration)
+        {
+            return DOScale(target, Vector3.one * endValue, duration);
+        }
+
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.eulerAngles, v => target.rotation = Quaternion.Euler(v), endValue, duration, Add);
+        }
+
+        /// <summary>Ends on the path's last point; the path between is not followed.</summary>
+        public static Tweener DOLocalPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10)
+        {
+            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, path[path.Length - 1], duration, null);
+        }
+
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration, Add);
+        }
+
+        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.color, v => target.color = v, endValue, duration, null);
+        }
+
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.color.a, a =>
+            {
+                Color c = target.color;
+                c.a = a;
+                target.color = c;
+            }, endValue, duration, Add);
+        }
+
+        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.alpha, v => target.alpha = v, endValue, duration, Add);
+        }
+
+        public static Tweener DOText(this TMP_Text target, string endValue, float duration)
+        {
+            return DOTween.Make(target, () => target.text, v => target.text = v, endValue, duration, null);
+        }
+
+        /// <summary>Kills the tweens that target this component.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+    }
+}

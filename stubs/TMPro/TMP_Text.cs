@@ -1,0 +1,67 @@
+// Stand-in for TextMesh Pro: TMP_Text with its UI and 3D forms (TextMeshProUGUI, TextMeshPro), the
+// font and colour-gradient assets and the alignment options. The text keeps what the scripts set;
+// nothing is drawn.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257,
+        Top = 258,
+        TopRight = 260,
+        Left = 513,
+        Center = 514,
+        Right = 516,
+        BottomLeft = 1025,
+        Bottom = 1026,
+        BottomRight = 1028
+    }
+
+    public class TMP_FontAsset : ScriptableObject
+    {
+    }
+
+    public class TMP_ColorGradient : ScriptableObject
+    {
+    }
+
+    // Not abstract here (unlike TextMesh Pro), so a text field that nothing wired gets a placeholder.
+    public class TMP_Text : MaskableGraphic
+    {
+        [SerializeField]
+        protected string m_text = "";
+        [SerializeField]
+        protected TMP_FontAsset m_fontAsset;
+        [SerializeField]
+        protected float m_fontSize = 36f;
+        [SerializeField]
+        protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
+        protected TMP_ColorGradient m_fontColorGradientPreset;
+
+        public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
+        public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
+        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
+        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; } }
+
+        public TMP_ColorGradient colorGradientPreset
+        {
+            get { return m_fontColorGradientPreset; }
+            set { m_fontColorGradientPreset = value; }
+        }
+
+        /// <summary>Nothing is drawn, so there is no mesh to rebuild.</summary>
+        public void ForceMeshUpdate()
+        {
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for Unity's legacy Animation component and AnimationClip. Nothing is played: the
+// component keeps its clip, Play answers that nothing started, and isPlaying stays false, so
+// scripts that wait for an animation to finish go on at once.
+namespace UnityEngine
+{
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip { get; set; }
+
+        public bool isPlaying
+        {
+            get { return false; }
+        }
+
+        public bool IsPlaying(string name)
+        {
+            return false;
+        }
+
+        public bool Play()
+        {
+            return false;
+        }
+
+        public bool Play(string animation)
+        {
+            return false;
+        }
+
+        public void PlayQueued(string animation)
+        {
+        }
+
+        public void Stop()
+        {
+        }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+}

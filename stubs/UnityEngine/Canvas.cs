@@ -1,0 +1,101 @@
+// Stand-ins for Unity's Canvas and CanvasGroup, RectOffset and the UI text enums (TextAnchor,
+// FontStyle). They keep the values the scripts set; nothing is drawn.
+using System;
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public sealed class Canvas : Behaviour
+    {
+        [SerializeField]
+        private RenderMode m_RenderMode;
+        [SerializeField]
+        private int m_SortingOrder;
+        [SerializeField]
+        private bool m_OverrideSorting;
+        // Not serialized: an overlay canvas has no camera, and a placeholder camera would be wrong.
+        private Camera m_Camera;
+
+        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
+        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
+        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField]
+        private float m_Alpha = 1f;
+        [SerializeField]
+        private bool m_Interactable = true;
+        [SerializeField]
+        private bool m_BlocksRaycasts = true;
+        [SerializeField]
+        private bool m_IgnoreParentGroups;
+
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
+    }
+
+    [Serializable]
+    public class RectOffset
+    {
+        [SerializeField]
+        private int m_Left;
+        [SerializeField]
+        private int m_Right;
+        [SerializeField]
+        private int m_Top;
+        [SerializeField]
+        private int m_Bottom;
+
+        public RectOffset()
+        {
+        }
+
+        public RectOffset(int left, int right, int top, int bottom)
+        {
+            m_Left = left;
+            m_Right = right;
+            m_Top = top;
+            m_Bottom = bottom;
+        }
+
+        public int left { get { return m_Left; } set { m_Left = value; } }
+        public int right { get { return m_Right; } set { m_Right = value; } }
+        public int top { get { return m_Top; } set { m_Top = value; } }
+        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
+        public int horizontal { get { return m_Left + m_Right; } }
+        public int vertical { get { return m_Top + m_Bottom; } }
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+
+    public enum FontStyle
+    {
+        Normal,
+        Bold,
+        Italic,
+        BoldAndItalic
+    }
+}

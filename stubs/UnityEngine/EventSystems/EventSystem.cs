@@ -1,0 +1,86 @@
+// Stand-in for Unity's event system: EventSystem (the current one and the selection), the pointer
+// event data, raycast results and the click handler interface. No pointer is tracked here: the host
+// delivers taps by calling the handlers.
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public class EventSystem : MonoBehaviour
+    {
+        private GameObject m_CurrentSelected;
+
+        public static EventSystem current { get; set; }
+
+        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            m_CurrentSelected = selected;
+        }
+
+        /// <summary>No pointer is tracked, so no pointer is ever over the interface.</summary>
+        public bool IsPointerOverGameObject()
+        {
+            return false;
+        }
+
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            return false;
+        }
+
+        protected virtual void OnEnable()
+        {
+            current = this;
+        }
+
+        protected virtual void OnDisable()
+        {
+            if (current == this)
+            {
+                current = null;
+            }
+        }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left,
+            Right,
+            Middle
+        }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public InputButton button { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public GraphicRaycaster module;
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Unity's Random (engine math), written from the game's callers.
+namespace UnityEngine
+{
+    // One shared generator, as the engine has.
+    public static class Random
+    {
+        private static readonly System.Random Generator = new System.Random();
+
+        // A float from 0 to 1, both ends included.
+        public static float value
+        {
+            get { return (float)(Generator.Next() / (double)(int.MaxValue - 1)); }
+        }
+
+        // An int from min up to but not including max; min when they are equal.
+        public static int Range(int min, int max)
+        {
+            if (min == max)
+                return min;
+            return min < max ? Generator.Next(min, max) : Generator.Next(max + 1, min + 1);
+        }
+
+        // A float from min to max, both ends included.
+        public static float Range(float min, float max)
+        {
+            return min + (max - min) * value;
+        }
+    }
+}

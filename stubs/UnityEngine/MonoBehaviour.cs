@@ -1,0 +1,116 @@
+// Stand-in for Unity's MonoBehaviour: coroutines (by enumerator or by name), Invoke and
+// InvokeRepeating. The messages (Awake, Start, Update...) are found by name and sent by Player.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken;
+        internal bool started;
+        internal bool onEnableSent;
+
+        public bool useGUILayout { get; set; } = true;
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Player.StartCoroutine(this, routine);
+        }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            return StartCoroutine(methodName, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = Player.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+            if (m == null)
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
+            Coroutine c = StartCoroutine(routine);
+            if (c != null)
+            {
+                c.methodName = methodName;
+            }
+            return c;
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                routine.stopped = true;
+            }
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.Root == routine))
+            {
+                c.stopped = true;
+            }
+        }
+
+        public void StopCoroutine(string methodName)
+        {
+            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.methodName == methodName))
+            {
+                c.stopped = true;
+            }
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Player.CoroutinesOf(this))
+            {
+                c.stopped = true;
+            }
+        }
+
+        public void Invoke(string methodName, float time)
+        {
+            Player.AddInvoke(this, methodName, time, -1f);
+        }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            Player.AddInvoke(this, methodName, time, repeatRate);
+        }
+
+        public void CancelInvoke()
+        {
+            Player.CancelInvoke(this, null);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Player.CancelInvoke(this, methodName);
+        }
+
+        public bool IsInvoking(string methodName)
+        {
+            return Player.IsInvoking(this, methodName);
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for Unity's ParticleSystem: nothing is emitted or drawn, so it is never playing.
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying
+        {
+            get { return false; }
+        }
+
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+
+        public void Clear()
+        {
+        }
+    }
+}

@@ -1,0 +1,44 @@
+// Stand-in for Unity's Time: a simulated clock that the player loop advances by a fixed step.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float _levelLoadTime;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static int frameCount { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+
+        public static float timeSinceLevelLoad
+        {
+            get { return time - _levelLoadTime; }
+        }
+
+        internal static void Advance(float step)
+        {
+            deltaTime = step * timeScale;
+            unscaledDeltaTime = step;
+            time += deltaTime;
+            unscaledTime += step;
+            realtimeSinceStartup += step;
+            frameCount++;
+        }
+
+        internal static void LevelLoaded()
+        {
+            _levelLoadTime = time;
+        }
+
+        internal static void ResetClock()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = _levelLoadTime = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+        }
+    }
+}

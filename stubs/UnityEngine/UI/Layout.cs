@@ -1,0 +1,73 @@
+// Stand-ins for Unity UI's layout: the horizontal and vertical layout groups, LayoutElement and
+// LayoutRebuilder. They keep their settings; nothing is laid out.
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class LayoutGroup : MonoBehaviour
+    {
+        [SerializeField]
+        protected RectOffset m_Padding = new RectOffset();
+        [SerializeField]
+        protected TextAnchor m_ChildAlignment;
+
+        public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        [SerializeField]
+        protected float m_Spacing;
+        [SerializeField]
+        protected bool m_ChildForceExpandWidth = true;
+        [SerializeField]
+        protected bool m_ChildForceExpandHeight = true;
+
+        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
+        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class LayoutElement : MonoBehaviour
+    {
+        [SerializeField]
+        private bool m_IgnoreLayout;
+        [SerializeField]
+        private float m_MinWidth = -1f;
+        [SerializeField]
+        private float m_MinHeight = -1f;
+        [SerializeField]
+        private float m_PreferredWidth = -1f;
+        [SerializeField]
+        private float m_PreferredHeight = -1f;
+        [SerializeField]
+        private float m_FlexibleWidth = -1f;
+        [SerializeField]
+        private float m_FlexibleHeight = -1f;
+
+        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
+        public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
+        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
+        public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
+        public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
+        public float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
+        public float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
+    }
+
+    public static class LayoutRebuilder
+    {
+        /// <summary>Nothing is laid out here, so there is nothing to rebuild.</summary>
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+}
