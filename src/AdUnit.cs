@@ -8,6 +8,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Assets.Scripts.Server;
+using Assets.Scripts.Core;
 using SimpleJSON;
 
 public class AdUnit

@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 using System;
-using SocialServices;
+using static SocialServices;
 
 public static class AppUtils
 {

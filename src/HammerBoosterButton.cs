@@ -6,6 +6,7 @@
  * blurs or unblurs the board to match the selection.
  */
 using DG.Tweening;
+using Match3Engine;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -134,7 +134,7 @@ public class LocationController
         // bundles screen is opened.
         if (!loadingScreen.IsWindowVisible())
         {
-            UIWindow bundlesLoadingScreen = UIMainController.Instance.GetWindow("BundlesLoadingScreen");
+            UIBaseWindow bundlesLoadingScreen = UIMainController.Instance.GetWindow("BundlesLoadingScreen");
             bundlesLoadingScreen.OpenWindow();
         }
 
@@ -150,7 +150,7 @@ public class LocationController
         // Default.
         if (!loadingScreen.IsWindowVisible())
         {
-            UIWindow bundlesLoadingScreen = UIMainController.Instance.GetWindow("BundlesLoadingScreen");
+            UIBaseWindow bundlesLoadingScreen = UIMainController.Instance.GetWindow("BundlesLoadingScreen");
             bundlesLoadingScreen.CloseWindow();
         }
         else

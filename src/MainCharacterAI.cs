@@ -11,8 +11,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Xml;
-using Match3;
-using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

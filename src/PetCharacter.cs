@@ -6,7 +6,6 @@
  */
 using System;
 using Assets.Scripts.Core;
-using Assets.Scripts.UI.Game;
 using UnityEngine;
 
 public class PetCharacter : CharacterSystem.BaseCharacter

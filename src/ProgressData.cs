@@ -4,7 +4,7 @@
  * applied.
  */
 using System.Collections.Generic;
-using SocialServices;
+using static SocialServices;
 
 public class ProgressData
 {

@@ -166,7 +166,7 @@ public class SceneLoader : MonoSingleton<SceneLoader>
             Assets.Scripts.Core.StorageController.Instance.WaitForReapply = true;
         }
 
-        if (UIMainController.HasInstance())
+        if (UIMainController.HasInstance)
         {
             UIBaseWindow sceneLoadingScreen = UIMainController.Instance.GetWindow("SceneLoadingScreen");
             if (sceneLoadingScreen != null)

@@ -93,7 +93,7 @@ public class UIQuestJournalWindow : UISimpleWindow
         GameController.Instance.EnableCharacters();		
     }
 
-    public void OpenQuestsTab(bool open)
+    public void OpenQuestsTab(bool open = true)
     {
         // The toggle must belong to a ToggleGroup. All toggles are switched off first, so passing
         // false leaves no tab selected.

@@ -68,7 +68,7 @@ namespace Match3Engine
                         return true;
                     }
                     // Mixed pair, for example radii 1 and 2: num=2 selects ModifyExplosionMap_1_2.
-                    // a's radius becomes Min(a+1, 3), and energy rises by 2.
+                    // a's radius becomes num, the larger radius, and energy rises by 2.
                     if (Mathf.Abs(component.Radius - component2.Radius) == 1)
                     {
                         int num = Mathf.Max(component.Radius, component2.Radius);
@@ -86,7 +86,7 @@ namespace Match3Engine
                         {
                             component.ExplosionMod = ModifyExplosionMap_2_3;
                         }
-                        component.Radius = Mathf.Min(component.Radius + 1, 3);
+                        component.Radius = num;
                         component.Energy = component.Energy + 2;
                         SessionAssistant.EventCount++;
                         a.DestroyChip();

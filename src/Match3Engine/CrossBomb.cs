@@ -34,7 +34,7 @@ namespace Match3Engine
       chip.lockMatch = true;
       chip.lockReplace = true;
 
-      chip.powerup = Chip.PowerupType.Bomb;
+      chip.powerup = Chip.PowerupType.CrossBomb;
 
       // Destruction requested while the event counter still equals this value is cancelled in
       // DestroyChipFunction.
@@ -133,6 +133,7 @@ namespace Match3Engine
 
         for (var i = 0; i < h; i++)
         {
+          if (i == sy) continue;
           var s = FieldAssistant.main.GetSlot(sx, i);
 
           if (s != null)

@@ -160,7 +160,7 @@ namespace Match3Engine
         /// Returns a new instance of the first prefab whose name equals name, parented to parent
         /// and recorded for cleanup; returns null if none matches.
         /// </summary>
-        virtual protected GameObject FindPrefabAndInstantiate(string name, GameObject[] prefabs, Transform parent)
+        virtual protected GameObject FindPrefabAndInstantiate(string name, GameObject[] prefabs, Transform parent = null)
         {
             if (_createdObjects == null)
                 _createdObjects = new List<GameObject>();
@@ -215,7 +215,7 @@ namespace Match3Engine
         /// fade finishes before removal. _currMask is cleared at once, not when the object is
         /// destroyed.
         /// </summary>
-        virtual protected void HideMask(UIImageMaskController mask, float delay)
+        virtual protected void HideMask(UIImageMaskController mask, float delay = 0.5f)
         {
             DOTween.To(() => mask.opacity, x =>
             {
@@ -259,24 +259,24 @@ namespace Match3Engine
         /// Starts the hide animation now and calls CloseWindow by name after delay seconds, giving
         /// the animation time to play.
         /// </summary>
-        virtual protected void HidePopup(UIBaseWindow popup, float delay)
+        virtual protected void HidePopup(UIBaseWindow popup, float delay = 0.6f)
         {
             popup.GetComponent<UITweenMoveAnimation>().HideElement(UIAnimationMode.Default);
             popup.Invoke("CloseWindow", delay);
         }
 
         /// <summary>
-        /// Finishes when the mask is clicked or duration seconds of game time pass, whichever comes
+        /// Finishes when the mask is clicked or delay seconds of game time pass, whichever comes
         /// first; the caller cannot tell which. The handler is removed afterwards so later clicks
         /// no longer reach it.
         /// </summary>
-        virtual protected IEnumerator WaitUntilClick(UIImageMaskController mask, float duration)
+        virtual protected IEnumerator WaitUntilClick(UIImageMaskController mask, float delay)
         {
             var time = Time.time;
             var clicked = false;
             var handler = new UnityEngine.Events.UnityAction(() => { clicked = true; });
             mask.OnPointerClickEvent += handler;
-            yield return new WaitUntil(() => { return (Time.time - time >= duration) || clicked; });
+            yield return new WaitUntil(() => { return (Time.time - time >= delay) || clicked; });
             mask.OnPointerClickEvent -= handler;
         }
 

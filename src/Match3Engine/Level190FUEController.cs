@@ -9,9 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Match3Engine.UI;
 using DG.Tweening;
-using Match3Engine.NewLogic;
 
 namespace Match3Engine
 {

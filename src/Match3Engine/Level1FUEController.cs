@@ -10,7 +10,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Match3Engine.UI;
 using DG.Tweening;
 
 namespace Match3Engine

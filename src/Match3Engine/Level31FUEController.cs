@@ -6,7 +6,6 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using Match3.Common.ResourceHelpers;
 using UnityEngine;
 
 

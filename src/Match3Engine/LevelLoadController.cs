@@ -177,7 +177,7 @@ namespace Match3Engine
             // Cleared so that piece weights from the previous level don't carry over; each chip of
             // this level then adds its own number and probability.
             ChipSet.Clear();
-            foreach (Chip chip in fieldData.chipSet)
+            foreach (Match3Level.Chip chip in fieldData.chipSet)
                 ChipSet.AddChip(chip.num, chip.probability);
 
             FieldAssistant.main.CreateField(field, fieldData);

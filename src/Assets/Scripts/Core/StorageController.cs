@@ -13,6 +13,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using Assets.Scripts.Cutscene;
 using Assets.Scripts.Quests;
 using Assets.Scripts.Server;
 using CharacterSystem;

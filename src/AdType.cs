@@ -1,0 +1,7 @@
+/*
+ * Kinds of ad a provider can show; the game uses rewarded videos only.
+ */
+public enum AdType
+{
+    RewardedVideo
+}

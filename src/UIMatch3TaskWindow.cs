@@ -1,0 +1,118 @@
+/*
+ * The garden's window before a match-3 level ("TasksForLevel"): the level number, its goals, and
+ * the boosters to take into it (a booster with none left opens the buy popup; otherwise a click
+ * selects or deselects it). Play starts the level through SceneLoader; closing brings the garden
+ * HUD back.
+ */
+using System.Collections.Generic;
+using Match3Engine;
+using Match3Engine.Scripts;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIMatch3TaskWindow : UIBaseWindow
+{
+    public TMP_Text levelText;
+    public Transform tasksContainer;
+    public UIMatch3TaskElement taskElementPrefab;
+    public Button playButton;
+    public Button closeButton;
+
+    private readonly List<UIMatch3TaskElement> _elements = new List<UIMatch3TaskElement>();
+
+    protected override void CreateWindow()
+    {
+        base.CreateWindow();
+        playButton.onClick.AddListener(OnPlayButtonClick);
+        closeButton.onClick.AddListener(OnCloseButtonClick);
+    }
+
+    public override void OpenWindow()
+    {
+        base.OpenWindow();
+        int level = GameController.Instance.GetMatch3Level();
+        levelText.text = level.ToString();
+        FillTasks(LevelLoadController.GetLevelTasks(level), tasksContainer, taskElementPrefab, _elements);
+    }
+
+    public void OnPlayButtonClick()
+    {
+        CloseWindow();
+        SceneLoader.Instance.TryStartMatch3();
+    }
+
+    public void OnCloseButtonClick()
+    {
+        foreach (BoosterType type in System.Enum.GetValues(typeof(BoosterType)))
+        {
+            GameController.Instance.DeselectBooster(type);
+        }
+        CloseWindow();
+        UIGameWindow gameWindow = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+        if (gameWindow != null)
+        {
+            gameWindow.ShowDefaultPanel();
+        }
+    }
+
+    public override void TryCloseWindowByEscapeButton()
+    {
+        OnCloseButtonClick();
+    }
+
+    public void OnBoosterButtonClick(BoosterType boosterType)
+    {
+        GameController game = GameController.Instance;
+        if (game.IsBoosterLocked(boosterType))
+        {
+            return;
+        }
+        if (game.GetBoosterCount(boosterType) <= 0)
+        {
+            UIBuyBoosterWindow win = UIMainController.Instance.GetWindow<UIBuyBoosterWindow>("BuyBooster");
+            win.SetData(boosterType, ResourceManager.GetGameSettings().GetBoosterPrice(boosterType));
+            win.OpenPopup(par =>
+            {
+                if (par.CallbackType == PopupCallbackType.Accepted && game.TryBuy3Boosters(boosterType))
+                {
+                    game.SelectBooster(boosterType);
+                }
+            });
+            return;
+        }
+        if (game.IsBoosterSelected(boosterType))
+        {
+            game.DeselectBooster(boosterType);
+        }
+        else
+        {
+            game.SelectBooster(boosterType);
+        }
+    }
+
+    /// <summary>One row per goal (its text and the number needed) under container, replacing the rows of elements.</summary>
+    public static void FillTasks(Dictionary<string, KeyValuePair<int, int>> tasks, Transform container, UIMatch3TaskElement prefab, List<UIMatch3TaskElement> elements)
+    {
+        foreach (UIMatch3TaskElement e in elements)
+        {
+            if (e != null)
+            {
+                Destroy(e.gameObject);
+            }
+        }
+        elements.Clear();
+        if (tasks == null)
+        {
+            return;
+        }
+        foreach (KeyValuePair<string, KeyValuePair<int, int>> task in tasks)
+        {
+            UIMatch3TaskElement element = Instantiate(prefab, container, false);
+            element.gameObject.SetActive(true);
+            string text = task.Value.Value > 0 ? task.Key + " " + task.Value.Value : task.Key;
+            element.SetTask(task.Value.Key.ToString(), text);
+            elements.Add(element);
+        }
+    }
+}
