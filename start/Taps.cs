@@ -1,7 +1,9 @@
 /*
  * Turns an input line into what Unity's event system would deliver: "<object path> <method>
  * [argument]" calls that method on the active object's component, as a button's serialized
- * listener would; "<object path> click" presses the object's Button; "back" is the Android back key.
+ * listener would; "<object path> click" presses the object's Button; "back" is the Android back key;
+ * "gui type <text>" types into the first IMGUI text field and "gui press <label>" presses an IMGUI
+ * button (the developer overlays).
  */
 using System;
 using System.Linq;
@@ -23,6 +25,18 @@ namespace Start
             if (parts[0] == "back")
             {
                 Input.PressKeyForNextFrame(KeyCode.Escape);
+                return;
+            }
+            if (parts[0] == "gui" && parts.Length == 3)
+            {
+                if (parts[1] == "type")
+                {
+                    GUI.SetText(0, parts[2]);
+                }
+                else
+                {
+                    GUI.Press(parts[2]);
+                }
                 return;
             }
             GameObject target = GameObject.Find(parts[0]);

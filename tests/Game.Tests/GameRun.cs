@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>Runs the game as the start program joins it, in a fresh save folder.</summary>
+public sealed class GameRun : IDisposable
+{
+    public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    public GameRun(string scene = "GameStart")
+    {
+        Host.Setup(SaveFolder);
+        SceneManager.LoadScene(scene);
+        Player.Step();
+    }
+
+    public bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+    {
+        return Player.RunUntil(condition, maxFrames);
+    }
+
+    public void Dispose()
+    {
+        Player.Reset();
+        Host.Stop();
+    }
+}
