@@ -1,15 +1,22 @@
 /*
  * Sets up what the player provides before the first scene loads: the Resources folder beside
- * the game, the persistent-data folder and the scenes' contents.
+ * the game, the persistent-data folder, the scenes' contents, and the loopback server stand-in
+ * (on the port of GeneralSettings.serverBaseUrl) to which the host map sends the hosts the
+ * scripts name.
  */
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Start
 {
     public static class Host
     {
+        private static readonly string[] MappedHosts = { "m.facebook.com", "www.google.com", "analytics.example" };
+
+        public static LoopbackServer Server { get; private set; }
+
         /// <summary>The save folder: GAME_PERSISTENT_DATA, or a folder under the user's local data.</summary>
         public static string DefaultPersistentDataPath()
         {
@@ -21,17 +28,40 @@ namespace Start
             return path;
         }
 
-        public static void Setup(string persistentDataPath = null)
+        /// <summary>The server's data folder: GAME_SERVER_DATA, or ServerData beside the start.</summary>
+        public static string DefaultServerDataPath()
+        {
+            string path = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+            return string.IsNullOrEmpty(path) ? Path.Combine(AppContext.BaseDirectory, "ServerData") : path;
+        }
+
+        public static void Setup(string persistentDataPath = null, string serverDataPath = null)
         {
             Player.Reset();
             Player.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
             Player.PersistentDataPath = persistentDataPath ?? DefaultPersistentDataPath();
             Directory.CreateDirectory(Player.PersistentDataPath);
+            int port = new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl).Port;
+            if (Server == null)
+            {
+                Server = new LoopbackServer(port, serverDataPath ?? DefaultServerDataPath());
+            }
+            Server.DataFolder = serverDataPath ?? DefaultServerDataPath();
+            Server.Clear();
+            foreach (string host in MappedHosts)
+            {
+                WebRequests.HostMap[host] = "127.0.0.1:" + port;
+            }
             Scenes.Register();
         }
 
         public static void Stop()
         {
+            if (Server != null)
+            {
+                Server.Dispose();
+                Server = null;
+            }
         }
     }
 }

@@ -14,9 +14,26 @@ namespace Start
             "StartScreen", "SceneLoadingScreen", "BundlesLoadingScreen", "BackForFb", "QuitGame"
         };
 
+        private static readonly string[] GardenWindows =
+        {
+            "GameUI", "SceneLoadingScreen", "BundlesLoadingScreen", "GetMoreLives", "BankPopup", "BuyBooster",
+            "RewardedVideo", "Journal", "MagicBox", "CustomizeBuilding", "GameFUE", "RateUs", "FollowUs",
+            "LivesPopup", "CharacterDialogue", "PetRewardPopup", "ChallengeProgressPopup", "SpecialOfferPopup",
+            "Match3/UI/TasksForLevel", "Match3Start", "QuitGame", "BackForFb", "GameInfo", "WaitBackground",
+            "BoosterUnlocked"
+        };
+
+        private static readonly string[] Match3Windows =
+        {
+            "Match3UI", "SceneLoadingScreen", "Match3/UI/TaskPanel", "Match3/UI/SeqLevelTasks", "Match3Alice",
+            "Match3PopupsRoot", "BuyBooster", "BankPopup", "GetMoreLives", "QuitGame", "GameInfo", "BoosterUnlocked"
+        };
+
         public static void Register()
         {
             Player.RegisterScene("GameStart", BuildGameStart);
+            Player.RegisterScene("GardenScene", BuildGardenScene);
+            Player.RegisterScene("Match3Scene", BuildMatch3Scene);
         }
 
         private static void BuildGameStart()
@@ -30,6 +47,30 @@ namespace Start
             Add<RemoteNotifications>("RemoteNotifications");
             Add<CheatTool>("CheatTool");
             BuildUIRoot(GameStartWindows);
+        }
+
+        /// <summary>The garden: its camera, the game's controllers, and the UI with the loading screen still up.</summary>
+        private static void BuildGardenScene()
+        {
+            Camera camera = Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.orthographic = true;
+            camera.gameObject.AddComponent<CameraController>();
+            Add<Assets.Scripts.Quests.QuestSystem>("QuestSystem");
+            Add<Assets.Scripts.Cutscene.ActionManager>("ActionManager");
+            Add<GameController>("GameController");
+            BuildUIRoot(GardenWindows).transform.Find("SceneLoadingScreen").gameObject.SetActive(true);
+        }
+
+        /// <summary>The match-3 board (its prefab carries the board's assistants) and the match-3 UI.</summary>
+        private static void BuildMatch3Scene()
+        {
+            Camera camera = Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.orthographic = true;
+            GameObject board = Object.Instantiate(Resources.Load<GameObject>("Match3/Match3Board"));
+            board.name = "Match3";
+            BuildUIRoot(Match3Windows);
         }
 
         private static T Add<T>(string name) where T : Component
@@ -47,9 +88,9 @@ namespace Start
             controller.windowsRoot = root.transform;
             foreach (string window in windows)
             {
-                var prefab = Resources.Load<GameObject>("UI/Windows/" + window);
-                GameObject copy = Object.Instantiate(prefab, root.transform, false);
-                copy.name = window;
+                string path = window.Contains("/") ? window : "UI/Windows/" + window;
+                GameObject copy = Object.Instantiate(Resources.Load<GameObject>(path), root.transform, false);
+                copy.name = path.Substring(path.LastIndexOf('/') + 1);
             }
             return controller;
         }

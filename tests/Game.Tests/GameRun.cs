@@ -9,9 +9,9 @@ public sealed class GameRun : IDisposable
 {
     public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-    public GameRun(string scene = "GameStart")
+    public GameRun(string scene = "GameStart", string serverData = null)
     {
-        Host.Setup(SaveFolder);
+        Host.Setup(SaveFolder, serverData);
         SceneManager.LoadScene(scene);
         Player.Step();
     }
@@ -24,6 +24,5 @@ public sealed class GameRun : IDisposable
     public void Dispose()
     {
         Player.Reset();
-        Host.Stop();
     }
 }
