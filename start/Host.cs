@@ -1,8 +1,8 @@
 /*
  * Sets up what the player provides before the first scene loads: the Resources folder beside
  * the game, the persistent-data folder, the scenes' contents, and the loopback server stand-in
- * (on the port of GeneralSettings.serverBaseUrl) to which the host map sends the hosts the
- * scripts name.
+ * (on the port of GeneralSettings.serverBaseUrl, or GAME_SERVER_PORT when several runs share the
+ * machine) to which the host map sends the hosts the scripts name.
  */
 using System;
 using System.IO;
@@ -41,13 +41,16 @@ namespace Start
             Player.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
             Player.PersistentDataPath = persistentDataPath ?? DefaultPersistentDataPath();
             Directory.CreateDirectory(Player.PersistentDataPath);
-            int port = new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl).Port;
+            var serverUrl = new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl);
+            string portSetting = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+            int port = string.IsNullOrEmpty(portSetting) ? serverUrl.Port : int.Parse(portSetting);
             if (Server == null)
             {
                 Server = new LoopbackServer(port, serverDataPath ?? DefaultServerDataPath());
             }
             Server.DataFolder = serverDataPath ?? DefaultServerDataPath();
             Server.Clear();
+            WebRequests.HostMap[serverUrl.Host + ":" + serverUrl.Port] = "127.0.0.1:" + port;
             foreach (string host in MappedHosts)
             {
                 WebRequests.HostMap[host] = "127.0.0.1:" + port;

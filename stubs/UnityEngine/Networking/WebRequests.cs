@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         private static int _pending;
 
-        /// <summary>Host name -> "127.0.0.1:port"; the host program and tests fill it.</summary>
+        /// <summary>Host name (or "host:port") -> "127.0.0.1:port"; the host program and tests fill it.</summary>
         public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public static int Pending
@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
             }
             var builder = new UriBuilder(url);
             string target;
-            if (HostMap.TryGetValue(builder.Host, out target))
+            if (HostMap.TryGetValue(builder.Host + ":" + builder.Port, out target) || HostMap.TryGetValue(builder.Host, out target))
             {
                 string[] parts = target.Split(':');
                 builder.Scheme = "http";
