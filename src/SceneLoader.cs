@@ -126,7 +126,8 @@ public class SceneLoader : MonoSingleton<SceneLoader>
         Debug.LogWarning("Play FB button pressed");
         // Subscribed before the login starts so that the result reaches FbLoginCallBack. That
         // callback continues into StartGame(true) whatever the success flag is, and StartGame
-        // checks the login state itself.
+        // checks the login state itself. A press after a failed login subscribes it only once.
+        FacebookActions.OnFbLogin -= FbLoginCallBack;
         FacebookActions.OnFbLogin += FbLoginCallBack;
         FacebookActions.LoginToFbWithInternetChecking(FacebookActions.FbLoginRewardedType.None);
     }

@@ -40,6 +40,7 @@ namespace Start
         {
             Add<Assets.Scripts.Server.Server>("Server");
             Add<SceneLoader>("SceneLoader");
+            Add<FadeManager>("FadeManager");
             Add<Entry>("Entry");
             Add<LogsReporter>("LogsReporter");
             Add<AnalyticsController>("AnalyticsController");

@@ -2,6 +2,7 @@
  * Turns an input line into what Unity's event system would deliver: "<object path> <method>
  * [argument]" calls that method on the active object's component, as a button's serialized
  * listener would; "<object path> click" presses the object's Button; "back" is the Android back key;
+ * "pause" and "resume" send the application pause and resume messages;
  * "gui type <text>" types into the first IMGUI text field and "gui press <label>" presses an IMGUI
  * button (the developer overlays).
  */
@@ -25,6 +26,11 @@ namespace Start
             if (parts[0] == "back")
             {
                 Input.PressKeyForNextFrame(KeyCode.Escape);
+                return;
+            }
+            if (parts[0] == "pause" || parts[0] == "resume")
+            {
+                Player.Pause(parts[0] == "pause");
                 return;
             }
             if (parts[0] == "gui" && parts.Length == 3)
