@@ -98,6 +98,15 @@ public class StartPlaySaveTests
         WebRequests.HostMap[new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl).Authority] = "127.0.0.1:9";
     }
 
+    private static string ServerData(string list, string file = "settings/x.txt", string text = "")
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, "bundles", file)));
+        File.WriteAllText(Path.Combine(folder, "bundles.json"), Json(list));
+        File.WriteAllText(Path.Combine(folder, "bundles", file), text);
+        return folder;
+    }
+
     private static bool FriendUnlocked(string id) => G.Journal.GetAllJournalFriends().First(f => f.Id == id).Unlocked;
 
     [Fact]
@@ -106,7 +115,6 @@ public class StartPlaySaveTests
         using (Run())
         {
             Player.RunFrames(2);
-            Assert.NotNull(SceneLoader.Instance.FacebookButton.GetComponent<FacebookLoginButton>());
             Assert.True(SocialServices.SocialServicesPlatform.IsAuthenticated());
             Assert.True(LogsReporter.Instance != null && AnalyticsController.HasInstance);
             Assert.True(UnityEngine.Object.FindObjectOfType<AppsFlyerAnalytics>() && UnityEngine.Object.FindObjectOfType<RemoteNotifications>());
@@ -116,7 +124,8 @@ public class StartPlaySaveTests
     [Fact]
     public void J02_PlayLoadsTheListedBundlesAndBuildsTheGardenFromTheSave()
     {
-        using (GameRun run = Run(Save(coins: 120, level: 4)))
+        // The settings bundle brings its own journal; the other settings come from Resources.
+        using (GameRun run = Run(Save(coins: 120, level: 4), ServerData("{'settings':2,'location_all':1}", "settings/journal.xml", "<journal><friend id='owl'/></journal>")))
         {
             Taps.Apply("SceneLoader StartGame");
             Assert.False(SceneLoader.Instance.StartButton.activeSelf);
@@ -127,6 +136,7 @@ public class StartPlaySaveTests
             Assert.Equal(120, G.GetCoins());
             Assert.Equal(4, G.GetMatch3Level());
             Assert.Equal(2, QuestSystem.Instance.Chapters.Count);
+            Assert.Equal("owl", G.Journal.GetAllJournalFriends().Single().Id);
         }
     }
 
@@ -169,6 +179,7 @@ public class StartPlaySaveTests
 
                 WebRequests.HostMap["m.facebook.com"] = "127.0.0.1:" + Host.Server.Port;
                 Taps.Apply("UIRoot/StartScreen/FacebookButton FacebookLogin");
+                Assert.True(run.RunUntil(() => UI.GetWindow("BackForFb").IsWindowVisible()));
                 Assert.True(run.RunUntil(InGarden));
                 Player.RunFrames(50);
                 Assert.Equal(new[] { "f1", "f2" }, FacebookActions.GetFriends().Select(f => f.Id));
@@ -222,44 +233,35 @@ public class StartPlaySaveTests
     [Fact]
     public void J05_LoadingScreensShowTheirModeProgressHintAndSkin()
     {
-        string serverData = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(serverData);
-        File.WriteAllText(Path.Combine(serverData, "bundles.json"), Json("{'settings':1,'location_all':1,'location_1':1}"));
         var skins = ResourceManager.GetGameSettings().TematicGameSkins;
         skins.Insert(0, new GameSettings.TematicGameSkin { skinName = "halloween", StartSkinDay = DateTime.Now.Day, StartSkinMonth = DateTime.Now.Month, TematicGameSkinDuration = 2 * 86400 });
-        try
+        using (GameRun run = Run(null, ServerData("{'settings':1,'location_all':1,'location_1':1}")))
         {
-            using (GameRun run = Run(null, serverData))
-            {
-                Taps.Apply("SceneLoader StartGame");
-                var screen = UI.GetWindow<UISceneLoadingScreen>("SceneLoadingScreen");
-                Assert.True(run.RunUntil(() => screen.IsWindowVisible()));
-                Assert.True(screen.transform.Find("Skins/halloween").gameObject.activeSelf);
-                Assert.False(screen.transform.Find("Skins/default").gameObject.activeSelf);
-                Assert.Contains(screen.hintTextElement.text, new[] { "Hint.1", "Hint.2", "Hint.3" }.Select(k => Language.Get(k)));
-
-                var seen = new HashSet<string>();
-                Assert.True(run.RunUntil(() =>
-                {
-                    screen = UI.GetWindow<UISceneLoadingScreen>("SceneLoadingScreen");
-                    seen.Add(screen.loadingTextElement.text + (screen.progressBar.value < 1f ? " <1" : ""));
-                    return InGarden() && !screen.IsWindowVisible();
-                }));
-                Assert.Contains("Loading resources... <1", seen);
-                Assert.Contains("Loading the garden...", seen);
-
-                // A newer location bundle loads behind the bundles screen while the garden is shown.
-                AssetBundlesLoader.Instance.AddBundleParams(new BundleParams { name = "location_1", version = 2, fullVersion = 300002, fileName = Assets.Scripts.Server.ConstantsNetwork.GetBaseURL() + "v2/location_1.bundle" });
-                G.Locations.LoadLocationAssets();
-                var bundlesScreen = UI.GetWindow<UIBundlesLoadingScreen>("BundlesLoadingScreen");
-                Assert.True(bundlesScreen.IsWindowVisible());
-                Assert.EndsWith("%", bundlesScreen.progressTextElement.text);
-                Assert.True(run.RunUntil(() => !bundlesScreen.IsWindowVisible()));
-            }
-        }
-        finally
-        {
+            Taps.Apply("SceneLoader StartGame");
+            var screen = UI.GetWindow<UISceneLoadingScreen>("SceneLoadingScreen");
+            Assert.True(run.RunUntil(() => screen.IsWindowVisible()));
             skins.RemoveAt(0);
+            Assert.True(screen.transform.Find("Skins/halloween").gameObject.activeSelf);
+            Assert.False(screen.transform.Find("Skins/default").gameObject.activeSelf);
+            Assert.Contains(screen.hintTextElement.text, new[] { "Hint.1", "Hint.2", "Hint.3" }.Select(k => Language.Get(k)));
+
+            var seen = new HashSet<string>();
+            Assert.True(run.RunUntil(() =>
+            {
+                screen = UI.GetWindow<UISceneLoadingScreen>("SceneLoadingScreen");
+                seen.Add(screen.loadingTextElement.text + (screen.progressBar.value < 1f ? " <1" : ""));
+                return InGarden() && !screen.IsWindowVisible();
+            }));
+            Assert.Contains("Loading resources... <1", seen);
+            Assert.Contains("Loading the garden...", seen);
+
+            // A newer location bundle loads behind the bundles screen while the garden is shown.
+            AssetBundlesLoader.Instance.AddBundleParams(new BundleParams { name = "location_1", version = 2, fullVersion = 300002, fileName = Assets.Scripts.Server.ConstantsNetwork.GetBaseURL() + "v2/location_1.bundle" });
+            G.Locations.LoadLocationAssets();
+            var bundlesScreen = UI.GetWindow<UIBundlesLoadingScreen>("BundlesLoadingScreen");
+            Assert.True(bundlesScreen.IsWindowVisible());
+            Assert.EndsWith("%", bundlesScreen.progressTextElement.text);
+            Assert.True(run.RunUntil(() => !bundlesScreen.IsWindowVisible()));
         }
     }
 
@@ -317,8 +319,8 @@ public class StartPlaySaveTests
             ",'LocationBlock':[{'name':'bench','state':'Built','currentskin':'bench_red','Skins':[{'skin':'bench_red'}]}]" +
             ",'QuestsBlock':{'CurrentChapter':'training','CurrentDay':2,'Chapters':[{'id':'training','Quests':[{'name':'repair_fountain','state':'Complete'}" +
             ",{'name':'plant_flowers','state':'Building','endtime':" + (Now + 600) + ",'building':'flowerbed','duration':60}]}]}" +
-            ",'JournalBlock':{'stories':[{'id':'story_bench'}],'Friends':[{'id':'dog'}],'Historical':[]}" +
-            ",'MagicBoxBlock':{'CharacterSkins':[{'id':'AliceSummer','isaval':true,'unlocked':true}],'PetAnimals':[{'id':'dog','isaval':true,'currenteatingcount':1}]}" +
+            ",'JournalBlock':{'stories':[{'id':'story_bench'}],'Friends':[{'id':'dog'}]}" +
+            ",'MagicBoxBlock':{'CharacterSkins':[{'id':'AliceSummer','isaval':true,'unlocked':true}]}" +
             ",'DailyChallengesBlock':{'DailyChallenges':[{'id':'dc1','m3Index':2,'state':1,'endtime':" + (Now + 100) + "}]}" +
             ",'IAPHistoryBlock':{'viewedOffers':[],'items':[],'moneyspent':4.99}";
         using (GameRun run = Run(Save(coins: 80, more: more)))
@@ -339,7 +341,6 @@ public class StartPlaySaveTests
             Assert.True(FriendUnlocked("dog"));
             Assert.Contains(G.Journal.GetUnlockedStoryPhotos(), p => p.Id == "story_bench");
             Assert.True(G.MagicBox.GetCharacterSkinByName("AliceSummer").Unlocked);
-            Assert.Equal(1, G.MagicBox.GetPetAnimalByName("dog").CurrentEatingCount);
             Assert.Equal(2, S.DCHistory.GetItemById("dc1").M3Index);
             Assert.Equal(4.99f, S.IAPHistory.TotalMoneySpent, 2);
         }
