@@ -324,7 +324,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		// Reminders are checked only when coming from Match3Scene into GardenScene with a winning
 		// streak above zero, which means right after a won level.
-		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && arg0 == SceneManager.GetSceneByName("Match3Scene") && arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && MonoSingleton<SceneLoader>.Instance.LastSceneName == "Match3Scene" && arg1 == SceneManager.GetSceneByName("GardenScene"))
 		{
 			this.CheckForLevelCompletedReminders();
 		}

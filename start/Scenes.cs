@@ -17,7 +17,7 @@ namespace Start
         private static readonly string[] GardenWindows =
         {
             "GameUI", "SceneLoadingScreen", "BundlesLoadingScreen", "GetMoreLives", "BankPopup", "BuyBooster",
-            "RewardedVideo", "Journal", "MagicBox", "CustomizeBuilding", "GameFUE", "RateUs", "FollowUs",
+            "RewardedVideo", "Journal", "MagicBox", "CustomizeBuilding", "GameFUE", "RateUs", "FollowUs", "FacebookReminder",
             "LivesPopup", "CharacterDialogue", "PetRewardPopup", "ChallengeProgressPopup", "SpecialOfferPopup",
             "Match3/UI/TasksForLevel", "Match3Start", "QuitGame", "BackForFb", "GameInfo", "WaitBackground",
             "BoosterUnlocked"
