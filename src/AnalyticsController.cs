@@ -344,6 +344,9 @@ public class AnalyticsController : MonoSingleton<AnalyticsController>
 		if (AnalyticsIsDisabled()) { return; }
 
 		Debug.Log("Received Registration Token");
+		// A token that arrives before the account waits for it; OnAccountCreate sends it.
+		_pnToken = token;
+		if (!_isAccountCreated) { return; }
 		_isPNTokenSet = true;
 		MohicanAnalytics.Instance.SetUserPnToken(token, RequestCallback);
 	}

@@ -3,11 +3,12 @@
  * ({"id":"dc_1","type":"row|normal|loss","start":unix,"end":unix}) and from its DailyChallengeSO
  * (asset named by the id in the "settings" bundle: levels, icon, description key). It is available
  * between its start and end and is timed by its end. Progress is the count of won levels (the
- * unlock count); starting a level marks it started, and a started level that ends without a win
- * counts as lost: by the type, it takes back one won level ("normal"), restarts the row ("row") or
- * fails the challenge ("loss"). Time running out fails a challenge that is not completed. Every
- * change is written to StorageController.DCHistory; an entry of the same run (same end time) is
- * read back when the challenge is built again.
+ * unlock count, raised by ApplyProgressMatch3UnlockCount; all levels won completes it); starting a
+ * level marks it started, and a started level that ends without a win counts as lost: by the type,
+ * it takes back one won level ("normal"), restarts the row ("row") or fails the challenge
+ * ("loss"). Time running out fails a challenge that is not completed. Every change is written
+ * to StorageController.DCHistory; an entry of the same run (same end time) is read back when the
+ * challenge is built again.
  */
 using Assets.Scripts.Core;
 using SimpleJSON;
@@ -181,9 +182,18 @@ public class DailyChallenge
         WriteHistory();
     }
 
+    /// <summary>
+    /// A won level: the new count of won levels; the level is no longer started.
+    /// </summary>
     public void ApplyProgressMatch3UnlockCount(int unlockCount)
     {
         _currentUnlockCount = unlockCount;
+        _match3LevelStarted = false;
+        if (unlockCount >= Match3LevelListLength())
+        {
+            CurrentState = DailyChallengeState.Completed;
+        }
+        WriteHistory();
     }
 
     private void WriteHistory()

@@ -32,8 +32,12 @@ public class DailyChallengeSystem
         this.LoadDailyChallengesFromServer();
     }
 
+    /// <summary>
+    /// The challenges are built anew, so no challenge is being played any more.
+    /// </summary>
     public void LoadDailyChallengesFromServer()
     {
+        this.currentPlayingDailyChallenge = null;
         Server.Instance.GetEvents(OnGotDailyChallenges);
     }
 

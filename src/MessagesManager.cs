@@ -45,8 +45,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
     private int _responsesCount;
 
     /// <summary>
-    /// Must be assigned before AcceptGift or CloseRequest is called, since both invoke it directly
-    /// with the number of entries left.
+    /// AcceptGift and CloseRequest invoke it, when assigned, with the number of entries left.
     /// </summary>
     public UnityAction<int> UpdateMessagesCount;
 
@@ -166,7 +165,10 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
             }
         }
 
-        UpdateMessagesCount(_allIncomingRequests.Count);
+        if (UpdateMessagesCount != null)
+        {
+            UpdateMessagesCount(_allIncomingRequests.Count);
+        }
 
         JSONObject json = new JSONObject();
         JSONObject fromArray = new JSONObject(JSONObject.Type.ARRAY);
@@ -188,7 +190,10 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
             }
         }
 
-        UpdateMessagesCount(_allIncomingRequests.Count);
+        if (UpdateMessagesCount != null)
+        {
+            UpdateMessagesCount(_allIncomingRequests.Count);
+        }
 
         JSONObject json = new JSONObject();
         JSONObject fromArray = new JSONObject(JSONObject.Type.ARRAY);

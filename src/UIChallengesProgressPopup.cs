@@ -2,8 +2,10 @@
  * The progress window of one daily challenge ("ChallengeProgressPopup"), opened from its journal
  * row: description, won levels over all levels, and the time left. Play makes it the challenge
  * being played, marks its level started when a heart allows a level, and starts match-3 through
- * SceneLoader (which offers more lives when there are none).
+ * SceneLoader (which offers more lives when there are none) on the challenge's levels not yet won.
  */
+using System.Linq;
+using Match3Engine;
 using TMPro;
 using UnityEngine;
 
@@ -45,6 +47,8 @@ public class UIChallengesProgressPopup : UIPopupWindow
         {
             DailyChallenge.StartMatch3Level(true);
         }
+        string[] levels = GameController.Instance.DailyChallenges.GetDailyChallengeSO(DailyChallenge.Id).levels;
+        LevelLoadController.SetLevelSequence(LevelSequenceMod.DailyChallenge, levels.Skip(DailyChallenge.GetCurrentMatch3UnlockCount()).Select(int.Parse).ToArray(), levels.Length);
         MonoSingleton<SceneLoader>.Instance.TryStartMatch3();
     }
 

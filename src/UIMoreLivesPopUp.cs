@@ -23,6 +23,10 @@ public class UIMoreLivesPopUp : UIPopupWindow
     {
         if (GameController.Instance.TrySpendCoins(GetRefillPrice()))
         {
+            if (AnalyticsController.HasInstance)
+            {
+                AnalyticsController.Instance.TrackLivesRefillForCoins(GetRefillPrice());
+            }
             GameController.Instance.RefillHearts();
             CloseWindow(new PopupCallbackParameters { CallbackType = PopupCallbackType.Accepted });
         }

@@ -41,9 +41,8 @@ namespace Start
             Add<Assets.Scripts.Server.Server>("Server");
             Add<SceneLoader>("SceneLoader");
             Add<Entry>("Entry");
-            Add<LogsReporter>("LogsReporter");
-            Add<AnalyticsController>("AnalyticsController");
-            Add<AppsFlyerAnalytics>("AppsFlyerAnalytics");
+            Add<LogsReporter>("LogsReporter").SaveReports = true;
+            Add<AnalyticsController>("AnalyticsController").gameObject.AddComponent<AppsFlyerAnalytics>();
             Add<RemoteNotifications>("RemoteNotifications");
             Add<CheatTool>("CheatTool");
             BuildUIRoot(GameStartWindows);

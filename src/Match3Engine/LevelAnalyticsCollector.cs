@@ -1,7 +1,8 @@
 /*
  * Reports one level's play to AnalyticsController: its start, its end (won with the moves left, or
  * lost, each with the time played and the number of tries at this level since the game started)
- * and each booster used.
+ * and each booster used. A won level and a booster use also go to Achievements, and a won level to
+ * the social leaderboard and to the daily challenge being played.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -55,6 +56,16 @@ namespace Match3Engine
             {
                 Analytics.TrackLevelCompleted(_levelNum, movesLeft, Duration, Tries);
             }
+            if (MonoSingleton<Achievements>.HasInstance)
+            {
+                MonoSingleton<Achievements>.Instance.LevelComleted(_levelNum);
+            }
+            SocialServices.PostLevelToLeaderBoard(_levelNum);
+            DailyChallenge challenge = MonoSingleton<GameController>.Instance != null ? MonoSingleton<GameController>.Instance.DailyChallenges.GetCurrentPlayingChallenge() : null;
+            if (challenge != null)
+            {
+                challenge.ApplyProgressMatch3UnlockCount(challenge.GetCurrentMatch3UnlockCount() + 1);
+            }
         }
 
         public void OnLevelFailed(bool isNearWin)
@@ -71,6 +82,10 @@ namespace Match3Engine
             if (Analytics != null && MonoSingleton<GameController>.Instance != null)
             {
                 Analytics.TrackUsePowerUp(type, MonoSingleton<GameController>.Instance.GetBoosterCount(type) + 1);
+            }
+            if (MonoSingleton<Achievements>.HasInstance)
+            {
+                MonoSingleton<Achievements>.Instance.TrackUseBooster(type);
             }
         }
     }

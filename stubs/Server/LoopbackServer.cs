@@ -6,6 +6,8 @@
 //   bundles/<name>/...      a bundle's files, laid out like Resources/, sent as a zip
 //   ads.json, events.json   the ad units and the daily challenges (JSON arrays)
 //   payments.json           the completed payments (a JSON array); consumed ones are no longer listed
+//   gifts.json              gifts and life requests waiting when the run starts
+//                           ([{"from":"<user>","to":"<user>","requests":bool}, ...])
 // The game server's protocol is the one Assets.Scripts.Server.Server documents: POST api/<method>
 // with {"user","token","data"}, answered {"data": ...}. Analytics calls (any other POST) are kept
 // and answered {"success": true}, with an access token for the account calls. A GET of any other
@@ -56,13 +58,17 @@ namespace UnityEngine.Networking
             }
         }
 
-        /// <summary>Forgets what earlier runs sent (tests).</summary>
+        /// <summary>Forgets what earlier runs sent (tests); the data folder's gifts wait again.</summary>
         public void Clear()
         {
             lock (_lock)
             {
                 _saves.Clear();
                 _gifts.Clear();
+                foreach (JsonNode g in (ReadData("gifts.json") as JsonArray) ?? new JsonArray())
+                {
+                    _gifts.Add(g.DeepClone().AsObject());
+                }
                 _consumedPayments.Clear();
                 Requests.Clear();
             }

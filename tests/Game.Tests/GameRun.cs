@@ -23,6 +23,8 @@ public sealed class GameRun : IDisposable
 
     public void Dispose()
     {
+        // A request still on its way (a posted save) would reach the next run's server.
+        System.Threading.SpinWait.SpinUntil(() => UnityEngine.Networking.WebRequests.Pending == 0, 5000);
         Player.Reset();
     }
 }

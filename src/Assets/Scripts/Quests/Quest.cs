@@ -187,6 +187,10 @@ namespace Assets.Scripts.Quests
             }
 
             RunStages(_finishStages);
+            if (AnalyticsController.HasInstance)
+            {
+                AnalyticsController.Instance.TrackQuestCompleted(Name);
+            }
             MonoSingleton<QuestSystem>.Instance.OnQuestCompleted(this);
         }
 
