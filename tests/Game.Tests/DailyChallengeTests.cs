@@ -14,8 +14,8 @@ public class DailyChallengeTests
 
     private static GameRun GardenWith(params string[] challenges)
     {
-        var run = new GameRun(serverData: ServicesTests.ServerFolder("events.json", "[" + string.Join(",", challenges) + "]"));
-        ServicesTests.ToGarden(run);
+        var run = new GameRun(serverData: AnalyticsSocialTests.ServerFolder("events.json", "[" + string.Join(",", challenges) + "]"));
+        AnalyticsSocialTests.ToGarden(run);
         Assert.True(run.RunUntil(() => GameController.Instance.DailyChallenges.GetDailyChallenges().Count > 0));
         return run;
     }

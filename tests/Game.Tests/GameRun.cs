@@ -12,6 +12,8 @@ public sealed class GameRun : IDisposable
     public GameRun(string scene = "GameStart", string serverData = null)
     {
         Host.Setup(SaveFolder, serverData);
+        // The game keeps the loaded save in a static for the life of the process: each run is a new process.
+        typeof(GlobalStorageController).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         SceneManager.LoadScene(scene);
         Player.Step();
     }
@@ -23,7 +25,7 @@ public sealed class GameRun : IDisposable
 
     public void Dispose()
     {
-        // A request still on its way (a posted save) would reach the next run's server.
+        // A request still on its way (a save posted at quit) must land before the next run clears the server.
         System.Threading.SpinWait.SpinUntil(() => UnityEngine.Networking.WebRequests.Pending == 0, 5000);
         Player.Reset();
     }

@@ -13,7 +13,7 @@ using UnityEngine.SocialPlatforms;
 using Xunit;
 
 /// <summary>Analytics, the error log, Facebook lives, the social platform, notifications and the push token.</summary>
-public class ServicesTests
+public class AnalyticsSocialTests
 {
     /// <summary>Plays from the start screen into the garden with this tap.</summary>
     internal static void ToGarden(GameRun run, string tap = "SceneLoader StartGame")
@@ -277,40 +277,14 @@ public class ServicesTests
     private sealed class LaterAnsweringPlatform : ISocialPlatform
     {
         private readonly List<Action> _answers = new List<Action>();
+        public readonly ISocialPlatform Inner;
 
-        public LaterAnsweringPlatform(ISocialPlatform inner)
-        {
-            Inner = inner;
-        }
-
-        public ISocialPlatform Inner { get; private set; }
-
-        public ILocalUser localUser
-        {
-            get { return Inner.localUser; }
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            _answers.Add(() => Inner.ReportProgress(achievementID, progress, callback));
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            Inner.ReportScore(score, board, callback);
-        }
-
-        public void ShowAchievementsUI()
-        {
-        }
-
-        public void ShowLeaderboardUI()
-        {
-        }
-
-        public void AnswerAll()
-        {
-            _answers.ForEach(a => a());
-        }
+        public LaterAnsweringPlatform(ISocialPlatform inner) { Inner = inner; }
+        public ILocalUser localUser => Inner.localUser;
+        public void ReportProgress(string id, double progress, Action<bool> callback) => _answers.Add(() => Inner.ReportProgress(id, progress, callback));
+        public void ReportScore(long score, string board, Action<bool> callback) => Inner.ReportScore(score, board, callback);
+        public void ShowAchievementsUI() { }
+        public void ShowLeaderboardUI() { }
+        public void AnswerAll() => _answers.ForEach(a => a());
     }
 }
