@@ -42,9 +42,8 @@ namespace Start
             Add<SceneLoader>("SceneLoader");
             Add<FadeManager>("FadeManager");
             Add<Entry>("Entry");
-            Add<LogsReporter>("LogsReporter");
-            Add<AnalyticsController>("AnalyticsController");
-            Add<AppsFlyerAnalytics>("AppsFlyerAnalytics");
+            Add<LogsReporter>("LogsReporter").SaveReports = true;
+            Add<AnalyticsController>("AnalyticsController").gameObject.AddComponent<AppsFlyerAnalytics>();
             Add<RemoteNotifications>("RemoteNotifications");
             Add<CheatTool>("CheatTool");
             BuildUIRoot(GameStartWindows);
