@@ -71,9 +71,11 @@ public class UIMainController : MonoSingleton<UIMainController>
         }
         _windows[window.nameId] = window;
         window.Register();
-        if (window.IsWindowOpen() && window.gameObject.activeInHierarchy)
+        if (window.IsWindowOpen() && window.gameObject.activeInHierarchy && !_openWindows.Contains(window))
         {
-            OnWindowOpened(window);
+            // Windows shown with the scene lie under those opened since, the first found on top,
+            // so the scene's main window (GameUI, Match3UI) gets the back key, not a popup layer.
+            _openWindows.Insert(0, window);
         }
     }
 

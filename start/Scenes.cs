@@ -20,7 +20,7 @@ namespace Start
             "RewardedVideo", "Journal", "MagicBox", "CustomizeBuilding", "GameFUE", "RateUs", "FollowUs",
             "LivesPopup", "CharacterDialogue", "PetRewardPopup", "ChallengeProgressPopup", "SpecialOfferPopup",
             "Match3/UI/TasksForLevel", "Match3Start", "QuitGame", "BackForFb", "GameInfo", "WaitBackground",
-            "BoosterUnlocked"
+            "BoosterUnlocked", "ReceiveKeys"
         };
 
         private static readonly string[] Match3Windows =
