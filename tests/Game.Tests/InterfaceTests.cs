@@ -1,8 +1,10 @@
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Assets.Scripts.Core;
 using Start;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -11,10 +13,12 @@ public class InterfaceTests
 {
     /// <summary>
     /// A run as a fresh process starts it: one test process hosts many runs, and the game's statics
-    /// (the cached local save, the login handlers of earlier runs' controllers) would carry over.
+    /// (the cached local save, the login handlers of earlier runs' controllers, a save still on its
+    /// way to the server) would carry over.
     /// </summary>
     private static GameRun NewRun()
     {
+        SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
         typeof(GlobalStorageController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(FacebookActions).GetField("OnFbLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Facebook.Unity.FB.LogOut();
@@ -78,6 +82,7 @@ public class InterfaceTests
             Tap("UIRoot/QuitGame OnYesButtonClick", 2);
             Assert.Equal(PopupCallbackType.Accepted, answer);
             Assert.True(Player.HasQuit);
+            SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
         }
     }
 
@@ -209,6 +214,7 @@ public class InterfaceTests
             Tap("back");
             Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "GardenScene"));
             Assert.Equal(4, GameController.Instance.GetHearts());
+            SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
         }
     }
 
@@ -217,13 +223,20 @@ public class InterfaceTests
     {
         using (GameRun run = NewRun())
         {
-            Player.RunFrames(5);
-            UIBaseWindow backdrop = UIMainController.Instance.GetWindow("BackForFb");
-            SceneLoader.Instance.StartFacebook();
-            Assert.True(run.RunUntil(() => backdrop.IsWindowVisible()));
-            Assert.False(Facebook.Unity.FB.IsLoggedIn);
-            Assert.True(run.RunUntil(() => !backdrop.IsWindowVisible()));
-            Assert.True(Facebook.Unity.FB.IsLoggedIn);
+            try
+            {
+                Player.RunFrames(5);
+                UIBaseWindow backdrop = UIMainController.Instance.GetWindow("BackForFb");
+                SceneLoader.Instance.StartFacebook();
+                Assert.True(run.RunUntil(() => backdrop.IsWindowVisible()));
+                Assert.False(Facebook.Unity.FB.IsLoggedIn);
+                Assert.True(run.RunUntil(() => !backdrop.IsWindowVisible()));
+                Assert.True(Facebook.Unity.FB.IsLoggedIn);
+            }
+            finally
+            {
+                Facebook.Unity.FB.LogOut();
+            }
         }
     }
 
