@@ -72,17 +72,17 @@ public class InterfaceTests
             Assert.Equal(PopupCallbackType.Denied, answer);
             Assert.Same(game, ui.GetTopWindow());
 
-            // Interface events reach the open windows: no ad is on offer, so the ad badge goes.
+            // Interface events reach the open windows: the ad badge follows the ads on offer.
             GameObject adBadge = game.transform.Find("_watchAdElement").gameObject;
-            adBadge.SetActive(true);
+            bool offered = GameController.Instance.Ads.IsAdAvailable(AdLocation.Default);
+            adBadge.SetActive(!offered);
             ui.NotifyActiveWindows(new UIEventsArgs { eventType = UIEventType.AdsUpdated });
-            Assert.False(adBadge.activeSelf);
+            Assert.Equal(offered, adBadge.activeSelf);
 
             quit.OpenPopup(p => answer = p.CallbackType);
             Tap("UIRoot/QuitGame OnYesButtonClick", 2);
             Assert.Equal(PopupCallbackType.Accepted, answer);
             Assert.True(Player.HasQuit);
-            SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
         }
     }
 
@@ -214,7 +214,6 @@ public class InterfaceTests
             Tap("back");
             Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "GardenScene"));
             Assert.Equal(4, GameController.Instance.GetHearts());
-            SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
         }
     }
 
