@@ -240,7 +240,10 @@ public class GameController : MonoSingleton<GameController>
 		}
 		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
 		{
-			keyValuePair.Value.CharacterAI.LoadStartGameActions();
+			if (keyValuePair.Value != null && keyValuePair.Value.CharacterAI != null)
+			{
+				keyValuePair.Value.CharacterAI.LoadStartGameActions();
+			}
 		}
 	}
 
@@ -976,7 +979,10 @@ public class GameController : MonoSingleton<GameController>
 			else
 			{
 				pair.Value.AnimController.AnimatorActivate(false);
-				pair.Value.CharacterAI.Pause(true);
+				if (pair.Value.CharacterAI != null)
+				{
+					pair.Value.CharacterAI.Pause(true);
+				}
 				pair.Value.MovementController.ResetMovement();
 			}
 		}
@@ -1002,7 +1008,7 @@ public class GameController : MonoSingleton<GameController>
 				pair.Value.AnimController.AnimatorActivate(true);
 				// The AI stays paused while ActionManager is running, so enabling characters does
 				// not let idle AI interrupt a running action sequence.
-				if (!MonoSingleton<ActionManager>.Instance.IsRunning)
+				if (!MonoSingleton<ActionManager>.Instance.IsRunning && pair.Value.CharacterAI != null)
 				{
 					pair.Value.CharacterAI.Pause(false);
 				}

@@ -37,6 +37,7 @@ public abstract class UIContainerWithPool<TElement, TOrigin> : MonoBehaviour whe
         Init();
         TElement element = _pool.Get();
         _elements[GetKey(origin)] = element;
+        element.name = GetKey(origin);
         element.Origin = origin;
         return element;
     }

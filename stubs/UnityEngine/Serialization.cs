@@ -223,7 +223,8 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in CopiedFields(source.GetType()))
             {
-                if (f.IsInitOnly)
+                // The copy's parent was set while the tree was copied (none for its root).
+                if (f.IsInitOnly || (f.DeclaringType == typeof(Transform) && f.Name == "_parent"))
                 {
                     continue;
                 }
@@ -233,7 +234,22 @@ namespace UnityEngine
 
         private static object MapValue(object value, Dictionary<Object, Object> map)
         {
-            if (value == null || value is string || value.GetType().IsValueType)
+            if (value == null || value is string)
+            {
+                return value;
+            }
+            Type vt = value.GetType();
+            if (vt.IsValueType && !vt.IsPrimitive && !vt.IsEnum && !IsStubType(vt) && vt.IsDefined(typeof(SerializableAttribute), false))
+            {
+                // A serializable struct of the game's (a list entry, say) may hold references into the tree.
+                object copy = Activator.CreateInstance(vt);
+                foreach (FieldInfo f in SerializedFields(vt))
+                {
+                    f.SetValue(copy, MapValue(f.GetValue(value), map));
+                }
+                return copy;
+            }
+            if (vt.IsValueType)
             {
                 return value;
             }
