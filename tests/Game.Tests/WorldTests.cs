@@ -152,4 +152,144 @@ public class WorldTests
             AssertNoErrors(run);
         }
     }
+
+    [Fact]
+    public void J26_AnAnimalRewardBringsThePetWhichIsFedFromItsIconAndTileAndGivesItsRewardThroughThePopup()
+    {
+        using (var run = NewRun())
+        {
+            Play(run);
+            new AnimalReward("Cat").ReceiveReward();
+            var cat = (PetCharacter)GameController.Instance.GetCharacterByName("Cat");
+            PetAnimal pet = cat.AnimalPet;
+            Assert.Equal(PetAnimal.EatState.NeedEat, pet.CurrentEatState);
+            var window = UIMainController.Instance.GetWindow<UIMagicBoxWindow>("MagicBox");
+            Assert.True(window.IsWindowVisible());
+            Assert.True(Find("UIRoot/MagicBox/Tabs/PetsTab").GetComponent<UnityEngine.UI.Toggle>().isOn);
+            Assert.True(Find("UIRoot/MagicBox/Pets/cat/FeedPetButton").activeSelf);
+            Assert.True(window.transform.Find("Pets/dog/LockedSprite").gameObject.activeSelf);
+
+            // Fed from its tile, the cat waits; its icon goes, and a tap where no icon is does nothing.
+            Taps.Apply("UIRoot/MagicBox/Pets/cat/FeedPetButton click");
+            Assert.Equal(1, pet.CurrentEatingCount);
+            Assert.Equal(PetAnimal.EatState.BetweenEating, pet.CurrentEatState);
+            Taps.Apply("UIRoot/MagicBox CloseWindow");
+            Assert.Null(Find("UIRoot/GameUI/characterIconsContainer/Cat"));
+            Taps.Apply("UIRoot/GameUI/characterIconsContainer OnIconClick Cat");
+            Assert.Equal(1, pet.CurrentEatingCount);
+
+            // Each wait over, the icon comes back and a tap on it feeds the cat; the third meal earns a reward.
+            for (int meal = 2; meal <= 3; meal++)
+            {
+                pet.LastEatTime -= pet.TimeBetweenEating;
+                cat.UpdatePetInfo();
+                Assert.True(run.RunUntil(() => pet.CurrentEatState == PetAnimal.EatState.NeedEat));
+                Assert.NotNull(Find("UIRoot/GameUI/characterIconsContainer/Cat"));
+                Taps.Apply("UIRoot/GameUI/characterIconsContainer OnIconClick Cat");
+                Assert.Equal(meal, pet.CurrentEatingCount);
+            }
+            Assert.Equal(PetAnimal.EatState.GetReward, pet.CurrentEatState);
+            Assert.NotNull(Find("UIRoot/GameUI/characterIconsContainer/Cat"));
+
+            int coins = GameController.Instance.GetCoins();
+            int hammers = GameController.Instance.GetBoosterCount(BoosterType.Hammer);
+            Taps.Apply("UIRoot/GameUI/characterIconsContainer OnIconClick Cat");
+            Assert.True(UIMainController.Instance.GetWindow("PetRewardPopup").IsWindowVisible());
+            Assert.Equal(0, pet.CurrentEatingCount);
+            Taps.Apply("UIRoot/PetRewardPopup OnClaimButtonClick");
+            Assert.True(GameController.Instance.GetCoins() == coins + 50 || GameController.Instance.GetBoosterCount(BoosterType.Hammer) == hammers + 1);
+            Assert.Equal(PetAnimal.EatState.BetweenEating, pet.CurrentEatState);
+
+            Restart(run);
+            cat = (PetCharacter)GameController.Instance.GetCharacterByName("Cat");
+            Assert.NotNull(cat);
+            Assert.Same(GameController.Instance.MagicBox.GetPetAnimalByName("Cat"), cat.AnimalPet);
+            Assert.True(cat.AnimalPet.Unlocked);
+            Assert.Equal(PetAnimal.EatState.BetweenEating, cat.AnimalPet.CurrentEatState);
+            Assert.False(GameController.Instance.MagicBox.GetPetAnimalByName("Dog").Unlocked);
+            Assert.Null(GameController.Instance.GetCharacterByName("Dog"));
+            Taps.Apply("UIRoot/GameUI OpenMagicBox");
+            Assert.True(Find("UIRoot/MagicBox/Pets/cat/BetweenEatIcon").activeSelf);
+            AssertNoErrors(run);
+
+            // The pets tab's play button plays for pets only for an unlocked pet.
+            Taps.Apply("UIRoot/MagicBox/Pets/dog OnIconSkinClick");
+            Taps.Apply("UIRoot/MagicBox/Pets OpenStartMarch3Window");
+            Assert.Equal(MagicBoxController.UnlockItemsType.None, GameController.Instance.MagicBox.CurrentUnlockType);
+            Taps.Apply("UIRoot/MagicBox/Pets/cat OnIconSkinClick");
+            Taps.Apply("UIRoot/MagicBox/Pets OpenStartMarch3Window");
+            Assert.Equal(MagicBoxController.UnlockItemsType.PetsUnlock, GameController.Instance.MagicBox.CurrentUnlockType);
+            Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene"));
+            Settle(run);
+        }
+    }
+
+    [Fact]
+    public void J27_BuildingsStepAndAreCustomizedForCoinsOrFreeOnTheLocationFromItsBundle()
+    {
+        using (var run = NewRun())
+        {
+            Play(run);
+            LocationController locations = GameController.Instance.Locations;
+            Assert.Equal(new[] { "fountain", "flowerbed", "bench", "gazebo" }, locations.GetBuildings().Keys);
+            Assert.False(UIMainController.Instance.GetWindow("SceneLoadingScreen").IsWindowVisible());
+            Assert.False(UIMainController.Instance.GetWindow("BundlesLoadingScreen").IsWindowVisible());
+            Assert.NotNull(Find("location_1/Fountain/fountain_broken"));
+
+            locations.ProgressBuilding("gazebo", null);
+            Assert.Equal(Building.State.InProgress, locations.GetBuildingByName("gazebo").CurrentState);
+            Assert.NotNull(Find("location_1/Gazebo/gazebo_frame"));
+            Assert.Null(Find("location_1/Gazebo/gazebo_ruins"));
+            locations.ProgressBuilding("bench", null);
+            Building bench = locations.GetBuildingByName("bench");
+            Assert.True(bench.IsCustomizable());
+
+            int closed = 0;
+            var gameUI = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+            // Blue costs 300 coins and the player has none: the bank opens and the bench keeps its skin.
+            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Assert.Equal(3, Find("UIRoot/CustomizeBuilding").GetComponentsInChildren<UICustomizeBuildingElement>().Length);
+            Taps.Apply("UIRoot/CustomizeBuilding/Elements/bench_blue click");
+            Assert.Equal("300", Find("UIRoot/CustomizeBuilding/Hint").GetComponent<UICustomizeBuildingHint>().hintText.text);
+            Assert.NotNull(Find("location_1/Bench/bench_blue"));
+            Assert.Equal("bench_default", bench.CurrentSkin);
+            Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
+            Assert.True(UIMainController.Instance.GetWindow("BankPopup").IsWindowVisible());
+            Assert.Equal("bench_default", bench.CurrentSkin);
+            Assert.NotNull(Find("location_1/Bench/bench_default"));
+            Taps.Apply("UIRoot/BankPopup CloseWindow");
+
+            GameController.Instance.AddRewardCoins(200);
+            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 1");
+            Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
+            Assert.Equal(50, GameController.Instance.GetCoins());
+            Assert.Equal("bench_red", bench.CurrentSkin);
+
+            // A preview declined puts the red bench back.
+            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 2");
+            Taps.Apply("UIRoot/CustomizeBuilding OnDeclineButtonClick");
+            Assert.NotNull(Find("location_1/Bench/bench_red"));
+
+            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++, true);
+            Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 2");
+            Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
+            Assert.Equal(50, GameController.Instance.GetCoins());
+            Assert.Equal(4, closed);
+            Assert.False(UIMainController.Instance.GetWindow("CustomizeBuilding").IsWindowVisible());
+
+            Restart(run);
+            locations = GameController.Instance.Locations;
+            bench = locations.GetBuildingByName("bench");
+            Assert.Equal(Building.State.Built, bench.CurrentState);
+            Assert.Equal("bench_blue", bench.CurrentSkin);
+            Assert.True(bench.SkinOptions["bench_red"].Purchased && bench.SkinOptions["bench_blue"].Purchased);
+            Assert.NotNull(Find("location_1/Bench/bench_blue"));
+            Assert.Equal(Building.State.InProgress, locations.GetBuildingByName("gazebo").CurrentState);
+            Assert.NotNull(Find("location_1/Gazebo/gazebo_frame"));
+            Assert.True(locations.GetBuildingByName("fountain").IsDefaultState());
+            AssertNoErrors(run);
+        }
+    }
 }
