@@ -242,6 +242,11 @@ namespace UnityEngine
                 if (f != null)
                 {
                     f.SetValue(target, FromJson(p.Value, f.FieldType, refs));
+                    if (p.Value.ValueKind == JsonValueKind.Null && target is Component)
+                    {
+                        // A reference the prefab leaves empty on purpose stays null.
+                        Serialization.KeepNull((Component)target, f.Name);
+                    }
                     continue;
                 }
                 PropertyInfo prop = target is Object ? target.GetType().GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public) : null;

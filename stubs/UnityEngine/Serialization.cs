@@ -98,6 +98,14 @@ namespace UnityEngine
             }
         }
 
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _keptNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
+
+        /// <summary>Marks a reference field that a prefab sets to null: it gets no placeholder.</summary>
+        internal static void KeepNull(Component owner, string field)
+        {
+            _keptNulls.GetOrCreateValue(owner).Add(field);
+        }
+
         /// <summary>Gives each reference field that nothing wired a blank placeholder.</summary>
         internal static void FillPlaceholders(List<Component> components)
         {
@@ -115,7 +123,8 @@ namespace UnityEngine
             foreach (FieldInfo f in SerializedFields(owner.GetType()))
             {
                 Type t = f.FieldType;
-                if (!typeof(Object).IsAssignableFrom(t) || (Object)f.GetValue(owner) != null)
+                HashSet<string> kept;
+                if (!typeof(Object).IsAssignableFrom(t) || (Object)f.GetValue(owner) != null || (_keptNulls.TryGetValue(owner, out kept) && kept.Contains(f.Name)))
                 {
                     continue;
                 }
