@@ -98,6 +98,14 @@ namespace UnityEngine
             }
         }
 
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _keptNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
+
+        /// <summary>Marks a reference field that a prefab sets to null: it gets no placeholder.</summary>
+        internal static void KeepNull(Component owner, string field)
+        {
+            _keptNulls.GetOrCreateValue(owner).Add(field);
+        }
+
         /// <summary>Gives each reference field that nothing wired a blank placeholder.</summary>
         internal static void FillPlaceholders(List<Component> components)
         {
@@ -115,7 +123,8 @@ namespace UnityEngine
             foreach (FieldInfo f in SerializedFields(owner.GetType()))
             {
                 Type t = f.FieldType;
-                if (!typeof(Object).IsAssignableFrom(t) || (Object)f.GetValue(owner) != null)
+                HashSet<string> kept;
+                if (!typeof(Object).IsAssignableFrom(t) || (Object)f.GetValue(owner) != null || (_keptNulls.TryGetValue(owner, out kept) && kept.Contains(f.Name)))
                 {
                     continue;
                 }
@@ -223,7 +232,8 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in CopiedFields(source.GetType()))
             {
-                if (f.IsInitOnly)
+                // The copy's parent was set while the tree was copied (none for its root).
+                if (f.IsInitOnly || (f.DeclaringType == typeof(Transform) && f.Name == "_parent"))
                 {
                     continue;
                 }
@@ -233,7 +243,22 @@ namespace UnityEngine
 
         private static object MapValue(object value, Dictionary<Object, Object> map)
         {
-            if (value == null || value is string || value.GetType().IsValueType)
+            if (value == null || value is string)
+            {
+                return value;
+            }
+            Type vt = value.GetType();
+            if (vt.IsValueType && !vt.IsPrimitive && !vt.IsEnum && !IsStubType(vt) && vt.IsDefined(typeof(SerializableAttribute), false))
+            {
+                // A serializable struct of the game's (a list entry, say) may hold references into the tree.
+                object copy = Activator.CreateInstance(vt);
+                foreach (FieldInfo f in SerializedFields(vt))
+                {
+                    f.SetValue(copy, MapValue(f.GetValue(value), map));
+                }
+                return copy;
+            }
+            if (vt.IsValueType)
             {
                 return value;
             }
