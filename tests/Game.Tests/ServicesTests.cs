@@ -123,7 +123,7 @@ public class ServicesTests
             Assert.False(UIMainController.Instance.GetWindow("GameInfo").IsWindowOpen());
             FB.Canvas.AnswerNextPayWith(Paid);
             Taps.Apply("UIRoot/BankPopup OnBuyButtonClick coins_pack_1");
-            Assert.Equal("Thank you for your purchase!", Child("GameInfo", "textElement").GetComponent<TMP_Text>().text);
+            Assert.Equal("Thank you for your purchase!", UIMainController.Instance.GetWindow<UIGameInfoWindow>("GameInfo").textElement.text);
             Assert.True(run.RunUntil(() => Requests("payments.check") == 3, 500));
             Player.RunFrames(5);
             Assert.Equal(1400, game.GetCoins());

@@ -418,9 +418,9 @@ public class StartPlaySaveTests
             {
                 Play();
                 Assert.True(FriendUnlocked("cat"));
-                Assert.Equal(new[] { "journal_cat", "missing_fix" }, S.Progress.ProgressFixes);
+                Assert.Equal(new[] { "journal_cat", "alice", "missing_fix" }, S.Progress.ProgressFixes);
                 S.SaveAll();
-                Assert.Equal(2, ReadSave(run)["Fixes"].Count);
+                Assert.Equal(3, ReadSave(run)["Fixes"].Count);
             }
             using (Run(Save(level: 12, more: ",'Fixes':['journal_cat']")))
             {
