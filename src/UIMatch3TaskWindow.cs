@@ -34,6 +34,18 @@ public class UIMatch3TaskWindow : UIBaseWindow
         int level = GameController.Instance.GetMatch3Level();
         levelText.text = level.ToString();
         FillTasks(LevelLoadController.GetLevelTasks(level), tasksContainer, taskElementPrefab, _elements);
+
+        // A booster unlocked by the last level shows its tutorial over this window once.
+        foreach (BoosterType type in System.Enum.GetValues(typeof(BoosterType)))
+        {
+            string fueKey = GameController.Instance.FUE.GetUnlockBoosterFUEKey(type);
+            if (GameController.Instance.FUE.IsFUEScheduled(fueKey))
+            {
+                GameController.Instance.FUE.ClearScheduledFUE(fueKey);
+                UIMainController.Instance.GetWindow<UIGameFUEWindow>("GameFUE").LoadFUE(fueKey);
+                break;
+            }
+        }
     }
 
     public void OnPlayButtonClick()

@@ -2,13 +2,14 @@
  * Runs the cut-scene stages of quests one after another, one stage per frame step. A queued stage
  * whose conditions do not hold is dropped. IsRunning is true while stages wait or run: the garden
  * buttons, the idle AI and saving hold back meanwhile. Pause holds the queue (while location
- * bundles load). While a quest's stages run, the journal's input is blocked for the quest's
- * group; a save asked for during the run is made when the queue is empty. Lives across scene
- * loads with the GameController.
+ * bundles load), and so does any scene but the garden, whose windows the stages use. While a
+ * quest's stages run, the journal's input is blocked for the quest's group; a save asked for
+ * during the run is made when the queue is empty. Lives across scene loads with the GameController.
  */
 using System.Collections.Generic;
 using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
+using UnityEngine.SceneManagement;
 
 namespace Assets.Scripts.Cutscene
 {
@@ -58,7 +59,7 @@ namespace Assets.Scripts.Cutscene
 
         private void Update()
         {
-            if (IsPaused || _queue.Count == 0)
+            if (IsPaused || _queue.Count == 0 || SceneManager.GetActiveScene().name != "GardenScene")
             {
                 return;
             }
