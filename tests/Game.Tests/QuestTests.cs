@@ -167,9 +167,8 @@ public class QuestTests
                 QuestSystem.Instance.TryStartQuest(Garden.Quest(name));
                 Garden.Quest(name).RestartTimer(DateTimeUtils.GetCurrentTime());
                 Player.RunFrames(1);
+                Garden.Settle(run);
             }
-            Garden.Window<UIGameFUEWindow>("GameFUE").CloseWindow();
-            Garden.Settle(run);
             Garden.Window<UIGameFUEWindow>("GameFUE").CloseWindow();
 
             QuestSystem.Instance.TryStartQuest(Garden.Quest("clean_path"));
