@@ -319,7 +319,7 @@ public class StartPlaySaveTests
             ",'LocationBlock':[{'name':'bench','state':'Built','currentskin':'bench_red','Skins':[{'skin':'bench_red'}]}]" +
             ",'QuestsBlock':{'CurrentChapter':'training','CurrentDay':2,'Chapters':[{'id':'training','Quests':[{'name':'repair_fountain','state':'Complete'}" +
             ",{'name':'plant_flowers','state':'Building','endtime':" + (Now + 600) + ",'building':'flowerbed','duration':60}]}]}" +
-            ",'JournalBlock':{'stories':[{'id':'story_bench'}],'Friends':[{'id':'dog'}]}" +
+            ",'JournalBlock':{'stories':[{'id':'story_bench'}],'Friends':[{'id':'gardener'}]}" +
             ",'MagicBoxBlock':{'CharacterSkins':[{'id':'AliceSummer','isaval':true,'unlocked':true}]}" +
             ",'DailyChallengesBlock':{'DailyChallenges':[{'id':'dc1','m3Index':2,'state':1,'endtime':" + (Now + 100) + "}]}" +
             ",'IAPHistoryBlock':{'viewedOffers':[],'items':[],'moneyspent':4.99}";
@@ -338,7 +338,7 @@ public class StartPlaySaveTests
             Assert.Equal(Quest.State.Complete, QuestSystem.Instance.AllQuests["repair_fountain"].Status);
             Assert.True(QuestSystem.Instance.AllQuests["plant_flowers"].GetRemainingTime() > 500);
             Assert.Equal(2, QuestSystem.Instance.GetCurrentChapter().CurrentDayId);
-            Assert.True(FriendUnlocked("dog"));
+            Assert.True(FriendUnlocked("gardener"));
             Assert.Contains(G.Journal.GetUnlockedStoryPhotos(), p => p.Id == "story_bench");
             Assert.True(G.MagicBox.GetCharacterSkinByName("AliceSummer").Unlocked);
             Assert.Equal(2, S.DCHistory.GetItemById("dc1").M3Index);
