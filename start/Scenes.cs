@@ -42,8 +42,7 @@ namespace Start
             Add<SceneLoader>("SceneLoader");
             Add<Entry>("Entry");
             Add<LogsReporter>("LogsReporter");
-            Add<AnalyticsController>("AnalyticsController");
-            Add<AppsFlyerAnalytics>("AppsFlyerAnalytics");
+            Add<AnalyticsController>("AnalyticsController").gameObject.AddComponent<AppsFlyerAnalytics>();
             Add<RemoteNotifications>("RemoteNotifications");
             Add<CheatTool>("CheatTool");
             BuildUIRoot(GameStartWindows);

@@ -129,6 +129,7 @@ namespace Match3Engine
                 }
             }
             ApplySelectedBoosters();
+            ShowUnlockedHammer();
             StartTutorial();
             StartCoroutine(BoardRoutine());
         }
@@ -181,6 +182,18 @@ namespace Match3Engine
                         PlaceBoosterBomb(-1);
                         break;
                 }
+            }
+        }
+
+        /// <summary>The hammer the last won level unlocked (its unlock key scheduled) is announced once, as its button appears.</summary>
+        private void ShowUnlockedHammer()
+        {
+            GameController game = MonoSingleton<GameController>.Instance;
+            string key = game != null ? game.FUE.GetUnlockBoosterFUEKey(BoosterType.Hammer) : null;
+            if (key != null && game.FUE.IsFUEScheduled(key) && UIMainController.HasInstance && UIMainController.Instance.HasWindow("BoosterUnlocked"))
+            {
+                game.FUE.ClearScheduledFUE(key);
+                UIMainController.Instance.GetWindow<UIBoosterUnlockedWindow>("BoosterUnlocked").SetData(BoosterType.Hammer).OpenPopup(null);
             }
         }
 
