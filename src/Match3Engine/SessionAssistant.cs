@@ -1,6 +1,7 @@
 /*
  * Runs a level once its board is built. StartSession sets up the level logic (goals, moves or
- * time), marks the level started in the save, starts the level's tutorial and the board loop. The
+ * time), marks the level started in the save, announces a hammer the last level unlocked, starts
+ * the level's tutorial and the board loop. The
  * player's swaps are checked (a swap that makes no match and moves no power-up is swapped back);
  * a valid one counts a move. The board loop lets chips fall and generators refill, carries jam off
  * the exit slots, resolves matches (a line of four, five, or a cross makes a bomb in place), frees

@@ -8,8 +8,8 @@ using Xunit;
 
 public class Match3Tests
 {
-    /// <summary>Starts the game, enters the garden, then Match3Scene at that level (the first match-3 tutorial keys already seen).</summary>
-    private static GameRun Enter(int level)
+    /// <summary>Starts the game and enters the garden with that match-3 level (the first match-3 tutorial keys already seen).</summary>
+    private static GameRun Garden(int level)
     {
         // The save and asset caches live as long as the process; each run starts as a fresh program would.
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
@@ -20,9 +20,15 @@ public class Match3Tests
         Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
         StorageController.Instance.Progress.Match3Level = level;
         StorageController.Instance.Progress.ScheduledFUEs.AddRange(new[] { "match3_fue", "match3_fue_v2" });
+        return run;
+    }
+
+    /// <summary>Then Match3Scene, from the garden's play call, until the board is still.</summary>
+    private static GameRun Enter(int level)
+    {
+        GameRun run = Garden(level);
         SceneLoader.Instance.TryStartMatch3();
-        bool ok = run.RunUntil(() => SessionAssistant.main != null && SessionAssistant.main.isPlaying && SessionAssistant.main.CanIWait());
-        Assert.True(ok, "DIAG scene " + SceneManager.GetActiveScene().name + " main " + (SessionAssistant.main != null) + " playing " + (SessionAssistant.main != null && SessionAssistant.main.isPlaying) + " wait " + (SessionAssistant.main != null && SessionAssistant.main.CanIWait()) + " anim " + (SessionAssistant.main != null ? SessionAssistant.main.animate + "/" + SessionAssistant.main.matching : "") + " seq " + LevelLoadController.SequenceMode + " hearts " + GameController.Instance.GetHearts());
+        Assert.True(run.RunUntil(() => SessionAssistant.main != null && SessionAssistant.main.isPlaying && SessionAssistant.main.CanIWait()));
         return run;
     }
 
@@ -118,6 +124,7 @@ public class Match3Tests
             Assert.Same(left, At(0, 0).GetChip());
 
             PlayOut(run, 0);
+            Assert.True(UIMainController.Instance.GetWindow<UIMatch3AliceWindow>("Match3Alice").HappyAliceTrans.isElementShown);
 
             Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "GardenScene"));
             Assert.Equal(6, GameController.Instance.GetMatch3Level());
@@ -169,33 +176,54 @@ public class Match3Tests
     }
 
     [Fact]
-    public void LevelsLoadWithTheirBalanceAndGoalsAndARunOfLevelsGoesThroughItsTasksWindow()
+    public void ADebugRunOfLevelsLoadsEachWithItsBalanceAndGoalsThroughItsTasksWindow()
     {
-        using (var run = Enter(3))
+        using (var run = Garden(1))
         {
+            var loader = Resources.Load<GameObject>("Match3/Match3Board").GetComponentInChildren<LevelLoadController>(true);
+            loader.debugLevelSequence = new[] { 3, 5 };
+            SceneLoader.Instance.TryStartMatch3();
+            var tasks = (UISeqLevelTasksWindow)null;
+            Assert.True(run.RunUntil(() => (tasks = UIMainController.Instance.GetWindow<UISeqLevelTasksWindow>("SeqLevelTasks")) != null && tasks.IsWindowOpen()));
+            loader.debugLevelSequence = new int[0];
+            Assert.Equal("1/2", tasks.sequenceText.text);
+            Assert.Equal(2, tasks.tasksContainer.childCount);
+            Start.Taps.Apply("UIRoot/SeqLevelTasks OnPlayButtonClick");
+
+            Assert.Equal(3, SessionAssistant.main.levelNum);
             Assert.Equal(90, LevelLoadController.currLevelBalance.timeLimit);
             Assert.True(SessionAssistant.logic.timeLimited);
-            Assert.Equal(7, FieldAssistant.fieldWidth);
             Assert.Equal(7, FieldAssistant.main.GetCachedItems(typeof(Ground)).Count);
             Assert.Equal(new[] { 2, 12 }, ((CollectLevelLogic)SessionAssistant.logic).AllTargets.ConvertAll(t => t.id).ToArray());
+            Assert.Equal("1/2", HUDController.Instance.ProgressPanel.LevelNumLabel.text);
 
-            LevelLoadController.LoadLevel(4);
-            Assert.False(SessionAssistant.main.isPlaying);
-
-            LevelLoadController.SetLevelSequence(LevelSequenceMod.DailyChallenge, new[] { 5, 2 }, 4);
-            Assert.True(LevelLoadController.LoadLevelFromSequence(LevelLoadController.GetSeqFirstLevelNum()));
-            var tasks = UIMainController.Instance.GetWindow<UISeqLevelTasksWindow>("SeqLevelTasks");
-            Assert.True(tasks.IsWindowOpen());
-            Assert.Equal("3/4", tasks.sequenceText.text);
-            Start.Taps.Apply("UIRoot/SeqLevelTasks OnPlayButtonClick");
-            Assert.Equal(5, SessionAssistant.main.levelNum);
-            Assert.Equal("3/4", HUDController.Instance.ProgressPanel.LevelNumLabel.text);
             Assert.True(LevelLoadController.LoadNextLevelFromSequence());
-            Assert.Equal(2, LevelLoadController.LoadedLevelNum);
+            Assert.Equal("2/2", tasks.sequenceText.text);
+            Assert.Equal(5, LevelLoadController.LoadedLevelNum);
             Assert.True(LevelLoadController.IsSequenceComplete());
             Assert.False(LevelLoadController.LoadNextLevelFromSequence());
             Assert.True(LevelLoadController.RestartLevelSequence());
-            Assert.Equal(5, LevelLoadController.LoadedLevelNum);
+            Assert.Equal(3, LevelLoadController.LoadedLevelNum);
+
+            LevelLoadController.LoadLevel(4);
+            Assert.False(SessionAssistant.main.isPlaying);
+        }
+    }
+
+    [Fact]
+    public void LosingTheLastMoveCostsAHeartKeepsTheLevelAndReturnsToTheGarden()
+    {
+        using (var run = Enter(1))
+        {
+            int hearts = GameController.Instance.GetHearts();
+            SessionAssistant.logic.movesLeft = 1;
+            PlayOut(run, 0, 1);
+            Assert.True(run.RunUntil(() => !SessionAssistant.main.isPlaying, 600));
+            Assert.True(UIMainController.Instance.GetWindow<UIMatch3AliceWindow>("Match3Alice").SadAliceTrans.isElementShown);
+            Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "GardenScene"));
+            Assert.Equal(hearts - 1, GameController.Instance.GetHearts());
+            Assert.Equal(1, GameController.Instance.GetMatch3Level());
+            Assert.False(GameController.Instance.IsMatch3LevelWasStarted());
         }
     }
 
