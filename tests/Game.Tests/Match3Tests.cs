@@ -286,18 +286,23 @@ public class Match3Tests
     {
         using (var run = Enter(1))
         {
-            SessionAssistant.main.animate++;
             Chip a = FieldAssistant.main.AddPowerup(3, 2, radiusA);
             Chip b = FieldAssistant.main.AddPowerup(3, 3, radiusB);
             int[,] map = BoostManager.GetExplosionMapForBomb(a.GetComponent<Bomb>(), b.GetComponent<Bomb>());
             var expected = new HashSet<Slot> { At(3, 2), At(3, 3) };
             for (int i = 0; i < map.GetLength(0); i++)
             {
-                expected.Add(At(3 + map[i, 0], 3 + map[i, 1]));
+                expected.Add(At(3 + map[i, 0], 2 + map[i, 1]));
             }
             expected.Remove(null);
 
-            Assert.True(BoostManager.MixPowerups(a, b));
+            int[,] own = BoostManager.GetExplosionMapForBomb(a.GetComponent<Bomb>());
+            int lit = Enumerable.Range(0, own.GetLength(0)).Count(i => At(3 + own[i, 0], 2 + own[i, 1]) != null);
+            Tap(3, 2);
+            Assert.Equal(lit, FieldAssistant.main.allSlots.Count(s => s.GetComponent<SpriteRenderer>().color != Color.white));
+            Tap(3, 3);
+            Assert.True(run.RunUntil(() => SessionAssistant.MovesCount == 1, 100));
+            SessionAssistant.main.animate++;
             Player.RunFrames(60);
 
             Assert.Equal(expected, new HashSet<Slot>(FieldAssistant.main.allSlots.FindAll(s => s.GetChip() == null)));
