@@ -1,6 +1,7 @@
 /*
  * Runs a level once its board is built. StartSession sets up the level logic (goals, moves or
- * time), marks the level started in the save, starts the level's tutorial and the board loop. The
+ * time), marks the level started in the save, announces a hammer the last level unlocked, starts
+ * the level's tutorial and the board loop. The
  * player's swaps are checked (a swap that makes no match and moves no power-up is swapped back);
  * a valid one counts a move. The board loop lets chips fall and generators refill, carries jam off
  * the exit slots, resolves matches (a line of four, five, or a cross makes a bomb in place), frees
@@ -129,6 +130,7 @@ namespace Match3Engine
                 }
             }
             ApplySelectedBoosters();
+            ShowUnlockedHammer();
             StartTutorial();
             StartCoroutine(BoardRoutine());
         }
@@ -181,6 +183,18 @@ namespace Match3Engine
                         PlaceBoosterBomb(-1);
                         break;
                 }
+            }
+        }
+
+        /// <summary>The hammer the last won level unlocked (its unlock key scheduled) is announced once, as its button appears.</summary>
+        private void ShowUnlockedHammer()
+        {
+            GameController game = MonoSingleton<GameController>.Instance;
+            string key = game != null ? game.FUE.GetUnlockBoosterFUEKey(BoosterType.Hammer) : null;
+            if (key != null && game.FUE.IsFUEScheduled(key) && UIMainController.HasInstance && UIMainController.Instance.HasWindow("BoosterUnlocked"))
+            {
+                game.FUE.ClearScheduledFUE(key);
+                UIMainController.Instance.GetWindow<UIBoosterUnlockedWindow>("BoosterUnlocked").SetData(BoosterType.Hammer).OpenPopup(null);
             }
         }
 
