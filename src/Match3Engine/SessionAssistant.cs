@@ -235,6 +235,7 @@ namespace Match3Engine
             else if (logic.timeLimited && !game.FUE.IsFUEScheduled(TIME_LEVEL_FUE_SHOWN))
             {
                 game.FUE.ScheduleFUE(TIME_LEVEL_FUE_SHOWN);
+                MonoSingleton<StorageController>.Instance.SaveAll(true);
                 fue = FUEController.timeLevelFUE(gameObject);
             }
             if (fue != null)
@@ -799,10 +800,6 @@ namespace Match3Engine
                     }
                     Chip a = s.GetChip();
                     Chip b = n.GetChip();
-                    if (AnimationAssistant.main != null && !AnimationAssistant.main.CanSwap(a, b))
-                    {
-                        continue;
-                    }
                     s.slotForChip.chip = b;
                     n.slotForChip.chip = a;
                     a.parentSlot = n.slotForChip;

@@ -205,7 +205,7 @@ public class Match3Tests
             Assert.True(LevelLoadController.RestartLevelSequence());
             Assert.Equal(3, LevelLoadController.LoadedLevelNum);
 
-            LevelLoadController.LoadLevel(4);
+            LevelLoadController.LoadLevel(10);
             Assert.False(SessionAssistant.main.isPlaying);
         }
     }

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Core;
+using Match3Engine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using SimpleJSON;
+using Xunit;
+
+public class Match3TutorialTests
+{
+    /// <summary>Each tutorial level in the order the keys chain (8 is a time level), with the level whose key it schedules (0: none).</summary>
+    private static readonly (int level, int next)[] Chain =
+    {
+        (1, 2), (2, 3), (3, 4), (4, 5), (5, 7), (7, 9), (8, 0), (9, 11), (11, 18), (18, 26), (26, 29), (29, 31), (31, 41), (41, 51),
+        (51, 71), (71, 81), (81, 101), (95, 101), (101, 161), (161, 190), (190, 221), (221, 237), (237, 285), (285, 508), (508, 0), (557, 0)
+    };
+
+    private static string Key(int level)
+    {
+        return level == 8 ? SessionAssistant.TIME_LEVEL_FUE_SHOWN : "match3_fue_level" + level;
+    }
+
+    private static bool Saved(string key)
+    {
+        JSONNode fues = GlobalStorageController.Instance.LocalStorage.GetLocalSaves()["ScheduledFUEs"];
+        return Enumerable.Range(0, fues.Count).Any(i => fues[i]["name"].Value == key);
+    }
+
+    /// <summary>The garden is up once its loading screen (which waits on the loopback server) is gone.</summary>
+    private static bool GardenReady()
+    {
+        System.Threading.Thread.Sleep(1);
+        return SceneManager.GetActiveScene().name == "GardenScene" && GameController.Instance.GameStarted && !UIMainController.Instance.GetWindow("SceneLoadingScreen").IsWindowVisible();
+    }
+
+    private static void Tap(Slot s)
+    {
+        Start.Taps.Apply("Match3/Field/Slot_" + s.x + "_" + s.y + " OnMouseDown");
+    }
+
+    private static bool On(Slot s)
+    {
+        return s.GetComponent<Collider2D>().enabled;
+    }
+
+    private static int Id(Slot s, Slot a, Slot b)
+    {
+        s = s == a ? b : s == b ? a : s;
+        Chip c = s != null ? s.GetChip() : null;
+        return c != null && c.IsMatchable() && (s.block == null || s.block.HoldsChip) ? c.id : -1;
+    }
+
+    /// <summary>How many chips of colour a swap of a and b lines up (0 for other colours, -1 for no match).</summary>
+    private static int Score(Slot a, Slot b, int colour)
+    {
+        int score = -1;
+        foreach (Slot s in new[] { a, b })
+        {
+            int id = Id(s, a, b);
+            foreach (Side[] line in new[] { new[] { Side.Left, Side.Right }, new[] { Side.Bottom, Side.Top } })
+            {
+                int n = 1;
+                foreach (Side side in line)
+                {
+                    for (Slot t = s[side]; t != null && id >= 0 && Id(t, a, b) == id; t = t[side]) n++;
+                }
+                score = n >= 3 ? Mathf.Max(score, 0) + (id == colour ? n : 0) : score;
+            }
+        }
+        return score;
+    }
+
+    /// <summary>The move the player would make: among the slots that take taps, a power-up tapped twice where only it is
+    /// shown, a swap of the shown pair, or (free play) the plain swap that lines up most of the goal colour.</summary>
+    private static Slot[] Move(List<Slot> on, bool free)
+    {
+        if (on.Count == 1)
+        {
+            return new[] { on[0], on[0] };
+        }
+        Slot[] best = null;
+        int top = -1;
+        int colour = ((CollectLevelLogic)SessionAssistant.logic).AllTargets[0].id;
+        foreach (Slot s in on)
+        {
+            foreach (Slot n in new[] { s[Side.Right], s[Side.Top] })
+            {
+                if (n == null || !On(n) || s.GetChip() == null || n.GetChip() == null || s.IsLocked() || n.IsLocked() || s.GetChip().lockSwap || n.GetChip().lockSwap)
+                {
+                    continue;
+                }
+                bool power = s.GetChip().powerup != Chip.PowerupType.None || n.GetChip().powerup != Chip.PowerupType.None;
+                int score = power ? (free ? -1 : 0) : Score(s, n, colour);
+                if (score > top)
+                {
+                    top = score;
+                    best = new[] { s, n };
+                }
+            }
+        }
+        if (best == null && free)
+        {
+            // No plain match: a power-up is set off by a double tap.
+            Slot power = on.Find(s => s.GetChip() != null && s.GetChip().powerup != Chip.PowerupType.None && !s.IsLocked());
+            best = power != null ? new[] { power, power } : null;
+        }
+        return best;
+    }
+
+    /// <summary>Plays the level's tutorial by taps (clicking each mask as it shows) until its key is cleared and input is back.</summary>
+    private static void Play(int level)
+    {
+        bool outside = false;
+        int still = 0;
+        bool done = false;
+        for (int frame = 0; frame < 5000 && !done; frame++)
+        {
+            Player.RunFrames(1);
+            foreach (UIImageMaskController mask in Object.FindObjectsOfType<UIImageMaskController>())
+            {
+                mask.OnPointerClick(null);
+            }
+            foreach (UIMatch3FUEWindow popup in Object.FindObjectsOfType<UIMatch3FUEWindow>())
+            {
+                Assert.DoesNotContain("_", popup.textElement.text);
+            }
+            SessionAssistant session = SessionAssistant.main;
+            List<Slot> all = FieldAssistant.main.allSlots;
+            List<Slot> on = all.FindAll(On);
+            done = GameController.Instance.FUE.IsFUEScheduled(Key(level)) == (level == 8) && session.showHint && on.Count == all.Count
+                && Object.FindObjectsOfType<UIImageMaskController>().Length == 0;
+            still = session.isPlaying && session.CanIWait() && FieldCamera.Instance.IsFieldShown ? still + 1 : 0;
+            if (done || still < 30 || on.Count == 0)
+            {
+                continue;
+            }
+            Slot[] move = Move(on, on.Count == all.Count);
+            if (move == null)
+            {
+                continue;
+            }
+            if (!outside && on.Count < all.Count)
+            {
+                // A tap outside the guided slots does nothing.
+                Slot off = all.First(s => !On(s) && s.GetChip() != null && s[Side.Right] != null && !On(s[Side.Right]));
+                Chip chip = off.GetChip();
+                int moves = SessionAssistant.MovesCount;
+                Tap(off);
+                Tap(off[Side.Right]);
+                Player.RunFrames(20);
+                Assert.Equal(moves, SessionAssistant.MovesCount);
+                Assert.Same(chip, off.GetChip());
+                outside = true;
+            }
+            Tap(move[0]);
+            Tap(move[1]);
+            still = 0;
+        }
+        Assert.True(done, "tutorial of level " + level);
+    }
+
+    [Fact]
+    public void EachTutorialRunsOnItsLevelByTapsThenClearsItsKeySchedulesTheNextAndSaves()
+    {
+        // Step assets an earlier run loaded still point at the prefabs its reset destroyed.
+        ((System.Collections.IDictionary)typeof(Resources).GetField("_cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        using (var run = new GameRun())
+        {
+            var errors = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + stack); };
+            SceneLoader.Instance.StartGame();
+            Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
+            FUEController fue = GameController.Instance.FUE;
+            foreach ((int level, int next) in Chain)
+            {
+                Assert.True(run.RunUntil(GardenReady));
+                StorageController.Instance.Progress.Match3Level = level;
+                GameController.Instance.RefillHearts();
+                if (level == 95 || level == 557)
+                {
+                    // No tutorial schedules these two (81 and 95 both schedule 101, 508 none): they start on a save
+                    // that lacks the v2 key, whose first tutorial schedules the level's own.
+                    fue.ClearScheduledFUE("match3_fue_v2");
+                }
+                SceneLoader.Instance.TryStartMatch3();
+                Assert.True(run.RunUntil(() => SessionAssistant.main != null && SessionAssistant.main.isPlaying));
+                Assert.Equal(level, SessionAssistant.main.levelNum);
+                Play(level);
+                if (next > 0)
+                {
+                    Assert.True(fue.IsFUEScheduled(Key(next)));
+                }
+                // Levels 2, 29 and 31 save with SaveAll(), which waits until the player is out of the match-3 scene.
+                bool saved = level != 2 && level != 29 && level != 31;
+                Assert.True(saved == (level == 8 ? Saved(Key(level)) : !Saved(Key(level)) && (next == 0 || Saved(Key(next)))), "save of level " + level);
+                SessionAssistant.main.QuitLevel();
+                Assert.True(run.RunUntil(GardenReady));
+                Assert.True(level == 8 ? Saved(Key(level)) : !Saved(Key(level)) && (next == 0 || Saved(Key(next))), "save of level " + level);
+            }
+            Assert.Empty(errors);
+        }
+    }
+}
