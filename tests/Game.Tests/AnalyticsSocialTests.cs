@@ -113,8 +113,6 @@ public class AnalyticsSocialTests
         string gifts = "[{\"from\":\"friend_anna\",\"to\":\"local-user\",\"requests\":false},{\"from\":\"friend_anna\",\"to\":\"local-user\",\"requests\":false},"
             + "{\"from\":\"friend_ben\",\"to\":\"local-user\",\"requests\":true},{\"from\":\"stranger_1\",\"to\":\"local-user\",\"requests\":false}]";
         Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", friends);
-        // The login event is static: handlers of the objects of earlier runs in this process go.
-        typeof(FacebookActions).GetField("OnFbLogin", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         using (var run = new GameRun(serverData: ServerFolder("gifts.json", gifts)))
         {
             try

@@ -25,8 +25,6 @@ public class EconomyTests
     /// <summary>Presses Play on the start screen and waits for the garden; the save is read from the run's folder.</summary>
     private static void EnterGarden(GameRun run, string save = null)
     {
-        // The local save stays cached in a static between runs: a run starts from its own folder.
-        typeof(GlobalStorageController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         if (save != null)
         {
             File.WriteAllText(Path.Combine(run.SaveFolder, "data.json"), save);

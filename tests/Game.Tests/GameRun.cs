@@ -11,11 +11,25 @@ public sealed class GameRun : IDisposable
 
     public GameRun(string scene = "GameStart", string serverData = null)
     {
+        NewProcess();
         Host.Setup(SaveFolder, serverData);
-        // The game keeps the loaded save in a static for the life of the process: each run is a new process.
-        typeof(GlobalStorageController).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         SceneManager.LoadScene(scene);
         Player.Step();
+    }
+
+    /// <summary>
+    /// What a new process of the start has: the game's statics (the cached local save, the asset
+    /// cache, the login handlers of earlier runs' objects, the Facebook sign-in) start empty, and a
+    /// save still on its way to the server has landed.
+    /// </summary>
+    public static void NewProcess()
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        System.Threading.SpinWait.SpinUntil(() => UnityEngine.Networking.WebRequests.Pending == 0, 5000);
+        typeof(GlobalStorageController).GetField("_instance", flags).SetValue(null, null);
+        ((System.Collections.IDictionary)typeof(ResourceManager).GetField("_cache", flags).GetValue(null)).Clear();
+        typeof(FacebookActions).GetField("OnFbLogin", flags).SetValue(null, null);
+        Facebook.Unity.FB.LogOut();
     }
 
     public bool RunUntil(Func<bool> condition, int maxFrames = 3000)

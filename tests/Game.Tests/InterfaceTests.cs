@@ -18,10 +18,6 @@ public class InterfaceTests
     /// </summary>
     private static GameRun NewRun()
     {
-        SpinWait.SpinUntil(() => WebRequests.Pending == 0, 5000);
-        typeof(GlobalStorageController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(FacebookActions).GetField("OnFbLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Facebook.Unity.FB.LogOut();
         return new GameRun();
     }
 

@@ -11,10 +11,6 @@ public class Match3Tests
     /// <summary>Starts the game and enters the garden with that match-3 level (the first match-3 tutorial keys already seen).</summary>
     private static GameRun Garden(int level)
     {
-        // The save and asset caches live as long as the process; each run starts as a fresh program would.
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-        typeof(GlobalStorageController).GetField("_instance", flags).SetValue(null, null);
-        ((System.Collections.IDictionary)typeof(ResourceManager).GetField("_cache", flags).GetValue(null)).Clear();
         var run = new GameRun();
         SceneLoader.Instance.StartGame();
         Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));

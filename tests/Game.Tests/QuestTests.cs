@@ -17,15 +17,6 @@ public static class Garden
     public static GameRun Start(string earlierSave = null)
     {
         var run = new GameRun();
-        // As in a new process, the static storage and asset cache of the last run are gone, and
-        // so is a save that the last run was still posting to the server.
-        while (WebRequests.Pending > 0)
-        {
-            System.Threading.Thread.Sleep(1);
-        }
-        global::Start.Host.Server.Clear();
-        typeof(GlobalStorageController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        ((IDictionary)typeof(ResourceManager).GetField("_cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         if (earlierSave != null)
         {
             File.Copy(Path.Combine(earlierSave, "data.json"), Path.Combine(run.SaveFolder, "data.json"));

@@ -24,17 +24,8 @@ public class StartPlaySaveTests
     private static StorageController S => StorageController.Instance;
     private static UIMainController UI => UIMainController.Instance;
 
-    /// <summary>What a new process of the start has: no cached save, nobody signed in.</summary>
-    private static void NewProcess()
-    {
-        typeof(GlobalStorageController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(FacebookActions).GetField("OnFbLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Facebook.Unity.FB.LogOut();
-    }
-
     private static GameRun Run(string save = null, string serverData = null)
     {
-        NewProcess();
         var run = new GameRun("GameStart", serverData);
         if (save != null)
         {
@@ -46,7 +37,7 @@ public class StartPlaySaveTests
     /// <summary>The next start on the same save folder.</summary>
     private static void Restart(GameRun run)
     {
-        NewProcess();
+        GameRun.NewProcess();
         Host.Setup(run.SaveFolder);
         SceneManager.LoadScene("GameStart");
         Player.Step();

@@ -17,7 +17,6 @@ public class WorldTests
     /// <summary>A new run as a new process of the game: the storage singleton is made again.</summary>
     private static GameRun NewRun()
     {
-        typeof(GlobalStorageController).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         return new GameRun();
     }
 
@@ -46,7 +45,7 @@ public class WorldTests
         _quitting = true;
         Player.Reset();
         _quitting = false;
-        typeof(GlobalStorageController).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        GameRun.NewProcess();
         Host.Setup(run.SaveFolder);
         SceneManager.LoadScene("GameStart");
         Player.Step();
