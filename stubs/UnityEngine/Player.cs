@@ -617,11 +617,9 @@ namespace UnityEngine
                 {
                     return true;
                 }
+                // An answer on its way arrives before the next frame, however busy the machine is.
+                System.Threading.SpinWait.SpinUntil(() => Networking.WebRequests.Pending == 0, 5000);
                 Step();
-                if (Networking.WebRequests.Pending > 0)
-                {
-                    System.Threading.Thread.Sleep(1);
-                }
             }
             return condition();
         }

@@ -20,7 +20,8 @@ public sealed class GameRun : IDisposable
     /// <summary>
     /// What a new process of the start has: the game's statics (the cached local save, the asset
     /// cache, the login handlers of earlier runs' objects, the Facebook sign-in) start empty, and a
-    /// save still on its way to the server has landed.
+    /// save still on its way to the server has landed. The random sequence starts from one seed, so
+    /// that a run's boards repeat.
     /// </summary>
     public static void NewProcess()
     {
@@ -30,6 +31,7 @@ public sealed class GameRun : IDisposable
         ((System.Collections.IDictionary)typeof(ResourceManager).GetField("_cache", flags).GetValue(null)).Clear();
         typeof(FacebookActions).GetField("OnFbLogin", flags).SetValue(null, null);
         Facebook.Unity.FB.LogOut();
+        UnityEngine.Random.InitState(1);
     }
 
     public bool RunUntil(Func<bool> condition, int maxFrames = 3000)

@@ -4,7 +4,13 @@ namespace UnityEngine
     // One shared generator, as the engine has.
     public static class Random
     {
-        private static readonly System.Random Generator = new System.Random();
+        private static System.Random Generator = new System.Random();
+
+        // Restarts the sequence from a seed (tests make their runs repeatable with it).
+        public static void InitState(int seed)
+        {
+            Generator = new System.Random(seed);
+        }
 
         // A float from 0 to 1, both ends included.
         public static float value
