@@ -79,7 +79,6 @@ public class JSONObject
 
     public void AddField(string name, string val) { AddField(name, Text(Type.STRING, val)); }
     public void AddField(string name, int val) { AddField(name, Number(val)); }
-    public void AddField(string name, long val) { AddField(name, Number(val)); }
     public void AddField(string name, float val) { AddField(name, Number(val)); }
     public void AddField(string name, bool val) { AddField(name, Bool(val)); }
     public void AddField(string name, object val) { AddField(name, From(val)); }
@@ -91,9 +90,6 @@ public class JSONObject
     }
 
     public void Add(string str) { Add(Text(Type.STRING, str)); }
-    public void Add(int val) { Add(Number(val)); }
-    public void Add(float val) { Add(Number(val)); }
-    public void Add(bool val) { Add(Bool(val)); }
 
     public override string ToString()
     {

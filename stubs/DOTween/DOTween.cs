@@ -86,16 +86,6 @@ namespace DG.Tweening
             return count;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            Tween[] all = _tweens.ToArray();
-            foreach (Tween t in all)
-            {
-                t.Kill(complete);
-            }
-            return all.Length;
-        }
-
         internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, T> add)
         {
             return Add(new ValueTweener<T>(getter, setter, endValue, duration, add)).SetTarget(target);

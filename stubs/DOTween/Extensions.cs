@@ -40,71 +40,15 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>True runs the tween on the unscaled clock.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.SetClock(isIndependentUpdate);
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetId<T>(this T t, object id) where T : Tween
-        {
-            t.id = id;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             t.target = target;
             return t;
         }
 
-        /// <summary>The end value becomes an offset from the value at the start.</summary>
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            t.relative = isRelative;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onUpdate = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onKill = action;
-            return t;
-        }
-
-        public static T Play<T>(this T t) where T : Tween
-        {
-            t.SetPlaying(true);
-            return t;
-        }
-
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            t.SetPlaying(false);
             return t;
         }
     }
@@ -124,16 +68,6 @@ namespace DG.Tweening
         private static float Add(float a, float b)
         {
             return a + b;
-        }
-
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
-        {
-            return DOTween.Make(target, () => target.position, v => target.position = v, endValue, duration, Add);
-        }
-
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
-        {
-            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Add);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -165,16 +99,6 @@ namespace DG.Tweening
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
             return DOTween.Make(target, () => target.color, v => target.color = v, endValue, duration, null);
-        }
-
-        public static Tweener DOFade(this Graphic target, float endValue, float duration)
-        {
-            return DOTween.Make(target, () => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration, Add);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)

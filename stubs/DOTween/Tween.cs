@@ -196,16 +196,6 @@ namespace DG.Tweening
             Goto(_elapsed);
         }
 
-        public void Restart()
-        {
-            if (!_active || parent != null)
-            {
-                return;
-            }
-            ResetState();
-            _playing = true;
-        }
-
         public void Kill(bool complete = false)
         {
             if (!_active)
@@ -228,12 +218,6 @@ namespace DG.Tweening
 
         internal virtual void Killed()
         {
-        }
-
-        /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
-        public CustomYieldInstruction WaitForCompletion()
-        {
-            return new WaitForTween(this);
         }
 
         private sealed class WaitForTween : CustomYieldInstruction
@@ -327,17 +311,6 @@ namespace DG.Tweening
             return Insert(_lastInsert, t);
         }
 
-        public Sequence Prepend(Tween t)
-        {
-            if (Nest(t))
-            {
-                Shift(t.FullLength);
-                _parts.Add(new Part { at = 0f, tween = t });
-                _lastInsert = 0f;
-            }
-            return this;
-        }
-
         public Sequence Insert(float atPosition, Tween t)
         {
             if (Nest(t))
@@ -359,11 +332,6 @@ namespace DG.Tweening
         {
             Shift(interval);
             return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            return InsertCallback(duration, callback);
         }
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)

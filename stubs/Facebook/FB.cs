@@ -128,11 +128,6 @@ namespace Facebook.Unity
             LogIn(permissions, callback);
         }
 
-        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-        {
-            LogIn(permissions, callback);
-        }
-
         private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             List<string> granted = (permissions ?? new string[0]).ToList();

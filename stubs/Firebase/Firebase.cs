@@ -54,12 +54,6 @@ namespace Firebase.Messaging
             _token = token;
             _tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
         }
-
-        /// <summary>Host side: a push message, handed to every MessageReceived handler.</summary>
-        public static void DeliverMessage(FirebaseMessage message)
-        {
-            MessageReceived?.Invoke(null, new MessageReceivedEventArgs(message));
-        }
     }
 
     public class TokenReceivedEventArgs : EventArgs

@@ -49,15 +49,6 @@ namespace SimpleJSON
             this[key ?? Guid.NewGuid().ToString()] = item;
         }
 
-        public override JSONNode Remove(string key)
-        {
-            JSONNode node;
-            if (!_dict.TryGetValue(key, out node))
-                return null;
-            _dict.Remove(key);
-            return node;
-        }
-
         public IEnumerator GetEnumerator()
         {
             foreach (KeyValuePair<string, JSONNode> pair in _dict)

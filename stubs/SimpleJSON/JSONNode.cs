@@ -31,18 +31,11 @@ namespace SimpleJSON
 
         public virtual IEnumerable<JSONNode> Children { get { yield break; } }
 
-        public IEnumerable<JSONNode> Childs { get { return Children; } }
-
         public virtual void Add(string key, JSONNode item) { }
 
         public virtual void Add(JSONNode item)
         {
             Add(null, item);
-        }
-
-        public virtual JSONNode Remove(string key)
-        {
-            return null;
         }
 
         public int AsInt
@@ -51,16 +44,6 @@ namespace SimpleJSON
             {
                 int v;
                 return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
-            }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
-
-        public long AsLong
-        {
-            get
-            {
-                long v;
-                return long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
             }
             set { Value = value.ToString(CultureInfo.InvariantCulture); }
         }
@@ -113,12 +96,7 @@ namespace SimpleJSON
             sb.Append("null");
         }
 
-        public static implicit operator JSONNode(string s) { return new JSONData(s); }
         public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
-        public static implicit operator JSONNode(int n) { return new JSONData(n); }
-        public static implicit operator JSONNode(float n) { return new JSONData(n); }
-        public static implicit operator JSONNode(double n) { return new JSONData(n); }
-        public static implicit operator JSONNode(bool b) { return new JSONData(b); }
 
         public static bool operator ==(JSONNode a, object b)
         {

@@ -122,12 +122,6 @@ public class SupersonicError
     private readonly int _code;
     private readonly string _description;
 
-    public SupersonicError(int code, string description)
-    {
-        _code = code;
-        _description = description;
-    }
-
     public int getCode()
     {
         return _code;

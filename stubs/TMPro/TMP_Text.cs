@@ -41,27 +41,15 @@ namespace TMPro
         protected TMP_ColorGradient m_fontColorGradientPreset;
 
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-        public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
-        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
-        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; } }
 
         public TMP_ColorGradient colorGradientPreset
         {
             get { return m_fontColorGradientPreset; }
             set { m_fontColorGradientPreset = value; }
         }
-
-        /// <summary>Nothing is drawn, so there is no mesh to rebuild.</summary>
-        public void ForceMeshUpdate()
-        {
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

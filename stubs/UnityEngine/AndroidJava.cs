@@ -28,10 +28,6 @@ namespace UnityEngine
             return Answer<T>();
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-        }
-
         public T Get<T>(string fieldName)
         {
             return Answer<T>();
@@ -45,10 +41,6 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args)
         {
             return Answer<T>();
-        }
-
-        public void CallStatic(string methodName, params object[] args)
-        {
         }
 
         public void Dispose()

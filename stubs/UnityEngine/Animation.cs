@@ -5,21 +5,9 @@ namespace UnityEngine
 {
     public class Animation : Behaviour
     {
-        public AnimationClip clip { get; set; }
-
         public bool isPlaying
         {
             get { return false; }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return false;
-        }
-
-        public bool Play()
-        {
-            return false;
         }
 
         public bool Play(string animation)
@@ -38,6 +26,5 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
     }
 }

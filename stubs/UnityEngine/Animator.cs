@@ -10,19 +10,10 @@ namespace UnityEngine
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         private string _state = "";
 
-        public float speed { get; set; } = 1f;
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
         /// <summary>Always empty: no controller, so no parameters.</summary>
         public AnimatorControllerParameter[] parameters
         {
             get { return new AnimatorControllerParameter[0]; }
-        }
-
-        public int parameterCount
-        {
-            get { return 0; }
         }
 
         public void SetTrigger(string name)
@@ -30,29 +21,9 @@ namespace UnityEngine
             _values[name] = true;
         }
 
-        public void ResetTrigger(string name)
-        {
-            _values[name] = false;
-        }
-
         public void SetBool(string name, bool value)
         {
             _values[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return Get(name, false);
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            _values[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return Get(name, 0);
         }
 
         public void SetFloat(string name, float value)
@@ -60,31 +31,10 @@ namespace UnityEngine
             _values[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return Get(name, 0f);
-        }
-
         private T Get<T>(string name, T fallback)
         {
             object value;
             return _values.TryGetValue(name, out value) && value is T ? (T)value : fallback;
-        }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-        {
-            _state = stateName;
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
-        {
-            _state = stateName;
-        }
-
-        /// <summary>The state last asked for; with no motion in it, it has already ended.</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo(_state);
         }
     }
 
@@ -95,21 +45,6 @@ namespace UnityEngine
         internal AnimatorStateInfo(string name)
         {
             _name = name;
-        }
-
-        public bool IsName(string name)
-        {
-            return !string.IsNullOrEmpty(_name) && _name == name;
-        }
-
-        public float normalizedTime
-        {
-            get { return 1f; }
-        }
-
-        public float length
-        {
-            get { return 0f; }
         }
     }
 

@@ -44,21 +44,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            if (!File.Exists(path))
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
-            AssetBundle bundle = LoadFromMemory(File.ReadAllBytes(path));
-            if (bundle != null)
-            {
-                bundle.name = Path.GetFileName(path);
-            }
-            return bundle;
-        }
-
         private static string WithoutExtension(string path)
         {
             int dot = path.LastIndexOf('.');
@@ -77,11 +62,6 @@ namespace UnityEngine
         public bool Contains(string name)
         {
             return _entries.Keys.Any(e => Matches(e, name));
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return _entries.Keys.Select(e => e.ToLowerInvariant()).ToArray();
         }
 
         public T LoadAsset<T>(string name) where T : Object

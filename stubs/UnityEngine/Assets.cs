@@ -71,21 +71,9 @@ namespace UnityEngine
             _floats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            return _floats.TryGetValue(propertyName, out value) ? value : 0f;
-        }
-
         public void SetTexture(string propertyName, Texture value)
         {
             _textures[propertyName] = value;
-        }
-
-        public Texture GetTexture(string propertyName)
-        {
-            Texture value;
-            return _textures.TryGetValue(propertyName, out value) ? value : null;
         }
     }
 }

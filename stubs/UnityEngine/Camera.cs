@@ -9,14 +9,6 @@ namespace UnityEngine
 
         public float orthographicSize { get; set; } = 5f;
 
-        public float fieldOfView { get; set; } = 60f;
-
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
-        public int cullingMask { get; set; } = -1;
-
-        public float depth { get; set; }
-
         public int pixelWidth
         {
             get { return Screen.width; }

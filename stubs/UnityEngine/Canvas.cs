@@ -22,11 +22,6 @@ namespace UnityEngine
         private bool m_OverrideSorting;
         // Not serialized: an overlay canvas has no camera, and a placeholder camera would be wrong.
         private Camera m_Camera;
-
-        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -69,13 +64,6 @@ namespace UnityEngine
             m_Top = top;
             m_Bottom = bottom;
         }
-
-        public int left { get { return m_Left; } set { m_Left = value; } }
-        public int right { get { return m_Right; } set { m_Right = value; } }
-        public int top { get { return m_Top; } set { m_Top = value; } }
-        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
-        public int horizontal { get { return m_Left + m_Right; } }
-        public int vertical { get { return m_Top + m_Bottom; } }
     }
 
     public enum TextAnchor

@@ -6,19 +6,9 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static void Log(object message)
         {
             Application.Write(Convert.ToString(message), "", LogType.Log);
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Log(message);
         }
 
         public static void LogFormat(string format, params object[] args)
@@ -31,11 +21,6 @@ namespace UnityEngine
             Application.Write(Convert.ToString(message), "", LogType.Warning);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
-        }
-
         public static void LogWarningFormat(string format, params object[] args)
         {
             LogWarning(string.Format(format, args));
@@ -46,11 +31,6 @@ namespace UnityEngine
             Application.Write(Convert.ToString(message), Environment.StackTrace, LogType.Error);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
         public static void LogErrorFormat(string format, params object[] args)
         {
             LogError(string.Format(format, args));
@@ -59,11 +39,6 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Application.Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
-        }
-
-        public static void LogAssertion(object message)
-        {
-            Application.Write(Convert.ToString(message), "", LogType.Assert);
         }
     }
 

@@ -37,27 +37,7 @@ namespace UnityEngine
             return DownFrame(key) == Time.frameCount;
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return DownFrame(key) == Time.frameCount;
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return DownFrame(key) == Time.frameCount - 1;
-        }
-
         public static bool GetMouseButtonDown(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonUp(int button)
         {
             return false;
         }

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal bool started;
         internal bool onEnableSent;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)
@@ -59,22 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.Root == routine))
-            {
-                c.stopped = true;
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.methodName == methodName))
-            {
-                c.stopped = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Player.CoroutinesOf(this))
@@ -88,29 +70,9 @@ namespace UnityEngine
             Player.AddInvoke(this, methodName, time, -1f);
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Player.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Player.CancelInvoke(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Player.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Player.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

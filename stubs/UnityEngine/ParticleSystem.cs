@@ -3,16 +3,7 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        public bool isPlaying
-        {
-            get { return false; }
-        }
-
         public void Play()
-        {
-        }
-
-        public void Stop()
         {
         }
 

@@ -312,8 +312,6 @@ namespace UnityEngine
             return _coroutines.Where(c => c.owner == mb && !c.finished).ToList();
         }
 
-        private static int _stepFrame = -1;
-
         private static void Advance(Coroutine c)
         {
             while (!c.stopped)

@@ -20,20 +20,6 @@ namespace UnityEngine
         [SerializeField]
         private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        // Anchors and pivot keep the anchored position when they change, as in Unity.
-        public Vector2 anchorMin
-        {
-            get { return m_AnchorMin; }
-            set { Vector2 p = anchoredPosition; m_AnchorMin = value; anchoredPosition = p; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return m_AnchorMax; }
-            set { Vector2 p = anchoredPosition; m_AnchorMax = value; anchoredPosition = p; }
-        }
-
-        public Vector2 pivot { get { return m_Pivot; } set { Vector2 p = anchoredPosition; m_Pivot = value; anchoredPosition = p; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
         /// <summary>The pivot's offset from the point between the anchors that the pivot weights.</summary>
@@ -52,43 +38,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 p = anchoredPosition;
-                return new Vector3(p.x, p.y, localPosition.z);
-            }
-            set
-            {
-                anchoredPosition = new Vector2(value.x, value.y);
-                Vector3 lp = localPosition;
-                localPosition = new Vector3(lp.x, lp.y, value.z);
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - new Vector2(m_SizeDelta.x * m_Pivot.x, m_SizeDelta.y * m_Pivot.y); }
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                m_SizeDelta -= offset;
-                anchoredPosition += new Vector2(offset.x * (1f - m_Pivot.x), offset.y * (1f - m_Pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + new Vector2(m_SizeDelta.x * (1f - m_Pivot.x), m_SizeDelta.y * (1f - m_Pivot.y)); }
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                m_SizeDelta += offset;
-                anchoredPosition += new Vector2(offset.x * m_Pivot.x, offset.y * m_Pivot.y);
-            }
-        }
-
         /// <summary>The rectangle in local space: its size is sizeDelta plus the stretch between the anchors.</summary>
         public Rect rect
         {
@@ -97,19 +46,6 @@ namespace UnityEngine
                 Vector2 ps = ParentSize();
                 var size = new Vector2(m_SizeDelta.x + ps.x * (m_AnchorMax.x - m_AnchorMin.x), m_SizeDelta.y + ps.y * (m_AnchorMax.y - m_AnchorMin.y));
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
-            }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 ps = ParentSize();
-            if (axis == Axis.Horizontal)
-            {
-                m_SizeDelta.x = size - ps.x * (m_AnchorMax.x - m_AnchorMin.x);
-            }
-            else
-            {
-                m_SizeDelta.y = size - ps.y * (m_AnchorMax.y - m_AnchorMin.y);
             }
         }
 

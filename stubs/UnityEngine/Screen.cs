@@ -13,15 +13,6 @@ namespace UnityEngine
         {
             get { return 1920; }
         }
-
-        public static float dpi
-        {
-            get { return 480f; }
-        }
-
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public enum ScreenOrientation

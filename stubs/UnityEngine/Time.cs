@@ -12,12 +12,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float timeSinceLevelLoad
-        {
-            get { return time - _levelLoadTime; }
-        }
 
         internal static void Advance(float step)
         {

@@ -19,11 +19,5 @@ namespace UnityEngine
                 return min;
             return min < max ? Generator.Next(min, max) : Generator.Next(max + 1, min + 1);
         }
-
-        // A float from min to max, both ends included.
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * value;
-        }
     }
 }

@@ -29,22 +29,6 @@ namespace UnityEngine.SceneManagement
             get { return handle == activeHandle || handle == DontDestroyOnLoadHandle && _names.ContainsKey(handle); }
         }
 
-        public int buildIndex
-        {
-            get { return isLoaded ? 0 : -1; }
-        }
-
-        public bool IsValid()
-        {
-            return _names.ContainsKey(handle);
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return Player.SceneObjects().Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
-        }
-
         internal static Scene ByHandle(int h)
         {
             return new Scene { handle = h };

@@ -11,31 +11,6 @@ namespace UnityEngine
     public static class Social
     {
         public static ISocialPlatform Active { get; set; } = new LocalSocialPlatform();
-
-        public static ILocalUser localUser
-        {
-            get { return Active.localUser; }
-        }
-
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            Active.ReportProgress(achievementID, progress, callback);
-        }
-
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            Active.ReportScore(score, board, callback);
-        }
-
-        public static void ShowAchievementsUI()
-        {
-            Active.ShowAchievementsUI();
-        }
-
-        public static void ShowLeaderboardUI()
-        {
-            Active.ShowLeaderboardUI();
-        }
     }
 }
 
@@ -45,9 +20,7 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         string id { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
     }
 
     public interface ISocialPlatform
@@ -124,21 +97,11 @@ namespace UnityEngine.SocialPlatforms
                 get { return authenticated ? "local-player" : "0"; }
             }
 
-            public string userName
-            {
-                get { return authenticated ? "Local Player" : ""; }
-            }
-
             public void Authenticate(Action<bool> callback)
             {
                 authenticated = true;
                 Debug.Log("Social: local user signed in");
                 callback?.Invoke(true);
-            }
-
-            public void Authenticate(Action<bool, string> callback)
-            {
-                Authenticate(ok => callback?.Invoke(ok, null));
             }
         }
     }

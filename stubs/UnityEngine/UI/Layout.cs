@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         protected TextAnchor m_ChildAlignment;
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -23,7 +22,6 @@ namespace UnityEngine.UI
         [SerializeField]
         protected bool m_ChildForceExpandHeight = true;
 
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
         public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
         public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
     }
@@ -54,20 +52,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private float m_FlexibleHeight = -1f;
 
-        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
         public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
-        public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
-        public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-        public float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-        public float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
-    }
-
-    public static class LayoutRebuilder
-    {
-        /// <summary>Nothing is laid out here, so there is nothing to rebuild.</summary>
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-        }
     }
 }

@@ -27,8 +27,6 @@ namespace UnityEngine.UI
         private Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         /// <summary>False when this control or an enclosing CanvasGroup is not interactable.</summary>
         public virtual bool IsInteractable()
@@ -237,20 +235,8 @@ namespace UnityEngine.UI
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
-
         /// <summary>Clamped to minValue..maxValue (and rounded with wholeNumbers); a change raises onValueChanged.</summary>
         public float value { get { return m_Value; } set { Set(value); } }
-
-        public float normalizedValue
-        {
-            get { return m_MinValue == m_MaxValue ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
-            set { Set(Mathf.Lerp(m_MinValue, m_MaxValue, value)); }
-        }
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         private void Set(float input)
         {
@@ -281,17 +267,6 @@ namespace UnityEngine.UI
         private Vector2 m_NormalizedPosition;
         private Vector2 m_Velocity;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public Vector2 normalizedPosition { get { return m_NormalizedPosition; } set { m_NormalizedPosition = value; } }
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = value; } }
-        public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { m_NormalizedPosition.y = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-
-        public void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
-        }
     }
 }
