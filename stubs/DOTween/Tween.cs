@@ -53,12 +53,6 @@ namespace DG.Tweening
         /// <summary>Gets the body ready for another run (the next loop, or a restart).</summary>
         internal abstract void ResetBody();
 
-        internal void SetClock(bool unscaledTime)
-        {
-            unscaled = unscaledTime;
-            _lastClock = Clock();
-        }
-
         private float Clock()
         {
             return unscaled ? Time.unscaledTime : Time.time;
@@ -170,11 +164,6 @@ namespace DG.Tweening
             return _active && _playing && !_complete;
         }
 
-        internal void SetPlaying(bool playing)
-        {
-            _playing = playing;
-        }
-
         /// <summary>The length without the delay; infinite with infinite loops.</summary>
         public float Duration(bool includeLoops = true)
         {
@@ -218,18 +207,6 @@ namespace DG.Tweening
 
         internal virtual void Killed()
         {
-        }
-
-        private sealed class WaitForTween : CustomYieldInstruction
-        {
-            private readonly Tween _tween;
-
-            public WaitForTween(Tween tween)
-            {
-                _tween = tween;
-            }
-
-            public override bool keepWaiting { get { return _tween._active && !_tween._complete; } }
         }
     }
 
@@ -331,13 +308,6 @@ namespace DG.Tweening
         public Sequence PrependInterval(float interval)
         {
             Shift(interval);
-            return this;
-        }
-
-        public Sequence InsertCallback(float atPosition, TweenCallback callback)
-        {
-            _parts.Add(new Part { at = atPosition, callback = callback });
-            duration = Math.Max(duration, atPosition);
             return this;
         }
 

@@ -42,14 +42,12 @@ namespace Facebook.Unity
     public interface IResult
     {
         string Error { get; }
-        IDictionary<string, object> ResultDictionary { get; }
         string RawResult { get; }
         bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
@@ -58,8 +56,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
     }
 
     public interface IPayResult : IResult
@@ -68,11 +64,10 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
+        internal AccessToken(string tokenString, string userId)
         {
             TokenString = tokenString;
             UserId = userId;
-            Permissions = permissions.ToList();
         }
 
         /// <summary>The signed-in user's token, or null when nobody is signed in.</summary>
@@ -81,8 +76,6 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
 
         public string UserId { get; private set; }
-
-        public IEnumerable<string> Permissions { get; private set; }
     }
 
     /// <summary>An app event or purchase the game logged.</summary>
@@ -131,7 +124,7 @@ namespace Facebook.Unity
         private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             List<string> granted = (permissions ?? new string[0]).ToList();
-            AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId, granted);
+            AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId);
             Debug.Log("FB: local user signed in");
             string raw = JsonSerializer.Serialize(new Dictionary<string, object>
             {
@@ -139,7 +132,7 @@ namespace Facebook.Unity
                 { "user_id", LocalUserId },
                 { "granted_permissions", granted }
             });
-            callback?.Invoke(new Result(raw) { AccessToken = AccessToken.CurrentAccessToken });
+            callback?.Invoke(new Result(raw));
         }
 
         public static void LogOut()
@@ -193,7 +186,7 @@ namespace Facebook.Unity
             string id = "local-request-" + ++_lastRequestId;
             Debug.Log("FB.AppRequest " + id + " to [" + string.Join(",", recipients) + "]: " + message);
             string raw = JsonSerializer.Serialize(new Dictionary<string, object> { { "request", id }, { "to", recipients } });
-            callback?.Invoke(new Result(raw) { RequestID = id, To = recipients });
+            callback?.Invoke(new Result(raw));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -243,22 +236,11 @@ namespace Facebook.Unity
         public Result(string raw)
         {
             RawResult = raw;
-            if (raw != null)
-            {
-                using (JsonDocument doc = JsonDocument.Parse(raw))
-                {
-                    ResultDictionary = ToObject(doc.RootElement) as IDictionary<string, object>;
-                }
-            }
         }
 
         public string Error { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; private set; }
         public string RawResult { get; private set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
 
         // JSON as the SDK hands it on: objects as dictionaries, arrays as lists, numbers as long or double.
         private static object ToObject(JsonElement e)

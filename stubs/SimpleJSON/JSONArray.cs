@@ -36,8 +36,6 @@ namespace SimpleJSON
 
         public override int Count { get { return _list.Count; } }
 
-        public override IEnumerable<JSONNode> Children { get { return _list; } }
-
         public override void Add(string key, JSONNode item)
         {
             _list.Add(item ?? new JSONData((string)null));

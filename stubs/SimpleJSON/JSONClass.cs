@@ -41,8 +41,6 @@ namespace SimpleJSON
 
         public override int Count { get { return _dict.Count; } }
 
-        public override IEnumerable<JSONNode> Children { get { return _dict.Values; } }
-
         // Without a key the item gets a fresh unique one.
         public override void Add(string key, JSONNode item)
         {

@@ -11,9 +11,6 @@ namespace SimpleJSON
 
         public JSONData(string value) { _value = value; }
         public JSONData(int value) { AsInt = value; }
-        public JSONData(float value) { AsFloat = value; }
-        public JSONData(double value) { AsDouble = value; }
-        public JSONData(bool value) { AsBool = value; }
 
         public override string Value
         {

@@ -29,8 +29,6 @@ namespace SimpleJSON
             set { }
         }
 
-        public virtual IEnumerable<JSONNode> Children { get { yield break; } }
-
         public virtual void Add(string key, JSONNode item) { }
 
         public virtual void Add(JSONNode item)

@@ -6,19 +6,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257,
-        Top = 258,
-        TopRight = 260,
-        Left = 513,
-        Center = 514,
-        Right = 516,
-        BottomLeft = 1025,
-        Bottom = 1026,
-        BottomRight = 1028
-    }
-
     public class TMP_FontAsset : ScriptableObject
     {
     }
@@ -32,12 +19,6 @@ namespace TMPro
     {
         [SerializeField]
         protected string m_text = "";
-        [SerializeField]
-        protected TMP_FontAsset m_fontAsset;
-        [SerializeField]
-        protected float m_fontSize = 36f;
-        [SerializeField]
-        protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
         protected TMP_ColorGradient m_fontColorGradientPreset;
 
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }

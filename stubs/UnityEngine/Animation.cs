@@ -23,8 +23,4 @@ namespace UnityEngine
         {
         }
     }
-
-    public class AnimationClip : Object
-    {
-    }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        private string _state = "";
 
         /// <summary>Always empty: no controller, so no parameters.</summary>
         public AnimatorControllerParameter[] parameters
@@ -30,22 +29,10 @@ namespace UnityEngine
         {
             _values[name] = value;
         }
-
-        private T Get<T>(string name, T fallback)
-        {
-            object value;
-            return _values.TryGetValue(name, out value) && value is T ? (T)value : fallback;
-        }
     }
 
     public struct AnimatorStateInfo
     {
-        private readonly string _name;
-
-        internal AnimatorStateInfo(string name)
-        {
-            _name = name;
-        }
     }
 
     public class AnimatorControllerParameter
@@ -60,10 +47,6 @@ namespace UnityEngine
         Int = 3,
         Bool = 4,
         Trigger = 9
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     /// <summary>Receives state callbacks; with no states, the Animator never sends them.</summary>

@@ -1,27 +1,12 @@
-// Stand-ins for Unity's Canvas and CanvasGroup, RectOffset and the UI text enums (TextAnchor,
-// FontStyle). They keep the values the scripts set; nothing is drawn.
+// Stand-ins for Unity's Canvas and CanvasGroup, RectOffset and the UI text enum
+// (FontStyle). They keep the values the scripts set; nothing is drawn.
 using System;
 
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        [SerializeField]
-        private RenderMode m_RenderMode;
-        [SerializeField]
-        private int m_SortingOrder;
-        [SerializeField]
-        private bool m_OverrideSorting;
-        // Not serialized: an overlay canvas has no camera, and a placeholder camera would be wrong.
-        private Camera m_Camera;
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -64,19 +49,6 @@ namespace UnityEngine
             m_Top = top;
             m_Bottom = bottom;
         }
-    }
-
-    public enum TextAnchor
-    {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
     }
 
     public enum FontStyle

@@ -435,11 +435,6 @@ namespace UnityEngine
             _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.owner == owner && i.method == method);
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeEntry i in _invokes.ToList())
@@ -675,7 +670,6 @@ namespace UnityEngine
                 DestroyNow(root);
             }
             SceneManagement.Scene scene = SceneManagement.Scene.Open(sceneName);
-            Time.LevelLoaded();
             using (Batch(true))
             {
                 _scenes[sceneName]();

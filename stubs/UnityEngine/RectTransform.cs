@@ -5,12 +5,6 @@ namespace UnityEngine
 {
     public partial class RectTransform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         [SerializeField]
         private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField]

@@ -4,7 +4,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material _material;
     }
 
     public class SpriteRenderer : Renderer

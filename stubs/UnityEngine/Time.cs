@@ -3,12 +3,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        private static float _levelLoadTime;
-
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -16,21 +13,15 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             deltaTime = step * timeScale;
-            unscaledDeltaTime = step;
             time += deltaTime;
             unscaledTime += step;
             realtimeSinceStartup += step;
             frameCount++;
         }
 
-        internal static void LevelLoaded()
-        {
-            _levelLoadTime = time;
-        }
-
         internal static void ResetClock()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = _levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -13,7 +13,6 @@ namespace UnityEngine
         private volatile bool _done;
         private byte[] _bytes = new byte[0];
         private string _error;
-        private Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null)
         {
@@ -27,7 +26,6 @@ namespace UnityEngine
                 lock (_lock)
                 {
                     _bytes = data;
-                    _headers = responseHeaders;
                     _error = error;
                     _done = true;
                 }

@@ -16,8 +16,6 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : MonoBehaviour
     {
-        private GameObject m_CurrentSelected;
-
         public static EventSystem current { get; set; }
 
         protected virtual void OnEnable()
@@ -60,7 +58,5 @@ namespace UnityEngine.EventSystems
 
     public struct RaycastResult
     {
-        public GameObject gameObject;
-        public GraphicRaycaster module;
     }
 }

@@ -18,11 +18,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        protected void Remove(Delegate call)
-        {
-            _listeners.Remove(call);
-        }
-
         protected void Raise(params object[] args)
         {
             foreach (Delegate d in _listeners.ToArray())

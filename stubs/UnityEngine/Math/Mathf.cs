@@ -32,12 +32,6 @@ namespace UnityEngine
         // t is clamped to 0..1.
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
-        // Where value lies between a and b, as 0..1; 0 when a equals b.
-        public static float InverseLerp(float a, float b, float value)
-        {
-            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
-        }
-
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
@@ -50,11 +44,5 @@ namespace UnityEngine
         // Halves round to the even neighbour, as Unity's (and .NET's) Round.
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
-
-        // Wraps t into 0..length.
-        public static float Repeat(float t, float length)
-        {
-            return Clamp(t - Floor(t / length) * length, 0f, length);
-        }
     }
 }

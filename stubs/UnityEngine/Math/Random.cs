@@ -6,12 +6,6 @@ namespace UnityEngine
     {
         private static readonly System.Random Generator = new System.Random();
 
-        // A float from 0 to 1, both ends included.
-        public static float value
-        {
-            get { return (float)(Generator.Next() / (double)(int.MaxValue - 1)); }
-        }
-
         // An int from min up to but not including max; min when they are equal.
         public static int Range(int min, int max)
         {

@@ -9,8 +9,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; private set; }
 
         public string receipt { get; private set; }
-
-        public string transactionID { get; private set; }
     }
 
     public class ProductDefinition
@@ -20,8 +18,6 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get; private set; }
-
         public string isoCurrencyCode { get; private set; }
 
         public decimal localizedPrice { get; private set; }

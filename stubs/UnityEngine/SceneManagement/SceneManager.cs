@@ -24,11 +24,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public bool isLoaded
-        {
-            get { return handle == activeHandle || handle == DontDestroyOnLoadHandle && _names.ContainsKey(handle); }
-        }
-
         internal static Scene ByHandle(int h)
         {
             return new Scene { handle = h };

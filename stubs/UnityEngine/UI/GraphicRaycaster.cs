@@ -17,7 +17,7 @@ namespace UnityEngine.UI
                 Graphic g = graphics[i];
                 if (g.enabled && g.raycastTarget && !RaycastsBlocked(g.transform) && Holds(g.rectTransform, eventData.position))
                 {
-                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this });
+                    resultAppendList.Add(new RaycastResult());
                 }
             }
         }

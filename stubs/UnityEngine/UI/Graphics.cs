@@ -44,8 +44,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        private bool m_Maskable = true;
     }
 
     public class Text : MaskableGraphic
@@ -58,8 +56,6 @@ namespace UnityEngine.UI
         private int m_FontSize = 14;
         [SerializeField]
         private FontStyle m_FontStyle;
-        [SerializeField]
-        private TextAnchor m_Alignment;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get { return m_Font; } set { m_Font = value; } }
@@ -71,11 +67,8 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private Sprite m_Sprite;
-        private Sprite m_OverrideSprite;
         [SerializeField]
         private float m_FillAmount = 1f;
-        [SerializeField]
-        private bool m_PreserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 

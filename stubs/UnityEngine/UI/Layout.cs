@@ -7,16 +7,12 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         protected RectOffset m_Padding = new RectOffset();
-        [SerializeField]
-        protected TextAnchor m_ChildAlignment;
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField]
-        protected float m_Spacing;
         [SerializeField]
         protected bool m_ChildForceExpandWidth = true;
         [SerializeField]
@@ -38,19 +34,7 @@ namespace UnityEngine.UI
     public class LayoutElement : MonoBehaviour
     {
         [SerializeField]
-        private bool m_IgnoreLayout;
-        [SerializeField]
         private float m_MinWidth = -1f;
-        [SerializeField]
-        private float m_MinHeight = -1f;
-        [SerializeField]
-        private float m_PreferredWidth = -1f;
-        [SerializeField]
-        private float m_PreferredHeight = -1f;
-        [SerializeField]
-        private float m_FlexibleWidth = -1f;
-        [SerializeField]
-        private float m_FlexibleHeight = -1f;
 
         public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
     }

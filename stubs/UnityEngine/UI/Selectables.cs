@@ -11,20 +11,8 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
-        public enum Transition
-        {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
-        }
-
         [SerializeField]
         private bool m_Interactable = true;
-        [SerializeField]
-        private Transition m_Transition = Transition.ColorTint;
-        [SerializeField]
-        private Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
@@ -260,12 +248,7 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private RectTransform m_Content;
-        [SerializeField]
-        private bool m_Horizontal = true;
-        [SerializeField]
-        private bool m_Vertical = true;
         private Vector2 m_NormalizedPosition;
-        private Vector2 m_Velocity;
 
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = value; } }
     }
