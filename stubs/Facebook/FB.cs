@@ -27,16 +27,13 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public enum OGActionType
     {
         SEND,
-        ASKFOR,
-        TURN
+        ASKFOR
     }
 
     public interface IResult
@@ -241,28 +238,5 @@ namespace Facebook.Unity
         public string Error { get; set; }
         public string RawResult { get; private set; }
         public bool Cancelled { get; set; }
-
-        // JSON as the SDK hands it on: objects as dictionaries, arrays as lists, numbers as long or double.
-        private static object ToObject(JsonElement e)
-        {
-            switch (e.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    return e.EnumerateObject().ToDictionary(p => p.Name, p => ToObject(p.Value));
-                case JsonValueKind.Array:
-                    return e.EnumerateArray().Select(ToObject).ToList();
-                case JsonValueKind.String:
-                    return e.GetString();
-                case JsonValueKind.Number:
-                    long l;
-                    return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-                case JsonValueKind.True:
-                    return true;
-                case JsonValueKind.False:
-                    return false;
-                default:
-                    return null;
-            }
-        }
     }
 }

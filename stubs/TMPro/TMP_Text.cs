@@ -6,10 +6,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_FontAsset : ScriptableObject
-    {
-    }
-
     public class TMP_ColorGradient : ScriptableObject
     {
     }

@@ -43,10 +43,7 @@ namespace UnityEngine
 
     public enum AnimatorControllerParameterType
     {
-        Float = 1,
-        Int = 3,
-        Bool = 4,
-        Trigger = 9
+        Bool = 4
     }
 
     /// <summary>Receives state callbacks; with no states, the Animator never sends them.</summary>

@@ -14,14 +14,11 @@ namespace UnityEngine
         [SerializeField]
         private float m_Alpha = 1f;
         [SerializeField]
-        private bool m_Interactable = true;
-        [SerializeField]
         private bool m_BlocksRaycasts = true;
         [SerializeField]
         private bool m_IgnoreParentGroups;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
     }
@@ -54,8 +51,6 @@ namespace UnityEngine
     public enum FontStyle
     {
         Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        Bold
     }
 }

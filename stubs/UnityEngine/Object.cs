@@ -166,9 +166,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 }

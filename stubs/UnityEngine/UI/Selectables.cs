@@ -1,6 +1,5 @@
 // Stand-ins for Unity UI's controls: Selectable, Button, Toggle, ToggleGroup, Slider and ScrollRect.
-// They keep their state; onClick and onValueChanged are real UnityEvents, and a pointer click on a
-// Button or Toggle acts as a tap does.
+// They keep their state; onClick and onValueChanged are real UnityEvents.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -15,39 +14,9 @@ namespace UnityEngine.UI
         private bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-        /// <summary>False when this control or an enclosing CanvasGroup is not interactable.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled)
-                {
-                    if (!g.interactable)
-                    {
-                        return false;
-                    }
-                    if (g.ignoreParentGroups)
-                    {
-                        break;
-                    }
-                }
-            }
-            return true;
-        }
-
-        protected bool CanTap(PointerEventData eventData)
-        {
-            return (eventData == null || eventData.button == PointerEventData.InputButton.Left) && isActiveAndEnabled && IsInteractable();
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -58,17 +27,9 @@ namespace UnityEngine.UI
         private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (CanTap(eventData))
-            {
-                m_OnClick.Invoke();
-            }
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -128,14 +89,6 @@ namespace UnityEngine.UI
                 {
                     onValueChanged.Invoke(m_IsOn);
                 }
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (CanTap(eventData))
-            {
-                isOn = !isOn;
             }
         }
 
