@@ -37,11 +37,6 @@ public class AssetBundlesLoader : MonoSingleton<AssetBundlesLoader>
         _bundleParams[bundleParams.name] = bundleParams;
     }
 
-    public bool HasBundleParams(string bundleName)
-    {
-        return _bundleParams.ContainsKey(bundleName);
-    }
-
     public bool IsAssetBundleLoaded(string bundleName)
     {
         return _loadedBundles.ContainsKey(bundleName);

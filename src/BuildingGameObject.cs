@@ -9,8 +9,6 @@ public class BuildingGameObject : MonoBehaviour
 {
     public string buildingName;
 
-    public string CurrentSkin { get; private set; }
-
     public void SetSkin(string skinName, BuildingTransitionType transition)
     {
         if (string.IsNullOrEmpty(skinName) || transform.Find(skinName) == null)
@@ -21,7 +19,6 @@ public class BuildingGameObject : MonoBehaviour
         {
             child.gameObject.SetActive(child.name == skinName);
         }
-        CurrentSkin = skinName;
 
         Animator animator = GetComponent<Animator>();
         if (transition == BuildingTransitionType.Animated && animator != null)

@@ -29,7 +29,6 @@ public static class FacebookActions
     {
         public string Id;
         public string Name;
-        public string PictureUrl;
     }
 
     private static readonly string[] ReadPermissions = { "public_profile", "user_friends" };
@@ -127,8 +126,7 @@ public static class FacebookActions
                 friends.Add(new FriendInfo
                 {
                     Id = data[i]["id"].Value,
-                    Name = data[i]["name"].Value,
-                    PictureUrl = data[i]["picture"]["data"]["url"].Value
+                    Name = data[i]["name"].Value
                 });
             }
             _friends = friends;

@@ -68,11 +68,6 @@ public class JournalController
         reader.Close();
     }
 
-    public IEnumerable<JournalStoryPhoto> GetAllStoryPhotos()
-    {
-        return _storyPhotos;
-    }
-
     public IEnumerable<JournalStoryPhoto> GetUnlockedStoryPhotos()
     {
         return _storyPhotos.Where(x => x.Unlocked);

@@ -25,9 +25,4 @@ public class JournalHistoricalPhoto
     {
         return Fragments.FirstOrDefault(x => x.Id == fragmentId);
     }
-
-    public bool IsComplete()
-    {
-        return Fragments.Count > 0 && Fragments.All(x => x.Unlocked);
-    }
 }

@@ -41,7 +41,6 @@ public class MohicanAnalytics : MonoBehaviour
     public enum SNTypeEnum
     {
         MOBILE_ANDROID = 1,
-        MOBILE_IPHONE = 2,
         FACEBOOK = 3
     }
 

@@ -17,8 +17,6 @@ public abstract class SpecialOffer
 
     public int OfferVersion { get; private set; }
 
-    public CurrencyType CurrencyType { get; private set; }
-
     public RewardsList RewardsList { get; private set; }
 
     public int StartTime { get; private set; }
@@ -51,7 +49,6 @@ public abstract class SpecialOffer
     {
         Id = json["id"];
         OfferVersion = json["version"].AsInt;
-        CurrencyType = CurrencyTypeExtensions.GetCurrencyType(json["priceType"]);
         StartTime = json["start"].AsInt;
         EndTime = json["end"].AsInt;
         string percent = json["percent"];
@@ -111,10 +108,5 @@ public abstract class SpecialOffer
     {
         int now = DateTimeUtils.GetCurrentTime();
         return (StartTime == 0 || now >= StartTime) && (EndTime == 0 || now < EndTime);
-    }
-
-    public int GetSecondsLeft()
-    {
-        return EndTime - DateTimeUtils.GetCurrentTime();
     }
 }

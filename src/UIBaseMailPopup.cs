@@ -1,17 +1,14 @@
 /*
- * The popup that shows a mail. OpenMailPopup keeps the mail and the opener's callback and opens
- * the popup; the claim button closes it as accepted, and the opener's callback then claims the
- * mail (the back key closes it as denied).
+ * The popup that shows a mail. OpenMailPopup keeps the opener's callback and opens the popup; the
+ * claim button closes it as accepted, and the opener's callback then claims the mail (the back key
+ * closes it as denied).
  */
 using System;
 
 public class UIBaseMailPopup : UIPopupWindow
 {
-    protected Mail _mail;
-
     public void OpenMailPopup(Mail mail, Action<PopupCallbackParameters> callback)
     {
-        _mail = mail;
         OpenPopup(callback);
     }
 

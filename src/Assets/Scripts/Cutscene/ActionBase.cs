@@ -2,8 +2,7 @@
  * Base of the cut-scene actions a stage runs in order. Start marks the action running, Finish
  * marks it finished so the stage moves on (an action with DoNotWaitForFinish lets the stage move
  * on at once and keeps running beside it), Stop halts it, and ForceFinish applies its end state
- * without playing it. ReadXml only keeps the owning quest and stage; the actions read their own
- * parameters from the same reader afterwards.
+ * without playing it. The actions read their own parameters in ReadXml.
  */
 using System.Xml;
 using Assets.Scripts.Quests;
@@ -15,9 +14,6 @@ namespace Assets.Scripts.Cutscene
         public bool IsRunning { get; private set; }
         public bool IsFinished { get; private set; }
         public bool DoNotWaitForFinish { get; set; }
-
-        protected Quest ParentQuest { get; private set; }
-        protected ActionStage ParentStage { get; private set; }
 
         public virtual void Start()
         {
@@ -49,8 +45,6 @@ namespace Assets.Scripts.Cutscene
 
         public virtual bool ReadXml(XmlReader subtree, Quest parent, ActionStage stage)
         {
-            ParentQuest = parent;
-            ParentStage = stage;
             return true;
         }
     }

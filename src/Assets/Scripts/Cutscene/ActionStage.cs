@@ -25,8 +25,7 @@ namespace Assets.Scripts.Cutscene
         public enum StageType
         {
             Quest,
-            Character,
-            Fix
+            Character
         }
 
         public string Name { get; private set; }

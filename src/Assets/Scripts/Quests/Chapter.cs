@@ -66,10 +66,5 @@ namespace Assets.Scripts.Quests
             Days[CurrentDayId].Begin();
             return true;
         }
-
-        public bool IsCompleted()
-        {
-            return Days.Values.All(x => x.IsCompleted());
-        }
     }
 }
