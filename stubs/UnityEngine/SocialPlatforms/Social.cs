@@ -29,7 +29,6 @@ namespace UnityEngine.SocialPlatforms
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void ReportScore(long score, string board, Action<bool> callback);
         void ShowAchievementsUI();
-        void ShowLeaderboardUI();
     }
 
     public class LocalSocialPlatform : ISocialPlatform
@@ -81,11 +80,6 @@ namespace UnityEngine.SocialPlatforms
         public void ShowAchievementsUI()
         {
             Debug.Log("Social.ShowAchievementsUI");
-        }
-
-        public void ShowLeaderboardUI()
-        {
-            Debug.Log("Social.ShowLeaderboardUI");
         }
 
         private sealed class LocalUser : ILocalUser
