@@ -1,6 +1,5 @@
 // Stand-in for the SimpleJSON library (older form with JSONClass), written from the game's callers:
 // a leaf value, kept as a string and printed as a quoted string (a JSON null prints as null).
-using System.Globalization;
 using System.Text;
 
 namespace SimpleJSON

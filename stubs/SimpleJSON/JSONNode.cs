@@ -1,6 +1,5 @@
 // Stand-in for the SimpleJSON library (older form with JSONClass), written from the game's callers:
 // the base node with parsing, printing, value conversions and the "missing key" behaviour.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Text.Json;

@@ -1,8 +1,5 @@
 // Stand-in for Unity's Component and Behaviour: the link to the owning GameObject, the
 // forwarding look-ups, and the enabled flag with OnEnable/OnDisable.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Component : Object

@@ -2,7 +2,6 @@
 // InvokeRepeating. The messages (Awake, Start, Update...) are found by name and sent by Player.
 using System;
 using System.Collections;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine

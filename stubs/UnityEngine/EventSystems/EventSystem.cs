@@ -1,8 +1,6 @@
-// Stand-in for Unity's event system: EventSystem (the current one and the selection), the pointer
+// Stand-in for Unity's event system: EventSystem (the current one), the pointer
 // event data, raycast results and the click handler interface. No pointer is tracked here: the host
 // delivers taps by calling the handlers.
-using UnityEngine.UI;
-
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler

@@ -1,7 +1,6 @@
 // Stand-in for Unity's SceneManager and Scene: a scene's objects come from what the host
 // registered (Player.RegisterScene); loading replaces every object not kept by DontDestroyOnLoad.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement

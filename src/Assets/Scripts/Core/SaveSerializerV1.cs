@@ -5,7 +5,6 @@
  *                    "quests": [{"name", "state": <int>, "endtime", "building", "duration"}]}]
  * SaveAll writes version 2; this serializer reads old saves and can still write the old shape.
  */
-using System;
 using System.Collections.Generic;
 using Assets.Scripts.Quests;
 using SimpleJSON;
