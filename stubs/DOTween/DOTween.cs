@@ -61,16 +61,16 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Make(null, getter, setter, endValue, duration, (a, b) => a + b);
+            return Make(null, getter, setter, endValue, duration);
         }
 
-        /// <summary>Kills the running tweens whose target or id is the one given; returns how many.</summary>
+        /// <summary>Kills the running tweens whose target is the one given; returns how many.</summary>
         public static int Kill(object targetOrId, bool complete = false)
         {
             int count = 0;
             foreach (Tween t in _tweens.ToArray())
             {
-                if (targetOrId != null && (ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId)))
+                if (targetOrId != null && ReferenceEquals(t.target, targetOrId))
                 {
                     t.Kill(complete);
                     count++;
@@ -79,9 +79,9 @@ namespace DG.Tweening
             return count;
         }
 
-        internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, T> add)
+        internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration)
         {
-            return Add(new ValueTweener<T>(getter, setter, endValue, duration, add)).SetTarget(target);
+            return Add(new ValueTweener<T>(getter, setter, endValue, duration)).SetTarget(target);
         }
 
         internal static T Add<T>(T tween) where T : Tween

@@ -1,5 +1,5 @@
-// Stand-in for DOTween's chained settings (SetEase, SetDelay, SetLoops, OnComplete...), Play/Pause,
-// and the shortcuts the game calls on Transform, RectTransform, UI graphics, CanvasGroup and
+// Stand-in for DOTween's chained settings (SetEase, SetDelay, SetLoops, SetTarget, OnComplete) and
+// the shortcuts the game calls on Transform, RectTransform, UI graphics, CanvasGroup and
 // TextMesh Pro texts. Each shortcut targets its component, so DOKill on that component stops it.
 using TMPro;
 using UnityEngine;
@@ -55,24 +55,9 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        private static Vector3 Add(Vector3 a, Vector3 b)
-        {
-            return a + b;
-        }
-
-        private static Vector2 Add(Vector2 a, Vector2 b)
-        {
-            return a + b;
-        }
-
-        private static float Add(float a, float b)
-        {
-            return a + b;
-        }
-
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.localScale, v => target.localScale = v, endValue, duration, Add);
+            return DOTween.Make(target, () => target.localScale, v => target.localScale = v, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -82,33 +67,33 @@ namespace DG.Tweening
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.eulerAngles, v => target.rotation = Quaternion.Euler(v), endValue, duration, Add);
+            return DOTween.Make(target, () => target.eulerAngles, v => target.rotation = Quaternion.Euler(v), endValue, duration);
         }
 
         /// <summary>Ends on the path's last point; the path between is not followed.</summary>
         public static Tweener DOLocalPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10)
         {
-            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, path[path.Length - 1], duration, null);
+            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, path[path.Length - 1], duration);
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
-            return DOTween.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration, Add);
+            return DOTween.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
-            return DOTween.Make(target, () => target.color, v => target.color = v, endValue, duration, null);
+            return DOTween.Make(target, () => target.color, v => target.color = v, endValue, duration);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return DOTween.Make(target, () => target.alpha, v => target.alpha = v, endValue, duration, Add);
+            return DOTween.Make(target, () => target.alpha, v => target.alpha = v, endValue, duration);
         }
 
         public static Tweener DOText(this TMP_Text target, string endValue, float duration)
         {
-            return DOTween.Make(target, () => target.text, v => target.text = v, endValue, duration, null);
+            return DOTween.Make(target, () => target.text, v => target.text = v, endValue, duration);
         }
 
         /// <summary>Kills the tweens that target this component.</summary>

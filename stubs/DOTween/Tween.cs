@@ -1,7 +1,7 @@
 // Stand-in for DOTween's tweens: Tween, Tweener and Sequence. A tween waits out its delay, then sets
-// its end value once its duration has passed on the engine clock (Time.time, or Time.unscaledTime
-// after SetUpdate(true)) and runs its callbacks; loops repeat (Yoyo goes back to the start value);
-// a sequence runs its parts at their positions. Nothing moves in between: easing changes nothing.
+// its end value once its duration has passed on the engine clock (Time.time) and runs its callbacks;
+// loops repeat (Yoyo goes back to the start value); a sequence runs its parts at their positions.
+// Nothing moves in between: easing changes nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,19 +19,11 @@ namespace DG.Tweening
         internal float duration;
         internal int loops = 1;
         internal LoopType loopType;
-        internal bool unscaled;
-        internal bool autoKill = true;
-        internal bool relative;
         internal object target;
-        internal object id;
         internal Sequence parent;
-        internal TweenCallback onStart;
-        internal TweenCallback onUpdate;
         internal TweenCallback onComplete;
-        internal TweenCallback onKill;
 
         private bool _active = true;
-        private bool _playing = true;
         private bool _started;
         private bool _complete;
         private int _completedLoops;
@@ -50,12 +42,12 @@ namespace DG.Tweening
         /// <summary>Brings the current loop to local time t (0..duration).</summary>
         internal abstract void Body(float t);
 
-        /// <summary>Gets the body ready for another run (the next loop, or a restart).</summary>
+        /// <summary>Gets the body ready for another run (the next loop).</summary>
         internal abstract void ResetBody();
 
         private float Clock()
         {
-            return unscaled ? Time.unscaledTime : Time.time;
+            return Time.time;
         }
 
         /// <summary>One frame of a tween that is not inside a sequence.</summary>
@@ -64,7 +56,7 @@ namespace DG.Tweening
             float now = Clock();
             float dt = now - _lastClock;
             _lastClock = now;
-            if (!_active || !_playing || _complete)
+            if (!_active || _complete)
             {
                 return;
             }
@@ -88,7 +80,6 @@ namespace DG.Tweening
             {
                 _started = true;
                 Begin();
-                Call(onStart);
             }
             float t = time - delay;
             while (_active && !_complete)
@@ -117,11 +108,10 @@ namespace DG.Tweening
             {
                 return;
             }
-            Call(onUpdate);
             if (_complete)
             {
                 Call(onComplete);
-                if (autoKill && parent == null)
+                if (parent == null)
                 {
                     Kill();
                 }
@@ -161,7 +151,7 @@ namespace DG.Tweening
 
         public bool IsPlaying()
         {
-            return _active && _playing && !_complete;
+            return _active && !_complete;
         }
 
         /// <summary>The length without the delay; infinite with infinite loops.</summary>
@@ -202,7 +192,6 @@ namespace DG.Tweening
             _active = false;
             DOTween.Remove(this);
             Killed();
-            Call(onKill);
         }
 
         internal virtual void Killed()
@@ -220,17 +209,14 @@ namespace DG.Tweening
         private readonly DOGetter<T> _getter;
         private readonly DOSetter<T> _setter;
         private readonly T _endValue;
-        private readonly Func<T, T, T> _add;
         private T _start;
-        private T _end;
         private bool _applied;
 
-        internal ValueTweener(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, T> add)
+        internal ValueTweener(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration)
         {
             _getter = getter;
             _setter = setter;
             _endValue = endValue;
-            _add = add;
             this.duration = duration;
         }
 
@@ -241,7 +227,6 @@ namespace DG.Tweening
                 return;
             }
             _start = _getter();
-            _end = relative && _add != null ? _add(_start, _endValue) : _endValue;
         }
 
         internal override void Body(float t)
@@ -251,7 +236,7 @@ namespace DG.Tweening
                 return;
             }
             _applied = true;
-            _setter(loopType == LoopType.Yoyo && CompletedLoops % 2 == 1 ? _start : _end);
+            _setter(loopType == LoopType.Yoyo && CompletedLoops % 2 == 1 ? _start : _endValue);
         }
 
         internal override void ResetBody()

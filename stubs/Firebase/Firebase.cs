@@ -1,7 +1,7 @@
 // Stand-in for the Firebase SDK's app check and Cloud Messaging (Firebase, Firebase.Messaging). No
 // Google service is reached: the dependencies are always available, a handler added to
 // TokenReceived is handed this run's locally made token at once, and the host or a test delivers
-// tokens and messages with FirebaseMessaging.DeliverToken / DeliverMessage.
+// tokens with FirebaseMessaging.DeliverToken.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
-// Stand-in for TextMesh Pro: TMP_Text with its UI and 3D forms (TextMeshProUGUI, TextMeshPro), the
-// font and colour-gradient assets and the alignment options. The text keeps what the scripts set;
-// nothing is drawn.
+// Stand-in for TextMesh Pro: TMP_Text with its UI form (TextMeshProUGUI) and the colour-gradient
+// asset. The text keeps what the scripts set; nothing is drawn.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
-// Stand-in for Unity's legacy Animation component and AnimationClip. Nothing is played: the
-// component keeps its clip, Play answers that nothing started, and isPlaying stays false, so
-// scripts that wait for an animation to finish go on at once.
+// Stand-in for Unity's legacy Animation component. Nothing is played: Play answers that nothing
+// started, and isPlaying stays false, so scripts that wait for an animation to finish go on at once.
 namespace UnityEngine
 {
     public class Animation : Behaviour

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Animator and its state-machine types. The Animator keeps the values the
-// scripts set and the state they ask for; it has no controller, so it has no states and no
-// parameters: a parameter the scripts look for is absent and nothing is animated.
+// scripts set; it has no controller, so it has no states and no parameters: a parameter the
+// scripts look for is absent and nothing is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine

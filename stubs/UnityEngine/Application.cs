@@ -1,5 +1,5 @@
 // Stand-in for Unity's Application: an Android player whose persistent folder the host sets;
-// OpenURL and ExternalEval log what they were given, Quit ends the player loop.
+// OpenURL logs what it was given, Quit ends the player loop.
 using System;
 
 namespace UnityEngine

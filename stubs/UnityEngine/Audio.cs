@@ -1,5 +1,4 @@
-// Stand-in for Unity's AudioSource: it keeps its clip and settings; nothing is played, so
-// isPlaying stays false.
+// Stand-in for Unity's AudioSource: nothing is played.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour

@@ -1,5 +1,4 @@
-// Stand-in for Unity's 2D colliders: they keep their flags and size; there is no physics, so
-// nothing collides.
+// Stand-in for Unity's 2D colliders: there is no physics, so nothing collides.
 namespace UnityEngine
 {
     public class Collider2D : Behaviour

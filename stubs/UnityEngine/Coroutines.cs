@@ -1,4 +1,4 @@
-// Stand-in for Unity's yield instructions: Coroutine, WaitForSeconds(Realtime), WaitForEndOfFrame,
+// Stand-in for Unity's yield instructions: Coroutine, WaitForSeconds, WaitForEndOfFrame,
 // WaitUntil, WaitWhile, CustomYieldInstruction and AsyncOperation. Player resumes them.
 using System;
 using System.Collections;

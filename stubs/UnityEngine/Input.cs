@@ -1,6 +1,6 @@
 // Stand-in for Unity's Input. There is no touch screen or mouse: the pointer reports nothing. Keys
-// come from the host: PressKeyForNextFrame(key) makes GetKeyDown/GetKey true during the next frame
-// and GetKeyUp true in the frame after it (the start sends the Android back key as Escape).
+// come from the host: PressKeyForNextFrame(key) makes GetKeyDown true during the next frame (the
+// start sends the Android back key as Escape).
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
-// Stand-in for Unity's MonoBehaviour: coroutines (by enumerator or by name), Invoke and
-// InvokeRepeating. The messages (Awake, Start, Update...) are found by name and sent by Player.
+// Stand-in for Unity's MonoBehaviour: coroutines (by enumerator or by name) and Invoke. The
+// messages (Awake, Start, Update...) are found by name and sent by Player.
 using System;
 using System.Collections;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: nothing is emitted or drawn, so it is never playing.
+// Stand-in for Unity's ParticleSystem: nothing is emitted or drawn.
 namespace UnityEngine
 {
     public class ParticleSystem : Component

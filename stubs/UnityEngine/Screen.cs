@@ -1,5 +1,4 @@
-// Stand-in for Unity's Screen: a portrait phone screen of 1080 x 1920 pixels; orientation and
-// sleep timeout keep what the scripts set.
+// Stand-in for Unity's Screen: a portrait phone screen of 1080 x 1920 pixels.
 namespace UnityEngine
 {
     public static class Screen

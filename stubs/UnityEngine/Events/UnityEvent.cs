@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent and UnityAction: runtime listeners added, removed and invoked.
+// Stand-in for Unity's UnityEvent and UnityAction: runtime listeners added and invoked.
 using System;
 using System.Collections.Generic;
 

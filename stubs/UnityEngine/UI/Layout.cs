@@ -1,5 +1,5 @@
-// Stand-ins for Unity UI's layout: the horizontal and vertical layout groups, LayoutElement and
-// LayoutRebuilder. They keep their settings; nothing is laid out.
+// Stand-ins for Unity UI's layout: the horizontal and vertical layout groups and LayoutElement.
+// They keep their settings; nothing is laid out.
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
