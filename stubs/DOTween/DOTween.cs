@@ -91,7 +91,6 @@ namespace DG.Tweening
                 // The first use, or the old driver went with the world it ran in (Player.Reset).
                 _tweens.Clear();
                 var go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 _driver = go.AddComponent<DOTweenComponent>();
             }

@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             WebRequests.Send(url, postData, headers, (status, data, responseHeaders, error) =>
             {
                 lock (_lock)
@@ -31,8 +30,6 @@ namespace UnityEngine
                 }
             });
         }
-
-        public string url { get; private set; }
 
         public bool isDone
         {
