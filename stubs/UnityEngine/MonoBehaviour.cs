@@ -61,7 +61,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Player.AddInvoke(this, methodName, time, -1f);
+            Player.AddInvoke(this, methodName, time);
         }
 
         public void CancelInvoke(string methodName)

@@ -422,17 +422,16 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float at;
-            public float rate;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            _invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, rate = rate });
+            _invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
-            _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+            _invokes.RemoveAll(i => i.owner == owner && i.method == method);
         }
 
         private static void RunInvokes()
@@ -443,14 +442,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (i.rate < 0f)
-                {
-                    _invokes.Remove(i);
-                }
-                else
-                {
-                    i.at += Mathf.Max(i.rate, FrameStep);
-                }
+                _invokes.Remove(i);
                 if (i.owner && i.owner.isActiveAndEnabled)
                 {
                     CallMessage(i.owner, i.method, null);
