@@ -29,17 +29,13 @@ namespace DG.Tweening
     /// <summary>Easing changes nothing here: a tween only sets its end value.</summary>
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic,
-        InOutCubic, InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo,
-        InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack,
-        InOutBack, InBounce, OutBounce, InOutBounce, Flash, InFlash, OutFlash, InOutFlash
+        InOutSine
     }
 
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public enum PathType
@@ -50,10 +46,7 @@ namespace DG.Tweening
 
     public enum PathMode
     {
-        Ignore,
-        Full3D,
-        TopDown2D,
-        Sidescroller2D
+        Full3D
     }
 
     public static class DOTween
@@ -68,16 +61,16 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Make(null, getter, setter, endValue, duration, (a, b) => a + b);
+            return Make(null, getter, setter, endValue, duration);
         }
 
-        /// <summary>Kills the running tweens whose target or id is the one given; returns how many.</summary>
+        /// <summary>Kills the running tweens whose target is the one given; returns how many.</summary>
         public static int Kill(object targetOrId, bool complete = false)
         {
             int count = 0;
             foreach (Tween t in _tweens.ToArray())
             {
-                if (targetOrId != null && (ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId)))
+                if (targetOrId != null && ReferenceEquals(t.target, targetOrId))
                 {
                     t.Kill(complete);
                     count++;
@@ -86,19 +79,9 @@ namespace DG.Tweening
             return count;
         }
 
-        public static int KillAll(bool complete = false)
+        internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration)
         {
-            Tween[] all = _tweens.ToArray();
-            foreach (Tween t in all)
-            {
-                t.Kill(complete);
-            }
-            return all.Length;
-        }
-
-        internal static Tweener Make<T>(object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, T> add)
-        {
-            return Add(new ValueTweener<T>(getter, setter, endValue, duration, add)).SetTarget(target);
+            return Add(new ValueTweener<T>(getter, setter, endValue, duration)).SetTarget(target);
         }
 
         internal static T Add<T>(T tween) where T : Tween
@@ -108,7 +91,6 @@ namespace DG.Tweening
                 // The first use, or the old driver went with the world it ran in (Player.Reset).
                 _tweens.Clear();
                 var go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 _driver = go.AddComponent<DOTweenComponent>();
             }

@@ -1,6 +1,5 @@
 // Stand-in for the SimpleJSON library (older form with JSONClass), written from the game's callers:
 // a leaf value, kept as a string and printed as a quoted string (a JSON null prints as null).
-using System.Globalization;
 using System.Text;
 
 namespace SimpleJSON
@@ -11,9 +10,6 @@ namespace SimpleJSON
 
         public JSONData(string value) { _value = value; }
         public JSONData(int value) { AsInt = value; }
-        public JSONData(float value) { AsFloat = value; }
-        public JSONData(double value) { AsDouble = value; }
-        public JSONData(bool value) { AsBool = value; }
 
         public override string Value
         {

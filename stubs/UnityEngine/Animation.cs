@@ -1,25 +1,12 @@
-// Stand-in for Unity's legacy Animation component and AnimationClip. Nothing is played: the
-// component keeps its clip, Play answers that nothing started, and isPlaying stays false, so
-// scripts that wait for an animation to finish go on at once.
+// Stand-in for Unity's legacy Animation component. Nothing is played: Play answers that nothing
+// started, and isPlaying stays false, so scripts that wait for an animation to finish go on at once.
 namespace UnityEngine
 {
     public class Animation : Behaviour
     {
-        public AnimationClip clip { get; set; }
-
         public bool isPlaying
         {
             get { return false; }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return false;
-        }
-
-        public bool Play()
-        {
-            return false;
         }
 
         public bool Play(string animation)
@@ -34,10 +21,5 @@ namespace UnityEngine
         public void Stop()
         {
         }
-    }
-
-    public class AnimationClip : Object
-    {
-        public float length { get; set; }
     }
 }

@@ -13,32 +13,23 @@ namespace UnityEngine
         private volatile bool _done;
         private byte[] _bytes = new byte[0];
         private string _error;
-        private Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null)
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             WebRequests.Send(url, postData, headers, (status, data, responseHeaders, error) =>
             {
                 lock (_lock)
                 {
                     _bytes = data;
-                    _headers = responseHeaders;
                     _error = error;
                     _done = true;
                 }
             });
         }
-
-        public string url { get; private set; }
 
         public bool isDone
         {
@@ -75,17 +66,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(bytes); }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _headers;
-                }
-            }
         }
 
         public override bool keepWaiting

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent and UnityAction: runtime listeners added, removed and invoked.
+// Stand-in for Unity's UnityEvent and UnityAction: runtime listeners added and invoked.
 using System;
 using System.Collections.Generic;
 
@@ -7,7 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -17,11 +16,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate call)
         {
             _listeners.Add(call);
-        }
-
-        protected void Remove(Delegate call)
-        {
-            _listeners.Remove(call);
         }
 
         protected void Raise(params object[] args)
@@ -36,11 +30,6 @@ namespace UnityEngine.Events
         {
             _listeners.Clear();
         }
-
-        public int GetListenerCount()
-        {
-            return _listeners.Count;
-        }
     }
 
     [Serializable]
@@ -49,11 +38,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
         }
 
         public void Invoke()
@@ -68,11 +52,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)

@@ -1,7 +1,6 @@
 // Stand-in for Unity's SceneManager and Scene: a scene's objects come from what the host
 // registered (Player.RegisterScene); loading replaces every object not kept by DontDestroyOnLoad.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -22,27 +21,6 @@ namespace UnityEngine.SceneManagement
                 string n;
                 return _names.TryGetValue(handle, out n) ? n : null;
             }
-        }
-
-        public bool isLoaded
-        {
-            get { return handle == activeHandle || handle == DontDestroyOnLoadHandle && _names.ContainsKey(handle); }
-        }
-
-        public int buildIndex
-        {
-            get { return isLoaded ? 0 : -1; }
-        }
-
-        public bool IsValid()
-        {
-            return _names.ContainsKey(handle);
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return Player.SceneObjects().Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
         }
 
         internal static Scene ByHandle(int h)
@@ -88,8 +66,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public static class SceneManager
