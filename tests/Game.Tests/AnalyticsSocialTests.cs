@@ -282,7 +282,6 @@ public class AnalyticsSocialTests
         public void ReportProgress(string id, double progress, Action<bool> callback) => _answers.Add(() => Inner.ReportProgress(id, progress, callback));
         public void ReportScore(long score, string board, Action<bool> callback) => Inner.ReportScore(score, board, callback);
         public void ShowAchievementsUI() { }
-        public void ShowLeaderboardUI() { }
         public void AnswerAll() => _answers.ForEach(a => a());
     }
 }
