@@ -27,29 +27,24 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public enum OGActionType
     {
         SEND,
-        ASKFOR,
-        TURN
+        ASKFOR
     }
 
     public interface IResult
     {
         string Error { get; }
-        IDictionary<string, object> ResultDictionary { get; }
         string RawResult { get; }
         bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
@@ -58,8 +53,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
     }
 
     public interface IPayResult : IResult
@@ -68,11 +61,10 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
+        internal AccessToken(string tokenString, string userId)
         {
             TokenString = tokenString;
             UserId = userId;
-            Permissions = permissions.ToList();
         }
 
         /// <summary>The signed-in user's token, or null when nobody is signed in.</summary>
@@ -81,8 +73,6 @@ namespace Facebook.Unity
         public string TokenString { get; private set; }
 
         public string UserId { get; private set; }
-
-        public IEnumerable<string> Permissions { get; private set; }
     }
 
     /// <summary>An app event or purchase the game logged.</summary>
@@ -128,15 +118,10 @@ namespace Facebook.Unity
             LogIn(permissions, callback);
         }
 
-        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-        {
-            LogIn(permissions, callback);
-        }
-
         private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             List<string> granted = (permissions ?? new string[0]).ToList();
-            AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId, granted);
+            AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId);
             Debug.Log("FB: local user signed in");
             string raw = JsonSerializer.Serialize(new Dictionary<string, object>
             {
@@ -144,7 +129,7 @@ namespace Facebook.Unity
                 { "user_id", LocalUserId },
                 { "granted_permissions", granted }
             });
-            callback?.Invoke(new Result(raw) { AccessToken = AccessToken.CurrentAccessToken });
+            callback?.Invoke(new Result(raw));
         }
 
         public static void LogOut()
@@ -198,7 +183,7 @@ namespace Facebook.Unity
             string id = "local-request-" + ++_lastRequestId;
             Debug.Log("FB.AppRequest " + id + " to [" + string.Join(",", recipients) + "]: " + message);
             string raw = JsonSerializer.Serialize(new Dictionary<string, object> { { "request", id }, { "to", recipients } });
-            callback?.Invoke(new Result(raw) { RequestID = id, To = recipients });
+            callback?.Invoke(new Result(raw));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -248,44 +233,10 @@ namespace Facebook.Unity
         public Result(string raw)
         {
             RawResult = raw;
-            if (raw != null)
-            {
-                using (JsonDocument doc = JsonDocument.Parse(raw))
-                {
-                    ResultDictionary = ToObject(doc.RootElement) as IDictionary<string, object>;
-                }
-            }
         }
 
         public string Error { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; private set; }
         public string RawResult { get; private set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
-
-        // JSON as the SDK hands it on: objects as dictionaries, arrays as lists, numbers as long or double.
-        private static object ToObject(JsonElement e)
-        {
-            switch (e.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    return e.EnumerateObject().ToDictionary(p => p.Name, p => ToObject(p.Value));
-                case JsonValueKind.Array:
-                    return e.EnumerateArray().Select(ToObject).ToList();
-                case JsonValueKind.String:
-                    return e.GetString();
-                case JsonValueKind.Number:
-                    long l;
-                    return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-                case JsonValueKind.True:
-                    return true;
-                case JsonValueKind.False:
-                    return false;
-                default:
-                    return null;
-            }
-        }
     }
 }

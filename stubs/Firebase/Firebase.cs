@@ -1,7 +1,7 @@
 // Stand-in for the Firebase SDK's app check and Cloud Messaging (Firebase, Firebase.Messaging). No
 // Google service is reached: the dependencies are always available, a handler added to
 // TokenReceived is handed this run's locally made token at once, and the host or a test delivers
-// tokens and messages with FirebaseMessaging.DeliverToken / DeliverMessage.
+// tokens with FirebaseMessaging.DeliverToken.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -54,12 +54,6 @@ namespace Firebase.Messaging
             _token = token;
             _tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
         }
-
-        /// <summary>Host side: a push message, handed to every MessageReceived handler.</summary>
-        public static void DeliverMessage(FirebaseMessage message)
-        {
-            MessageReceived?.Invoke(null, new MessageReceivedEventArgs(message));
-        }
     }
 
     public class TokenReceivedEventArgs : EventArgs
@@ -74,11 +68,6 @@ namespace Firebase.Messaging
 
     public class MessageReceivedEventArgs : EventArgs
     {
-        public MessageReceivedEventArgs(FirebaseMessage message)
-        {
-            Message = message;
-        }
-
         public FirebaseMessage Message { get; private set; }
     }
 

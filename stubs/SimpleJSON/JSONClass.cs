@@ -41,21 +41,10 @@ namespace SimpleJSON
 
         public override int Count { get { return _dict.Count; } }
 
-        public override IEnumerable<JSONNode> Children { get { return _dict.Values; } }
-
         // Without a key the item gets a fresh unique one.
         public override void Add(string key, JSONNode item)
         {
             this[key ?? Guid.NewGuid().ToString()] = item;
-        }
-
-        public override JSONNode Remove(string key)
-        {
-            JSONNode node;
-            if (!_dict.TryGetValue(key, out node))
-                return null;
-            _dict.Remove(key);
-            return node;
         }
 
         public IEnumerator GetEnumerator()

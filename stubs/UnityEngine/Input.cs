@@ -1,6 +1,6 @@
 // Stand-in for Unity's Input. There is no touch screen or mouse: the pointer reports nothing. Keys
-// come from the host: PressKeyForNextFrame(key) makes GetKeyDown/GetKey true during the next frame
-// and GetKeyUp true in the frame after it (the start sends the Android back key as Escape).
+// come from the host: PressKeyForNextFrame(key) makes GetKeyDown true during the next frame (the
+// start sends the Android back key as Escape).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,27 +37,7 @@ namespace UnityEngine
             return DownFrame(key) == Time.frameCount;
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return DownFrame(key) == Time.frameCount;
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return DownFrame(key) == Time.frameCount - 1;
-        }
-
         public static bool GetMouseButtonDown(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonUp(int button)
         {
             return false;
         }
@@ -70,10 +50,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 }

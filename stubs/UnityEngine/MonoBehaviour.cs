@@ -1,8 +1,7 @@
-// Stand-in for Unity's MonoBehaviour: coroutines (by enumerator or by name), Invoke and
-// InvokeRepeating. The messages (Awake, Start, Update...) are found by name and sent by Player.
+// Stand-in for Unity's MonoBehaviour: coroutines (by enumerator or by name) and Invoke. The
+// messages (Awake, Start, Update...) are found by name and sent by Player.
 using System;
 using System.Collections;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -12,8 +11,6 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
         internal bool onEnableSent;
-
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -43,12 +40,7 @@ namespace UnityEngine
                 return null;
             }
             var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
-            Coroutine c = StartCoroutine(routine);
-            if (c != null)
-            {
-                c.methodName = methodName;
-            }
-            return c;
+            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -56,22 +48,6 @@ namespace UnityEngine
             if (routine != null)
             {
                 routine.stopped = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.Root == routine))
-            {
-                c.stopped = true;
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in Player.CoroutinesOf(this).Where(c => c.methodName == methodName))
-            {
-                c.stopped = true;
             }
         }
 
@@ -85,32 +61,12 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Player.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Player.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Player.CancelInvoke(this, null);
+            Player.AddInvoke(this, methodName, time);
         }
 
         public void CancelInvoke(string methodName)
         {
             Player.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Player.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -1,18 +1,9 @@
-// Stand-in for Unity's ParticleSystem: nothing is emitted or drawn, so it is never playing.
+// Stand-in for Unity's ParticleSystem: nothing is emitted or drawn.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        public bool isPlaying
-        {
-            get { return false; }
-        }
-
         public void Play()
-        {
-        }
-
-        public void Stop()
         {
         }
 

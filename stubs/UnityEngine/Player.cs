@@ -312,8 +312,6 @@ namespace UnityEngine
             return _coroutines.Where(c => c.owner == mb && !c.finished).ToList();
         }
 
-        private static int _stepFrame = -1;
-
         private static void Advance(Coroutine c)
         {
             while (!c.stopped)
@@ -424,22 +422,16 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float at;
-            public float rate;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            _invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, rate = rate });
+            _invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
-            _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.owner == owner && i.method == method);
+            _invokes.RemoveAll(i => i.owner == owner && i.method == method);
         }
 
         private static void RunInvokes()
@@ -450,14 +442,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (i.rate < 0f)
-                {
-                    _invokes.Remove(i);
-                }
-                else
-                {
-                    i.at += Mathf.Max(i.rate, FrameStep);
-                }
+                _invokes.Remove(i);
                 if (i.owner && i.owner.isActiveAndEnabled)
                 {
                     CallMessage(i.owner, i.method, null);
@@ -617,11 +602,9 @@ namespace UnityEngine
                 {
                     return true;
                 }
+                // An answer on its way arrives before the next frame, however busy the machine is.
+                System.Threading.SpinWait.SpinUntil(() => Networking.WebRequests.Pending == 0, 5000);
                 Step();
-                if (Networking.WebRequests.Pending > 0)
-                {
-                    System.Threading.Thread.Sleep(1);
-                }
             }
             return condition();
         }
@@ -677,7 +660,6 @@ namespace UnityEngine
                 DestroyNow(root);
             }
             SceneManagement.Scene scene = SceneManagement.Scene.Open(sceneName);
-            Time.LevelLoaded();
             using (Batch(true))
             {
                 _scenes[sceneName]();

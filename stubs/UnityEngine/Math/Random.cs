@@ -4,12 +4,12 @@ namespace UnityEngine
     // One shared generator, as the engine has.
     public static class Random
     {
-        private static readonly System.Random Generator = new System.Random();
+        private static System.Random Generator = new System.Random();
 
-        // A float from 0 to 1, both ends included.
-        public static float value
+        // Restarts the sequence from a seed (tests make their runs repeatable with it).
+        public static void InitState(int seed)
         {
-            get { return (float)(Generator.Next() / (double)(int.MaxValue - 1)); }
+            Generator = new System.Random(seed);
         }
 
         // An int from min up to but not including max; min when they are equal.
@@ -18,12 +18,6 @@ namespace UnityEngine
             if (min == max)
                 return min;
             return min < max ? Generator.Next(min, max) : Generator.Next(max + 1, min + 1);
-        }
-
-        // A float from min to max, both ends included.
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * value;
         }
     }
 }
