@@ -209,7 +209,7 @@ public class Match3Tests
     [Fact]
     public void LosingTheLastMoveCostsAHeartKeepsTheLevelAndReturnsToTheGarden()
     {
-        using (var run = Enter(1))
+        using (var run = Enter(6))
         {
             int hearts = GameController.Instance.GetHearts();
             SessionAssistant.logic.movesLeft = 1;
@@ -218,7 +218,7 @@ public class Match3Tests
             Assert.True(UIMainController.Instance.GetWindow<UIMatch3AliceWindow>("Match3Alice").SadAliceTrans.isElementShown);
             Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "GardenScene"));
             Assert.Equal(hearts - 1, GameController.Instance.GetHearts());
-            Assert.Equal(1, GameController.Instance.GetMatch3Level());
+            Assert.Equal(6, GameController.Instance.GetMatch3Level());
             Assert.False(GameController.Instance.IsMatch3LevelWasStarted());
         }
     }

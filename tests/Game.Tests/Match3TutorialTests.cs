@@ -191,12 +191,12 @@ public class Match3TutorialTests
                 {
                     Assert.True(fue.IsFUEScheduled(Key(next)));
                 }
+                System.Func<bool> saved = () => level == 8 ? Saved(Key(level)) : !Saved(Key(level)) && (next == 0 || Saved(Key(next)));
                 // Levels 2, 29 and 31 save with SaveAll(), which waits until the player is out of the match-3 scene.
-                bool saved = level != 2 && level != 29 && level != 31;
-                Assert.True(saved == (level == 8 ? Saved(Key(level)) : !Saved(Key(level)) && (next == 0 || Saved(Key(next)))), "save of level " + level);
-                SessionAssistant.main.QuitLevel();
+                Assert.True(saved() == (level != 2 && level != 29 && level != 31), "save of level " + level);
+                Start.Taps.Apply("UIRoot/Match3UI/SettingsPanel OnButtonCloseMatch3Click");
                 Assert.True(run.RunUntil(GardenReady));
-                Assert.True(level == 8 ? Saved(Key(level)) : !Saved(Key(level)) && (next == 0 || Saved(Key(next))), "save of level " + level);
+                Assert.True(saved(), "save of level " + level);
             }
             Assert.Empty(errors);
         }
