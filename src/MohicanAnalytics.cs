@@ -33,7 +33,7 @@ using System.Text;
 using SimpleJSON;
 using UnityEngine;
 
-public class MohicanAnalytics : MonoBehaviour
+public class MohicanAnalytics : SimpleMonoSingleton<MohicanAnalytics>
 {
     /// <summary>
     /// The network of an account or a store, as the server numbers it.
@@ -56,30 +56,11 @@ public class MohicanAnalytics : MonoBehaviour
     private const int PN_TYPE_GCM = 1;
     private const string CLIENT_VERSION = "1.0";
 
-    private static MohicanAnalytics _instance;
-
     public string SERVER_PATH;
     public int GAME_ID;
 
     private int _userId = -1;
     private string _accessToken;
-
-    /// <summary>
-    /// Made on first use, on its own object kept across scenes.
-    /// </summary>
-    public static MohicanAnalytics Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                GameObject go = new GameObject("MohicanAnalytics");
-                DontDestroyOnLoad(go);
-                _instance = go.AddComponent<MohicanAnalytics>();
-            }
-            return _instance;
-        }
-    }
 
     public void CreateAccount(Action<WWW> callBack)
     {

@@ -10,27 +10,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-public class SelladorAnalytics : MonoBehaviour
+public class SelladorAnalytics : SimpleMonoSingleton<SelladorAnalytics>
 {
-    private static SelladorAnalytics _instance;
-
-    /// <summary>
-    /// Made on first use, on its own object kept across scenes.
-    /// </summary>
-    public static SelladorAnalytics Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                GameObject go = new GameObject("SelladorAnalytics");
-                DontDestroyOnLoad(go);
-                _instance = go.AddComponent<SelladorAnalytics>();
-            }
-            return _instance;
-        }
-    }
-
     public void SendGameError(string error)
     {
         GeneralSettings settings = ResourceManager.GetGeneralSettings();
