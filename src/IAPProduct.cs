@@ -2,7 +2,7 @@
  * One thing sold for real money: its store key, its price in USD, the rewards it grants, and the
  * key and offer version under which IAPHistory records it. A store product comes from an entry of
  * StoreProductsData, {"key":"coins_pack_1","price":"0.99","rewards":[{"id":"Coins","amount":"100"}]};
- * an offer product from a special-offer pack, recorded under the pack's own key and version.
+ * an offer product from a special-offer pack, recorded under the pack's own id and offer version.
  */
 using System.Globalization;
 using SimpleJSON;
@@ -32,11 +32,11 @@ public abstract class IAPProduct
     protected IAPProduct(ISpecialOfferProduct specialOfferProduct)
     {
         Key = specialOfferProduct.GetMobileStoreKey();
-        PriceUSD = specialOfferProduct.GetPriceUSD();
-        Rewards = specialOfferProduct.GetRewardsList();
-        HistoryKey = specialOfferProduct.GetHistoryKey();
+        PriceUSD = specialOfferProduct.PriceUSD;
+        Rewards = specialOfferProduct.RewardsList;
+        HistoryKey = specialOfferProduct.Id;
         IsOfferProduct = true;
-        OfferVersion = specialOfferProduct.GetOfferVersion();
+        OfferVersion = specialOfferProduct.OfferVersion;
     }
 
     public override string ToString()

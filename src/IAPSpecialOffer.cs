@@ -50,24 +50,4 @@ public class IAPSpecialOffer : SpecialOffer, ISpecialOfferProduct
     {
         return StoreKey;
     }
-
-    public string GetHistoryKey()
-    {
-        return Id;
-    }
-
-    public int GetOfferVersion()
-    {
-        return OfferVersion;
-    }
-
-    public float GetPriceUSD()
-    {
-        return PriceUSD;
-    }
-
-    public RewardsList GetRewardsList()
-    {
-        return RewardsList;
-    }
 }

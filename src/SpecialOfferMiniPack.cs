@@ -58,24 +58,4 @@ public class SpecialOfferMiniPack : ISpecialOfferProduct
     {
         return StoreKey;
     }
-
-    public string GetHistoryKey()
-    {
-        return Id;
-    }
-
-    public int GetOfferVersion()
-    {
-        return OfferVersion;
-    }
-
-    public float GetPriceUSD()
-    {
-        return PriceUSD;
-    }
-
-    public RewardsList GetRewardsList()
-    {
-        return RewardsList;
-    }
 }
