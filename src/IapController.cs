@@ -21,7 +21,6 @@ public class IapController : MonoSingleton<IapController>
     private const string CONSUME_PAYMENTS = "payments.consume";
 
     private IPaymentSystem _paymentSystem;
-    private bool _isPaymentSystemInitialized;
 
     public IAPProductsStorage ProductsStorage { get; private set; }
 
@@ -53,12 +52,11 @@ public class IapController : MonoSingleton<IapController>
 
     public bool IsInitialized()
     {
-        return _isPaymentSystemInitialized && _paymentSystem.IsInitialized();
+        return _paymentSystem.IsInitialized();
     }
 
     public void OnPaymentSystemInitialized()
     {
-        _isPaymentSystemInitialized = true;
         if (_paymentSystem.IsRestorePurchasesRequired())
         {
             _paymentSystem.RestorePurchases();
