@@ -71,41 +71,9 @@ namespace UnityEngine
 
         public Object LoadAsset(string name, Type type)
         {
-            foreach (string entry in _entries.Keys.Where(e => Matches(e, name)).ToList())
-            {
-                string extension = Path.GetExtension(entry).ToLowerInvariant();
-                Object asset;
-                if (!_loaded.TryGetValue(entry, out asset) || !asset)
-                {
-                    if (!AssetReader.Extensions.Contains(extension))
-                    {
-                        continue;
-                    }
-                    asset = AssetReader.Read(Path.GetFileNameWithoutExtension(entry), extension, _entries[entry], type, LoadReferenced, a => _loaded[entry] = a);
-                    if (asset == null)
-                    {
-                        continue;
-                    }
-                }
-                Object hit = AssetReader.Cast(asset, type);
-                if (hit != null)
-                {
-                    return hit;
-                }
-            }
-            if (!AssetReader.IsPlaceholderType(type))
-            {
-                return null;
-            }
             // Missing art is a blank placeholder, as in Resources.
-            string key = type.FullName + ":" + name.ToLowerInvariant();
-            Object placeholder;
-            if (!_loaded.TryGetValue(key, out placeholder))
-            {
-                placeholder = AssetReader.Placeholder(type, WithoutExtension(name.Replace('\\', '/')));
-                _loaded[key] = placeholder;
-            }
-            return placeholder;
+            return AssetReader.Load(_entries.Keys.Where(e => Matches(e, name)).ToList(), e => _entries[e], type, LoadReferenced,
+                _loaded, name.ToLowerInvariant(), WithoutExtension(name.Replace('\\', '/')));
         }
 
         // An {"asset": path} inside a bundle's file looks in the bundle first, then in Resources.

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
@@ -64,8 +65,54 @@ namespace UnityEngine
             return text;
         }
 
+        /// <summary>
+        /// Loads for Resources and AssetBundle: the asset of the requested type in the first of the files
+        /// that gives one (a file is read once, then kept in cache under its name: the same object each
+        /// time), else for art and sound a blank placeholder, kept under the type and placeholderKey.
+        /// bytes gives a file's contents, or null where there is no such file.
+        /// </summary>
+        internal static Object Load(IEnumerable<string> files, Func<string, byte[]> bytes, Type type, Func<string, Type, Object> load,
+            Dictionary<string, Object> cache, string placeholderKey, string placeholderPath)
+        {
+            foreach (string file in files)
+            {
+                Object asset;
+                if (!cache.TryGetValue(file, out asset) || !asset)
+                {
+                    string extension = Path.GetExtension(file).ToLowerInvariant();
+                    byte[] data = Extensions.Contains(extension) ? bytes(file) : null;
+                    if (data == null)
+                    {
+                        continue;
+                    }
+                    asset = Read(Path.GetFileNameWithoutExtension(file), extension, data, type, load, a => cache[file] = a);
+                    if (asset == null)
+                    {
+                        continue;
+                    }
+                }
+                Object hit = Cast(asset, type);
+                if (hit != null)
+                {
+                    return hit;
+                }
+            }
+            if (!IsPlaceholderType(type))
+            {
+                return null;
+            }
+            string key = type.FullName + ":" + placeholderKey;
+            Object placeholder;
+            if (!cache.TryGetValue(key, out placeholder))
+            {
+                placeholder = Placeholder(type, placeholderPath);
+                cache[key] = placeholder;
+            }
+            return placeholder;
+        }
+
         /// <summary>The asset itself, or for a prefab the component of the requested type, or null.</summary>
-        internal static Object Cast(Object asset, Type type)
+        private static Object Cast(Object asset, Type type)
         {
             if (type.IsInstanceOfType(asset))
             {
@@ -76,7 +123,7 @@ namespace UnityEngine
         }
 
         /// <summary>Art and sound: types that load as blank placeholders without a file.</summary>
-        internal static bool IsPlaceholderType(Type type)
+        private static bool IsPlaceholderType(Type type)
         {
             return typeof(Object).IsAssignableFrom(type) && type != typeof(Object) && !type.IsAbstract
                 && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)
@@ -84,7 +131,7 @@ namespace UnityEngine
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
 
-        internal static Object Placeholder(Type type, string path)
+        private static Object Placeholder(Type type, string path)
         {
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = path.Substring(path.LastIndexOf('/') + 1);

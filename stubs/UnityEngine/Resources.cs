@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,42 +25,9 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            Type type = systemTypeInstance;
             string basePath = Path.Combine(Player.ResourcesPath, path);
-            foreach (string extension in AssetReader.Extensions)
-            {
-                string file = basePath + extension;
-                Object asset;
-                if (!_cache.TryGetValue(file, out asset) || !asset)
-                {
-                    if (!File.Exists(file))
-                    {
-                        continue;
-                    }
-                    asset = AssetReader.Read(Path.GetFileName(path), extension, File.ReadAllBytes(file), type, Load, a => _cache[file] = a);
-                    if (asset == null)
-                    {
-                        continue;
-                    }
-                }
-                Object hit = AssetReader.Cast(asset, type);
-                if (hit != null)
-                {
-                    return hit;
-                }
-            }
-            if (!AssetReader.IsPlaceholderType(type))
-            {
-                return null;
-            }
-            string key = type.FullName + ":" + path;
-            Object placeholder;
-            if (!_cache.TryGetValue(key, out placeholder))
-            {
-                placeholder = AssetReader.Placeholder(type, path);
-                _cache[key] = placeholder;
-            }
-            return placeholder;
+            return AssetReader.Load(AssetReader.Extensions.Select(e => basePath + e), f => File.Exists(f) ? File.ReadAllBytes(f) : null,
+                systemTypeInstance, Load, _cache, path, path);
         }
 
         /// <summary>Nothing here holds memory worth freeing; the operation is done at once.</summary>
