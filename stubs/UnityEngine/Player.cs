@@ -128,10 +128,19 @@ namespace UnityEngine
         {
             mb.awoken = true;
             CallMessage(mb, "Awake", null);
-            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy && !mb.onEnableSent)
+            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
             {
-                mb.onEnableSent = true;
-                CallMessage(mb, "OnEnable", null);
+                SendEnabled(mb, true);
+            }
+        }
+
+        /// <summary>Sends OnEnable or OnDisable, unless it was the last of the two sent.</summary>
+        private static void SendEnabled(MonoBehaviour mb, bool enabled)
+        {
+            if (mb.onEnableSent != enabled)
+            {
+                mb.onEnableSent = enabled;
+                CallMessage(mb, enabled ? "OnEnable" : "OnDisable", null);
             }
         }
 
@@ -154,10 +163,9 @@ namespace UnityEngine
                     {
                         Wake(mb);
                     }
-                    else if (mb.enabled && !mb.onEnableSent)
+                    else if (mb.enabled)
                     {
-                        mb.onEnableSent = true;
-                        CallMessage(mb, "OnEnable", null);
+                        SendEnabled(mb, true);
                     }
                 }
                 else if (!now)
@@ -166,11 +174,7 @@ namespace UnityEngine
                     {
                         c.stopped = true;
                     }
-                    if (mb.onEnableSent)
-                    {
-                        mb.onEnableSent = false;
-                        CallMessage(mb, "OnDisable", null);
-                    }
+                    SendEnabled(mb, false);
                 }
             }
         }
@@ -182,16 +186,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (mb.enabled && !mb.onEnableSent)
-            {
-                mb.onEnableSent = true;
-                CallMessage(mb, "OnEnable", null);
-            }
-            else if (!mb.enabled && mb.onEnableSent)
-            {
-                mb.onEnableSent = false;
-                CallMessage(mb, "OnDisable", null);
-            }
+            SendEnabled(mb, mb.enabled);
         }
 
         internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
@@ -266,10 +261,9 @@ namespace UnityEngine
             else if (component != null && !(component is Transform))
             {
                 var mb = component as MonoBehaviour;
-                if (mb != null && mb.onEnableSent)
+                if (mb != null)
                 {
-                    mb.onEnableSent = false;
-                    CallMessage(mb, "OnDisable", null);
+                    SendEnabled(mb, false);
                 }
                 DestroyComponent(component);
                 component.gameObject.components.Remove(component);
