@@ -528,29 +528,11 @@ namespace UnityEngine
                     CallMessage(mb, "Start", null);
                 }
             }
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "Update", null);
-                }
-            }
+            SendToStarted("Update");
             RunInvokes();
             RunCoroutines(false);
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "LateUpdate", null);
-                }
-            }
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "OnGUI", null);
-                }
-            }
+            SendToStarted("LateUpdate");
+            SendToStarted("OnGUI");
             RunCoroutines(true);
             ProcessDestroyQueue();
             if (_pendingScene != null)
@@ -564,6 +546,18 @@ namespace UnityEngine
             {
                 SendToAll("OnApplicationQuit", null);
                 HasQuit = true;
+            }
+        }
+
+        /// <summary>Sends a frame message to each started behaviour that is active and enabled.</summary>
+        private static void SendToStarted(string message)
+        {
+            foreach (MonoBehaviour mb in LiveBehaviours())
+            {
+                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
+                {
+                    CallMessage(mb, message, null);
+                }
             }
         }
 
