@@ -170,10 +170,7 @@ namespace UnityEngine
                 }
                 else if (!now)
                 {
-                    foreach (Coroutine c in CoroutinesOf(mb))
-                    {
-                        c.stopped = true;
-                    }
+                    mb.StopAllCoroutines();
                     SendEnabled(mb, false);
                 }
             }
@@ -279,10 +276,7 @@ namespace UnityEngine
             var mb = c as MonoBehaviour;
             if (mb != null)
             {
-                foreach (Coroutine co in CoroutinesOf(mb))
-                {
-                    co.stopped = true;
-                }
+                mb.StopAllCoroutines();
                 _invokes.RemoveAll(i => i.owner == mb);
                 if (mb.awoken)
                 {
