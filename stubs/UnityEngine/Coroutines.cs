@@ -99,15 +99,9 @@ namespace UnityEngine
             get { return _done; }
         }
 
-        public event Action<AsyncOperation> completed;
-
         internal void Complete()
         {
             _done = true;
-            if (completed != null)
-            {
-                completed(this);
-            }
         }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         private static readonly Dictionary<MessageKey, MethodInfo> _methods = new Dictionary<MessageKey, MethodInfo>();
         private static string _pendingScene;
-        private static AsyncOperation _pendingSceneOperation;
         private static int _assetDepth;
         private static int _batchDepth;
         private static readonly List<Component> _batchAdded = new List<Component>();
@@ -533,7 +532,7 @@ namespace UnityEngine
             {
                 string sceneName = _pendingScene;
                 _pendingScene = null;
-                DoLoadScene(sceneName, _pendingSceneOperation);
+                DoLoadScene(sceneName);
                 ProcessDestroyQueue();
             }
             if (_quitRequested)
@@ -623,10 +622,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueScene(string sceneName, AsyncOperation operation)
+        internal static void QueueScene(string sceneName)
         {
             _pendingScene = sceneName;
-            _pendingSceneOperation = operation;
         }
 
         internal static bool HasScene(string sceneName)
@@ -634,7 +632,7 @@ namespace UnityEngine
             return _scenes.ContainsKey(sceneName);
         }
 
-        private static void DoLoadScene(string sceneName, AsyncOperation operation)
+        private static void DoLoadScene(string sceneName)
         {
             SceneManagement.Scene old = SceneManagement.SceneManager.GetActiveScene();
             foreach (GameObject root in _objects.Where(g => !g.destroyed && g.transform.parent == null && g.sceneHandle > 0).ToList())
@@ -647,10 +645,6 @@ namespace UnityEngine
                 _scenes[sceneName]();
             }
             SceneManagement.SceneManager.RaiseLoaded(old, scene);
-            if (operation != null)
-            {
-                operation.Complete();
-            }
         }
 
         /// <summary>Destroys every object and clears the loop, the clock and the scene events (tests).</summary>

@@ -87,19 +87,12 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
-            LoadSceneAsync(sceneName);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
             if (!Player.HasScene(sceneName))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
-                return null;
+                return;
             }
-            var operation = new AsyncOperation();
-            Player.QueueScene(sceneName, operation);
-            return operation;
+            Player.QueueScene(sceneName);
         }
 
         internal static void RaiseLoaded(Scene old, Scene scene)
