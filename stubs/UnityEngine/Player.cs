@@ -23,7 +23,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         private static readonly Dictionary<MessageKey, MethodInfo> _methods = new Dictionary<MessageKey, MethodInfo>();
         private static string _pendingScene;
-        private static AsyncOperation _pendingSceneOperation;
         private static int _assetDepth;
         private static int _batchDepth;
         private static readonly List<Component> _batchAdded = new List<Component>();
@@ -128,10 +127,19 @@ namespace UnityEngine
         {
             mb.awoken = true;
             CallMessage(mb, "Awake", null);
-            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy && !mb.onEnableSent)
+            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
             {
-                mb.onEnableSent = true;
-                CallMessage(mb, "OnEnable", null);
+                SendEnabled(mb, true);
+            }
+        }
+
+        /// <summary>Sends OnEnable or OnDisable, unless it was the last of the two sent.</summary>
+        private static void SendEnabled(MonoBehaviour mb, bool enabled)
+        {
+            if (mb.onEnableSent != enabled)
+            {
+                mb.onEnableSent = enabled;
+                CallMessage(mb, enabled ? "OnEnable" : "OnDisable", null);
             }
         }
 
@@ -154,23 +162,15 @@ namespace UnityEngine
                     {
                         Wake(mb);
                     }
-                    else if (mb.enabled && !mb.onEnableSent)
+                    else if (mb.enabled)
                     {
-                        mb.onEnableSent = true;
-                        CallMessage(mb, "OnEnable", null);
+                        SendEnabled(mb, true);
                     }
                 }
                 else if (!now)
                 {
-                    foreach (Coroutine c in CoroutinesOf(mb))
-                    {
-                        c.stopped = true;
-                    }
-                    if (mb.onEnableSent)
-                    {
-                        mb.onEnableSent = false;
-                        CallMessage(mb, "OnDisable", null);
-                    }
+                    mb.StopAllCoroutines();
+                    SendEnabled(mb, false);
                 }
             }
         }
@@ -182,16 +182,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (mb.enabled && !mb.onEnableSent)
-            {
-                mb.onEnableSent = true;
-                CallMessage(mb, "OnEnable", null);
-            }
-            else if (!mb.enabled && mb.onEnableSent)
-            {
-                mb.onEnableSent = false;
-                CallMessage(mb, "OnDisable", null);
-            }
+            SendEnabled(mb, mb.enabled);
         }
 
         internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
@@ -266,10 +257,9 @@ namespace UnityEngine
             else if (component != null && !(component is Transform))
             {
                 var mb = component as MonoBehaviour;
-                if (mb != null && mb.onEnableSent)
+                if (mb != null)
                 {
-                    mb.onEnableSent = false;
-                    CallMessage(mb, "OnDisable", null);
+                    SendEnabled(mb, false);
                 }
                 DestroyComponent(component);
                 component.gameObject.components.Remove(component);
@@ -285,10 +275,7 @@ namespace UnityEngine
             var mb = c as MonoBehaviour;
             if (mb != null)
             {
-                foreach (Coroutine co in CoroutinesOf(mb))
-                {
-                    co.stopped = true;
-                }
+                mb.StopAllCoroutines();
                 _invokes.RemoveAll(i => i.owner == mb);
                 if (mb.awoken)
                 {
@@ -534,42 +521,36 @@ namespace UnityEngine
                     CallMessage(mb, "Start", null);
                 }
             }
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "Update", null);
-                }
-            }
+            SendToStarted("Update");
             RunInvokes();
             RunCoroutines(false);
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "LateUpdate", null);
-                }
-            }
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, "OnGUI", null);
-                }
-            }
+            SendToStarted("LateUpdate");
+            SendToStarted("OnGUI");
             RunCoroutines(true);
             ProcessDestroyQueue();
             if (_pendingScene != null)
             {
                 string sceneName = _pendingScene;
                 _pendingScene = null;
-                DoLoadScene(sceneName, _pendingSceneOperation);
+                DoLoadScene(sceneName);
                 ProcessDestroyQueue();
             }
             if (_quitRequested)
             {
                 SendToAll("OnApplicationQuit", null);
                 HasQuit = true;
+            }
+        }
+
+        /// <summary>Sends a frame message to each started behaviour that is active and enabled.</summary>
+        private static void SendToStarted(string message)
+        {
+            foreach (MonoBehaviour mb in LiveBehaviours())
+            {
+                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
+                {
+                    CallMessage(mb, message, null);
+                }
             }
         }
 
@@ -641,10 +622,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueScene(string sceneName, AsyncOperation operation)
+        internal static void QueueScene(string sceneName)
         {
             _pendingScene = sceneName;
-            _pendingSceneOperation = operation;
         }
 
         internal static bool HasScene(string sceneName)
@@ -652,7 +632,7 @@ namespace UnityEngine
             return _scenes.ContainsKey(sceneName);
         }
 
-        private static void DoLoadScene(string sceneName, AsyncOperation operation)
+        private static void DoLoadScene(string sceneName)
         {
             SceneManagement.Scene old = SceneManagement.SceneManager.GetActiveScene();
             foreach (GameObject root in _objects.Where(g => !g.destroyed && g.transform.parent == null && g.sceneHandle > 0).ToList())
@@ -665,10 +645,6 @@ namespace UnityEngine
                 _scenes[sceneName]();
             }
             SceneManagement.SceneManager.RaiseLoaded(old, scene);
-            if (operation != null)
-            {
-                operation.Complete();
-            }
         }
 
         /// <summary>Destroys every object and clears the loop, the clock and the scene events (tests).</summary>
