@@ -29,13 +29,7 @@ namespace Assets.Scripts.Core
                 JSONObject questsArray = new JSONObject(JSONObject.Type.ARRAY);
                 foreach (StorageController.SQuest quest in chapter.Value)
                 {
-                    JSONObject questObject = new JSONObject();
-                    questObject.AddField("name", quest.Name);
-                    questObject.AddField("state", (int)quest.State);
-                    questObject.AddField("endtime", quest.EndTime);
-                    questObject.AddField("building", quest.TimedBuilding ?? string.Empty);
-                    questObject.AddField("duration", quest.DurationTotal);
-                    questsArray.Add(questObject);
+                    questsArray.Add(SaveSerializerV2.WriteQuest(quest, (int)quest.State));
                 }
                 chapterObject.AddField("quests", questsArray);
                 block.Add(chapterObject);
@@ -67,14 +61,7 @@ namespace Assets.Scripts.Core
                 for (int j = 0; j < chapter["quests"].Count; j++)
                 {
                     JSONNode quest = chapter["quests"][j];
-                    list.Add(new StorageController.SQuest
-                    {
-                        Name = quest["name"].Value,
-                        State = (Quest.State)quest["state"].AsInt,
-                        EndTime = quest["endtime"].AsInt,
-                        TimedBuilding = quest["building"].Value,
-                        DurationTotal = quest["duration"].AsInt
-                    });
+                    list.Add(SaveSerializerV2.ReadQuest(quest, (Quest.State)quest["state"].AsInt));
                 }
                 result[id] = list;
             }

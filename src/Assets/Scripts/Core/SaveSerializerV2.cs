@@ -39,13 +39,7 @@ namespace Assets.Scripts.Core
                 JSONObject questsArray = new JSONObject(JSONObject.Type.ARRAY);
                 foreach (StorageController.SQuest quest in chapter.Value)
                 {
-                    JSONObject questObject = new JSONObject();
-                    questObject.AddField("name", quest.Name);
-                    questObject.AddField("state", quest.State.ToString());
-                    questObject.AddField("endtime", quest.EndTime);
-                    questObject.AddField("building", quest.TimedBuilding ?? string.Empty);
-                    questObject.AddField("duration", quest.DurationTotal);
-                    questsArray.Add(questObject);
+                    questsArray.Add(WriteQuest(quest, quest.State.ToString()));
                 }
                 chapterObject.AddField("Quests", questsArray);
                 chapters.Add(chapterObject);
@@ -76,14 +70,7 @@ namespace Assets.Scripts.Core
                         {
                             continue;
                         }
-                        list.Add(new StorageController.SQuest
-                        {
-                            Name = quest["name"].Value,
-                            State = state,
-                            EndTime = quest["endtime"].AsInt,
-                            TimedBuilding = quest["building"].Value,
-                            DurationTotal = quest["duration"].AsInt
-                        });
+                        list.Add(ReadQuest(quest, state));
                     }
                     result[chapter["id"].Value] = list;
                 }
@@ -152,6 +139,34 @@ namespace Assets.Scripts.Core
         internal static int LastDayId
         {
             get { return _lastDayId; }
+        }
+
+        /// <summary>
+        /// A saved quest as both versions write it; they differ only in the state, which version 1
+        /// writes as its number and version 2 as its name.
+        /// </summary>
+        internal static JSONObject WriteQuest(StorageController.SQuest quest, object state)
+        {
+            JSONObject questObject = new JSONObject();
+            questObject.AddField("name", quest.Name);
+            questObject.AddField("state", state);
+            questObject.AddField("endtime", quest.EndTime);
+            questObject.AddField("building", quest.TimedBuilding ?? string.Empty);
+            questObject.AddField("duration", quest.DurationTotal);
+            return questObject;
+        }
+
+        /// <summary>A saved quest as both versions read it, with the state each has parsed.</summary>
+        internal static StorageController.SQuest ReadQuest(JSONNode quest, Quest.State state)
+        {
+            return new StorageController.SQuest
+            {
+                Name = quest["name"].Value,
+                State = state,
+                EndTime = quest["endtime"].AsInt,
+                TimedBuilding = quest["building"].Value,
+                DurationTotal = quest["duration"].AsInt
+            };
         }
 
         private static List<StorageController.SQuest> GetList(Dictionary<string, List<StorageController.SQuest>> quests, string id)
