@@ -145,7 +145,7 @@ namespace Assets.Scripts.Cutscene
             {
                 return;
             }
-            foreach (ActionBase action in _background.ToList())
+            foreach (ActionBase action in _background)
             {
                 if (action.IsRunning)
                 {

@@ -186,7 +186,7 @@ namespace Assets.Scripts.Quests
 
         private void Update()
         {
-            foreach (Quest quest in AllQuests.Values.ToList())
+            foreach (Quest quest in AllQuests.Values)
             {
                 quest.UpdateTimer();
             }
