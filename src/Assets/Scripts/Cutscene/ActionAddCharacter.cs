@@ -113,10 +113,5 @@ namespace Assets.Scripts.Cutscene
 
             return false;
         }
-
-        internal static float ReadFloat(string value)
-        {
-            return Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
-        }
     }
 }

@@ -47,5 +47,11 @@ namespace Assets.Scripts.Cutscene
         {
             return true;
         }
+
+        /// <summary>A number parameter of ReadXml, written with a dot whatever the culture.</summary>
+        protected static float ReadFloat(string value)
+        {
+            return System.Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -95,16 +95,16 @@ namespace Assets.Scripts.Cutscene
                             _characterName = value;
                             break;
                         case "x":
-                            _target.x = ActionAddCharacter.ReadFloat(value);
+                            _target.x = ReadFloat(value);
                             break;
                         case "y":
-                            _target.y = ActionAddCharacter.ReadFloat(value);
+                            _target.y = ReadFloat(value);
                             break;
                         case "z":
-                            _target.z = ActionAddCharacter.ReadFloat(value);
+                            _target.z = ReadFloat(value);
                             break;
                         case "speed":
-                            _speed = ActionAddCharacter.ReadFloat(value);
+                            _speed = ReadFloat(value);
                             break;
                         case "direction":
                             _direction = Convert.ToInt32(value);

@@ -100,7 +100,7 @@ namespace Assets.Scripts.Cutscene
                             _animationName = value;
                             break;
                         case "time":
-                            _time = ActionAddCharacter.ReadFloat(value);
+                            _time = ReadFloat(value);
                             break;
                         case "count":
                             _playCount = Convert.ToInt32(value);
