@@ -187,14 +187,13 @@ public static class FacebookActions
         ProgressData progress = MonoSingleton<StorageController>.Instance.Progress;
         int attempts = progress.InviteFriendsAttemtsCount;
         int lastLevel = progress.LastLevelWithInviteFriends;
-        if (!IsReminderDue(settings.inviteFriendsMinLevel, settings.max_display_attempts_invite_friends, settings.levels_between_invite_friends, attempts, lastLevel))
+        GameReminders.CheckForReminder(settings.inviteFriendsMinLevel, settings.max_display_attempts_invite_friends, settings.levels_between_invite_friends, ref attempts, ref lastLevel, () =>
         {
-            return;
-        }
-        progress.InviteFriendsAttemtsCount = attempts + 1;
-        progress.LastLevelWithInviteFriends = progress.Match3Level;
-        MonoSingleton<StorageController>.Instance.SaveAll(false);
-        InviteFriends();
+            progress.InviteFriendsAttemtsCount = attempts;
+            progress.LastLevelWithInviteFriends = lastLevel;
+            MonoSingleton<StorageController>.Instance.SaveAll(false);
+            InviteFriends();
+        });
     }
 
     /// <summary>
@@ -211,37 +210,22 @@ public static class FacebookActions
         ProgressData progress = MonoSingleton<StorageController>.Instance.Progress;
         int attempts = progress.FacebookReminderAttemtsCount;
         int lastLevel = progress.LastLevelWithFacebookReminder;
-        if (!IsReminderDue(settings.facebook_reminder_min_level, settings.max_display_attempts_facebook_reminder, settings.levels_between_facebook_reminder, attempts, lastLevel))
+        GameReminders.CheckForReminder(settings.facebook_reminder_min_level, settings.max_display_attempts_facebook_reminder, settings.levels_between_facebook_reminder, ref attempts, ref lastLevel, () =>
         {
-            return;
-        }
-        progress.FacebookReminderAttemtsCount = attempts + 1;
-        progress.LastLevelWithFacebookReminder = progress.Match3Level;
-        MonoSingleton<StorageController>.Instance.SaveAll(false);
+            progress.FacebookReminderAttemtsCount = attempts;
+            progress.LastLevelWithFacebookReminder = lastLevel;
+            MonoSingleton<StorageController>.Instance.SaveAll(false);
 
-        UIBaseWindow reminder = UIMainController.Instance.GetWindow("FacebookReminder");
-        if (reminder != null)
-        {
-            reminder.OpenWindow();
-        }
-        else
-        {
-            Debug.LogWarning("No FacebookReminder window");
-        }
-    }
-
-    /// <summary>
-    /// The rule of GameReminders: due at the minimum level, or above it once levelsBetween levels
-    /// have passed since the last one, while attempts stay under maxAttempts (0: no limit).
-    /// </summary>
-    private static bool IsReminderDue(int minLevel, int maxAttempts, int levelsBetween, int attempts, int lastLevel)
-    {
-        int currentLevel = MonoSingleton<StorageController>.Instance.Progress.Match3Level;
-        if (currentLevel != minLevel && (currentLevel <= minLevel || currentLevel < lastLevel + levelsBetween))
-        {
-            return false;
-        }
-        return maxAttempts == 0 || attempts < maxAttempts;
+            UIBaseWindow reminder = UIMainController.Instance.GetWindow("FacebookReminder");
+            if (reminder != null)
+            {
+                reminder.OpenWindow();
+            }
+            else
+            {
+                Debug.LogWarning("No FacebookReminder window");
+            }
+        });
     }
 
     private static void LoginToFb(FbLoginRewardedType rewardedType)

@@ -54,7 +54,7 @@ public static class GameReminders
         CheckForReminder(followUsMinLevel, followUsMaxAttempts, followUsLevelsBetween, ref followUsAttempts, ref lastLevelWithFollowUs, onSuccessReminder);
     }
 
-    private static void CheckForReminder(int minLevel, int maxAttempts, int levelsBetween, ref int attempts, ref int lastLevel, Action callBack)
+    internal static void CheckForReminder(int minLevel, int maxAttempts, int levelsBetween, ref int attempts, ref int lastLevel, Action callBack)
     {
         int currentLevel = MonoSingleton<StorageController>.Instance.Progress.Match3Level;
 
