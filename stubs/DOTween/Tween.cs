@@ -251,8 +251,6 @@ namespace DG.Tweening
         {
             public float at;
             public Tween tween;
-            public TweenCallback callback;
-            public bool fired;
         }
 
         private readonly List<Part> _parts = new List<Part>();
@@ -292,7 +290,11 @@ namespace DG.Tweening
 
         public Sequence PrependInterval(float interval)
         {
-            Shift(interval);
+            foreach (Part p in _parts)
+            {
+                p.at += interval;
+            }
+            duration += interval;
             return this;
         }
 
@@ -312,15 +314,6 @@ namespace DG.Tweening
             return true;
         }
 
-        private void Shift(float by)
-        {
-            foreach (Part p in _parts)
-            {
-                p.at += by;
-            }
-            duration += by;
-        }
-
         internal override void Body(float t)
         {
             foreach (Part p in _parts.OrderBy(p => p.at).ToList())
@@ -329,15 +322,7 @@ namespace DG.Tweening
                 {
                     return;
                 }
-                if (p.tween != null)
-                {
-                    p.tween.Goto(t - p.at);
-                }
-                else if (!p.fired && t + Epsilon >= p.at)
-                {
-                    p.fired = true;
-                    Call(p.callback);
-                }
+                p.tween.Goto(t - p.at);
             }
         }
 
@@ -345,17 +330,13 @@ namespace DG.Tweening
         {
             foreach (Part p in _parts)
             {
-                p.fired = false;
-                if (p.tween != null)
-                {
-                    p.tween.ResetState();
-                }
+                p.tween.ResetState();
             }
         }
 
         internal override void Killed()
         {
-            foreach (Part p in _parts.Where(p => p.tween != null))
+            foreach (Part p in _parts)
             {
                 p.tween.Kill();
             }
