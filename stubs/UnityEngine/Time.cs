@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -14,14 +12,12 @@ namespace UnityEngine
         {
             deltaTime = step * timeScale;
             time += deltaTime;
-            unscaledTime += step;
-            realtimeSinceStartup += step;
             frameCount++;
         }
 
         internal static void ResetClock()
         {
-            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
+            time = deltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
         }
