@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            WebRequests.Send(url, postData, headers, (status, data, responseHeaders, error) =>
+            WebRequests.Send(url, postData, headers, (data, error) =>
             {
                 lock (_lock)
                 {

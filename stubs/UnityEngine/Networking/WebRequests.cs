@@ -44,7 +44,7 @@ namespace UnityEngine.Networking
             return builder.Uri;
         }
 
-        internal static void Send(string url, byte[] body, Dictionary<string, string> headers, Action<int, byte[], Dictionary<string, string>, string> done)
+        internal static void Send(string url, byte[] body, Dictionary<string, string> headers, Action<byte[], string> done)
         {
             Interlocked.Increment(ref _pending);
             Task.Run(async () =>
@@ -70,18 +70,13 @@ namespace UnityEngine.Networking
                     using (HttpResponseMessage response = await _client.SendAsync(request))
                     {
                         byte[] data = await response.Content.ReadAsByteArrayAsync();
-                        var responseHeaders = new Dictionary<string, string>();
-                        foreach (var h in response.Headers)
-                        {
-                            responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                        }
                         string error = response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase;
-                        done((int)response.StatusCode, data, responseHeaders, error);
+                        done(data, error);
                     }
                 }
                 catch (Exception e)
                 {
-                    done(0, new byte[0], new Dictionary<string, string>(), e.Message);
+                    done(new byte[0], e.Message);
                 }
                 finally
                 {
