@@ -165,16 +165,7 @@ namespace Facebook.Unity
             {
                 raw = "{\"data\":[]}";
             }
-            Result result;
-            try
-            {
-                result = new Result(raw);
-            }
-            catch (JsonException e)
-            {
-                result = new Result(null) { Error = "Graph answer is not JSON: " + e.Message };
-            }
-            callback(result);
+            callback(new Result(raw));
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
