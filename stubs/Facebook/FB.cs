@@ -115,11 +115,6 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            LogIn(permissions, callback);
-        }
-
-        private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
-        {
             List<string> granted = (permissions ?? new string[0]).ToList();
             AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId);
             Debug.Log("FB: local user signed in");
