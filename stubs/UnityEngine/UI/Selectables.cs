@@ -198,8 +198,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : MonoBehaviour
     {
-        [SerializeField]
-        private RectTransform m_Content;
         private Vector2 m_NormalizedPosition;
 
         public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { m_NormalizedPosition.x = value; } }
