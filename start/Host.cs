@@ -44,11 +44,12 @@ namespace Start
             var serverUrl = new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl);
             string portSetting = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
             int port = string.IsNullOrEmpty(portSetting) ? serverUrl.Port : int.Parse(portSetting);
+            string dataFolder = serverDataPath ?? DefaultServerDataPath();
             if (Server == null)
             {
-                Server = new LoopbackServer(port, serverDataPath ?? DefaultServerDataPath());
+                Server = new LoopbackServer(port, dataFolder);
             }
-            Server.DataFolder = serverDataPath ?? DefaultServerDataPath();
+            Server.DataFolder = dataFolder;
             Server.Clear();
             WebRequests.HostMap[serverUrl.Host + ":" + serverUrl.Port] = "127.0.0.1:" + port;
             foreach (string host in MappedHosts)
