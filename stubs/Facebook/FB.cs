@@ -115,11 +115,6 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            LogIn(permissions, callback);
-        }
-
-        private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
-        {
             List<string> granted = (permissions ?? new string[0]).ToList();
             AccessToken.CurrentAccessToken = new AccessToken(LocalToken, LocalUserId);
             Debug.Log("FB: local user signed in");
@@ -165,16 +160,7 @@ namespace Facebook.Unity
             {
                 raw = "{\"data\":[]}";
             }
-            Result result;
-            try
-            {
-                result = new Result(raw);
-            }
-            catch (JsonException e)
-            {
-                result = new Result(null) { Error = "Graph answer is not JSON: " + e.Message };
-            }
-            callback(result);
+            callback(new Result(raw));
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
