@@ -4,22 +4,15 @@
  * selects or deselects it). Play starts the level through SceneLoader; closing brings the garden
  * HUD back.
  */
-using System.Collections.Generic;
 using Match3Engine;
-using Match3Engine.Scripts;
 using TMPro;
-using UnityEngine;
 using UnityEngine.UI;
 
-public class UIMatch3TaskWindow : UIBaseWindow
+public class UIMatch3TaskWindow : UITaskPanelWindow
 {
     public TMP_Text levelText;
-    public Transform tasksContainer;
-    public UIMatch3TaskElement taskElementPrefab;
     public Button playButton;
     public Button closeButton;
-
-    private readonly List<UIMatch3TaskElement> _elements = new List<UIMatch3TaskElement>();
 
     protected override void CreateWindow()
     {
@@ -33,7 +26,7 @@ public class UIMatch3TaskWindow : UIBaseWindow
         base.OpenWindow();
         int level = GameController.Instance.GetMatch3Level();
         levelText.text = level.ToString();
-        FillTasks(LevelLoadController.GetLevelTasks(level), tasksContainer, taskElementPrefab, _elements);
+        SetData(LevelLoadController.GetLevelTasks(level));
 
         // A booster unlocked by the last level shows its tutorial over this window once.
         foreach (BoosterType type in System.Enum.GetValues(typeof(BoosterType)))
@@ -100,31 +93,6 @@ public class UIMatch3TaskWindow : UIBaseWindow
         else
         {
             game.SelectBooster(boosterType);
-        }
-    }
-
-    /// <summary>One row per goal (its text and the number needed) under container, replacing the rows of elements.</summary>
-    public static void FillTasks(Dictionary<string, KeyValuePair<int, int>> tasks, Transform container, UIMatch3TaskElement prefab, List<UIMatch3TaskElement> elements)
-    {
-        foreach (UIMatch3TaskElement e in elements)
-        {
-            if (e != null)
-            {
-                Destroy(e.gameObject);
-            }
-        }
-        elements.Clear();
-        if (tasks == null)
-        {
-            return;
-        }
-        foreach (KeyValuePair<string, KeyValuePair<int, int>> task in tasks)
-        {
-            UIMatch3TaskElement element = Instantiate(prefab, container, false);
-            element.gameObject.SetActive(true);
-            string text = task.Value.Value > 0 ? task.Key + " " + task.Value.Value : task.Key;
-            element.SetTask(task.Value.Key.ToString(), text);
-            elements.Add(element);
         }
     }
 }

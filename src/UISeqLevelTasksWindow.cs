@@ -2,21 +2,14 @@
  * The goals window between the levels of a run (LevelLoadController's sequence mode): it shows the
  * place in the run and the goals of the level to play; Play builds that level and shows the board.
  */
-using System.Collections.Generic;
 using Match3Engine;
-using Match3Engine.Scripts;
 using TMPro;
-using UnityEngine;
 using UnityEngine.UI;
 
-public class UISeqLevelTasksWindow : UIBaseWindow
+public class UISeqLevelTasksWindow : UITaskPanelWindow
 {
     public TMP_Text sequenceText;
-    public Transform tasksContainer;
-    public UIMatch3TaskElement taskElementPrefab;
     public Button playButton;
-
-    private readonly List<UIMatch3TaskElement> _elements = new List<UIMatch3TaskElement>();
 
     protected override void CreateWindow()
     {
@@ -28,7 +21,7 @@ public class UISeqLevelTasksWindow : UIBaseWindow
     {
         base.OpenWindow();
         sequenceText.text = LevelLoadController.CurrSequenceNum + "/" + LevelLoadController.CurrSequenceLength;
-        UIMatch3TaskWindow.FillTasks(LevelLoadController.GetCurrLevelTasks(), tasksContainer, taskElementPrefab, _elements);
+        SetData(LevelLoadController.GetCurrLevelTasks());
     }
 
     public void OnPlayButtonClick()
