@@ -36,8 +36,7 @@ public class UIWardrobeContainer : UIContainerWithPool<UILockedObject, BaseLocke
         {
             return;
         }
-        string characterName = string.IsNullOrEmpty(skin.CharacterName) ? "Alice" : skin.CharacterName;
-        GameController.Instance.ChangeCharacterSkin(characterName, skin.Id);
+        GameController.Instance.ChangeCharacterSkin(skin.CharacterName, skin.Id);
         currentCharacterSkin = skin;
         UpdateContainer();
 
