@@ -21,11 +21,12 @@ public class UIMoreLivesPopUp : UIPopupWindow
 
     public void OnBuyButtonClick()
     {
-        if (GameController.Instance.TrySpendCoins(GetRefillPrice()))
+        int price = GetRefillPrice();
+        if (GameController.Instance.TrySpendCoins(price))
         {
             if (AnalyticsController.HasInstance)
             {
-                AnalyticsController.Instance.TrackLivesRefillForCoins(GetRefillPrice());
+                AnalyticsController.Instance.TrackLivesRefillForCoins(price);
             }
             GameController.Instance.RefillHearts();
             CloseWindow(new PopupCallbackParameters { CallbackType = PopupCallbackType.Accepted });
