@@ -121,7 +121,6 @@ public class UIMainController : MonoSingleton<UIMainController>
             Debug.LogWarning("UIMainController: no quit popup under the UI root");
             return;
         }
-        popup.EnsureCreated();
         popup.OpenPopup(null);
     }
 
