@@ -49,13 +49,7 @@ namespace Match3Engine
                 int need = task.Value;
                 if (task.Key == Constants.COLLECT_HONEY_ID && need == 0)
                 {
-                    foreach (Chip c in FieldAssistant.main.allChips)
-                    {
-                        if (c.GetComponent<Honey>() != null)
-                        {
-                            need++;
-                        }
-                    }
+                    need = CountOnField<Honey>();
                 }
                 _targets.Add(new CollectTarget { id = task.Key, need = need });
             }

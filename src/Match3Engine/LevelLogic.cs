@@ -165,14 +165,7 @@ namespace Match3Engine
             {
                 return;
             }
-            int onField = 0;
-            foreach (Chip c in FieldAssistant.main.allChips)
-            {
-                if (c.GetComponent<Lizard>() != null)
-                {
-                    onField++;
-                }
-            }
+            int onField = CountOnField<Lizard>();
             int due = _movesMade < o.bornMovesCount ? 0 : 1 + (o.rebornMovesCount > 0 ? (_movesMade - o.bornMovesCount) / o.rebornMovesCount : 0);
             int max = o.maxOnField > 0 ? o.maxOnField : 1;
             while (_lizardsSpawned < due && onField < max)
@@ -208,7 +201,8 @@ namespace Match3Engine
             FieldAssistant.main.GetNewSimpleChip(slot, ChipSet.GetRandomChipId());
         }
 
-        private static int CountOnField<T>() where T : ChipBehaviour
+        /// <summary>The chips on the board that are pieces of that kind.</summary>
+        protected static int CountOnField<T>() where T : ChipBehaviour
         {
             int n = 0;
             foreach (Chip c in FieldAssistant.main.allChips)
