@@ -75,10 +75,21 @@ namespace Match3Engine
             Destroy(gameObject);
         }
 
-        protected virtual ParticleEffectBase CrushEffect()
+        /// <summary>An effect from the block's crush pool, or from the plain block pool while that one is not made.</summary>
+        private ParticleEffectBase CrushEffect()
         {
-            UnityPool<ParticleEffectBase> pool = PoolManager.Instance != null ? PoolManager.Instance.BlockCrushEffect_Pool : null;
+            PoolManager pools = PoolManager.Instance;
+            if (pools == null)
+            {
+                return null;
+            }
+            UnityPool<ParticleEffectBase> pool = CrushEffectPool(pools) ?? pools.BlockCrushEffect_Pool;
             return pool != null ? pool.GetObject() : null;
+        }
+
+        protected virtual UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
+        {
+            return pools.BlockCrushEffect_Pool;
         }
     }
 }

@@ -5,13 +5,9 @@ namespace Match3Engine
 {
     public class Bottle : Block
     {
-        protected override ParticleEffectBase CrushEffect()
+        protected override UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
         {
-            if (PoolManager.Instance != null && PoolManager.Instance.BottleCrushEffect_Pool != null)
-            {
-                return PoolManager.Instance.BottleCrushEffect_Pool.GetObject();
-            }
-            return base.CrushEffect();
+            return pools.BottleCrushEffect_Pool;
         }
     }
 }

@@ -41,13 +41,9 @@ namespace Match3Engine
             }
         }
 
-        protected override ParticleEffectBase CrushEffect()
+        protected override UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
         {
-            if (color >= 0 && PoolManager.Instance != null && PoolManager.Instance.ColorBoxCrushEffect_Pool != null)
-            {
-                return PoolManager.Instance.ColorBoxCrushEffect_Pool.GetObject();
-            }
-            return base.CrushEffect();
+            return color >= 0 ? pools.ColorBoxCrushEffect_Pool : base.CrushEffectPool(pools);
         }
     }
 }

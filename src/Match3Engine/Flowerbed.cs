@@ -5,13 +5,9 @@ namespace Match3Engine
 {
     public class Flowerbed : Block
     {
-        protected override ParticleEffectBase CrushEffect()
+        protected override UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
         {
-            if (PoolManager.Instance != null && PoolManager.Instance.SoilCrushEffect_Pool != null)
-            {
-                return PoolManager.Instance.SoilCrushEffect_Pool.GetObject();
-            }
-            return base.CrushEffect();
+            return pools.SoilCrushEffect_Pool;
         }
     }
 }

@@ -11,13 +11,9 @@ namespace Match3Engine
             get { return true; }
         }
 
-        protected override ParticleEffectBase CrushEffect()
+        protected override UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
         {
-            if (PoolManager.Instance != null && PoolManager.Instance.LockCrushEffect_Pool != null)
-            {
-                return PoolManager.Instance.LockCrushEffect_Pool.GetObject();
-            }
-            return base.CrushEffect();
+            return pools.LockCrushEffect_Pool;
         }
     }
 }

@@ -6,13 +6,9 @@ namespace Match3Engine
 {
     public class Stone : Block
     {
-        protected override ParticleEffectBase CrushEffect()
+        protected override UnityPool<ParticleEffectBase> CrushEffectPool(PoolManager pools)
         {
-            if (PoolManager.Instance != null && PoolManager.Instance.StoneCrushEffect_Pool != null)
-            {
-                return PoolManager.Instance.StoneCrushEffect_Pool.GetObject();
-            }
-            return base.CrushEffect();
+            return pools.StoneCrushEffect_Pool;
         }
     }
 }
