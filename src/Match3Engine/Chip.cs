@@ -125,15 +125,7 @@ namespace Match3Engine
                     return;
                 }
             }
-            ParentRemove();
-            if (b != null)
-            {
-                b.Despawn();
-            }
-            else
-            {
-                Destroy(gameObject);
-            }
+            HideChip();
         }
 
         private static bool HasMethod(ChipBehaviour b, string name)
