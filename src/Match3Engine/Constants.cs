@@ -17,8 +17,6 @@ namespace Match3Engine
         public const int COLLECT_LIZARD_ID = 15;
         public const int COLLECT_HONEY_ID = 16;
         public const int COLLECT_BLOCK_ID = 17;
-        /// <summary>A bomb of radius r reports 21 + r, the same id its chip carries.</summary>
-        public const int COLLECT_BOMB_ID = 21;
 
         public static readonly string[] BombCrushSounds = { "BombCrush0", "BombCrush1", "BombCrush2", "BombCrush3" };
 

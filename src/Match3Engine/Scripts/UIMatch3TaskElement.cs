@@ -12,12 +12,8 @@ namespace Match3Engine.Scripts
         public Image icon;
         public TMP_Text text;
 
-        [System.NonSerialized]
-        public string taskId;
-
         public void SetTask(string taskId, string text)
         {
-            this.taskId = taskId;
             this.text.text = text;
             icon.sprite = Resources.Load<Sprite>("UI/Match3/Tasks/" + taskId);
         }
