@@ -11,6 +11,17 @@ public sealed class GameRun : IDisposable
 
     public GameRun(string scene = "GameStart", string serverData = null)
     {
+        Launch(scene, serverData);
+    }
+
+    /// <summary>The next start of the game on the same save folder, as a new process.</summary>
+    public void Restart()
+    {
+        Launch("GameStart", null);
+    }
+
+    private void Launch(string scene, string serverData)
+    {
         NewProcess();
         Host.Setup(SaveFolder, serverData);
         SceneManager.LoadScene(scene);
@@ -23,7 +34,7 @@ public sealed class GameRun : IDisposable
     /// save still on its way to the server has landed. The random sequence starts from one seed, so
     /// that a run's boards repeat.
     /// </summary>
-    public static void NewProcess()
+    private static void NewProcess()
     {
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
         System.Threading.SpinWait.SpinUntil(() => UnityEngine.Networking.WebRequests.Pending == 0, 5000);

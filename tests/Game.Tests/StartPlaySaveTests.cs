@@ -34,15 +34,6 @@ public class StartPlaySaveTests
         return run;
     }
 
-    /// <summary>The next start on the same save folder.</summary>
-    private static void Restart(GameRun run)
-    {
-        GameRun.NewProcess();
-        Host.Setup(run.SaveFolder);
-        SceneManager.LoadScene("GameStart");
-        Player.Step();
-    }
-
     private static bool Scene(string name) => SceneManager.GetActiveScene().name == name;
 
     private static bool InGarden() => Scene("GardenScene") && GameController.HasInstance && G.Ads != null;
@@ -141,11 +132,11 @@ public class StartPlaySaveTests
             Assert.False(run.RunUntil(InGarden, 300));
             Assert.True(Scene("GameStart"));
 
-            Restart(run);
+            run.Restart();
             Play();
             G.AddRewardCoins(40);
 
-            Restart(run);
+            run.Restart();
             ServerOffline();
             Play();
             Assert.Equal(40, G.GetCoins());
@@ -349,7 +340,7 @@ public class StartPlaySaveTests
             Assert.True(QuestSystem.Instance.AllQuests["plant_flowers"].TryStart());
             S.SaveAll();
 
-            Restart(run);
+            run.Restart();
             Play();
             Quest quest = QuestSystem.Instance.AllQuests["plant_flowers"];
             Assert.Equal(Quest.State.Building, quest.Status);

@@ -45,10 +45,7 @@ public class WorldTests
         _quitting = true;
         Player.Reset();
         _quitting = false;
-        GameRun.NewProcess();
-        Host.Setup(run.SaveFolder);
-        SceneManager.LoadScene("GameStart");
-        Player.Step();
+        run.Restart();
         Play(run);
     }
 
