@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using Assets.Scripts.Core;
 using Facebook.Unity;
@@ -297,17 +296,10 @@ public class EconomyTests
             Assert.Equal(2, Progress.FacebookReminderAttemtsCount);
 
             FB.LogInWithReadPermissions();
-            try
-            {
-                Progress.Match3Level = 30;
-                Game.CheckForLevelCompletedReminders();
-                Assert.Equal(1, Progress.InviteFriendsAttemtsCount);
-                Assert.Equal(2, Progress.FacebookReminderAttemtsCount);
-            }
-            finally
-            {
-                FB.LogOut();
-            }
+            Progress.Match3Level = 30;
+            Game.CheckForLevelCompletedReminders();
+            Assert.Equal(1, Progress.InviteFriendsAttemtsCount);
+            Assert.Equal(2, Progress.FacebookReminderAttemtsCount);
         }
     }
 

@@ -1,26 +1,13 @@
-using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Assets.Scripts.Core;
 using Start;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The window system, the language switch, the garden HUD, the small windows and the debug widgets (J39-J41, J44, J45).</summary>
 public class InterfaceTests
 {
-    /// <summary>
-    /// A run as a fresh process starts it: one test process hosts many runs, and the game's statics
-    /// (the cached local save, the login handlers of earlier runs' controllers, a save still on its
-    /// way to the server) would carry over.
-    /// </summary>
-    private static GameRun NewRun()
-    {
-        return new GameRun();
-    }
-
     /// <summary>Plays from the start screen into the garden, as the Start button does.</summary>
     private static UIMainController EnterGarden(GameRun run)
     {
@@ -40,7 +27,7 @@ public class InterfaceTests
     [Fact]
     public void PopupsReportHowTheyClosedAndTheBackKeyGoesToTheTopWindow()
     {
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
             UIMainController ui = EnterGarden(run);
             var game = ui.GetWindow<UIGameWindow>("GameUI");
@@ -85,7 +72,7 @@ public class InterfaceTests
     [Fact]
     public void TheLanguageToggleRelabelsTheGardenAndPluralsFollowTheLanguage()
     {
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
             try
             {
@@ -127,7 +114,7 @@ public class InterfaceTests
     [Fact]
     public void TheGardenHudCountsAndItsButtonsOpenTheirWindows()
     {
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
             UIMainController ui = EnterGarden(run);
             var game = ui.GetWindow<UIGameWindow>("GameUI");
@@ -175,7 +162,7 @@ public class InterfaceTests
     [Fact]
     public void SmallWindowsOpenAndTheMatch3BackKeyLeavesTheLevel()
     {
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
             UIMainController ui = EnterGarden(run);
             UIBaseWindow wait = ui.GetWindow("WaitBackground");
@@ -216,22 +203,15 @@ public class InterfaceTests
     [Fact]
     public void TheFacebookBackdropCoversTheLoginAndClosesOnItsResult()
     {
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
-            try
-            {
-                Player.RunFrames(5);
-                UIBaseWindow backdrop = UIMainController.Instance.GetWindow("BackForFb");
-                SceneLoader.Instance.StartFacebook();
-                Assert.True(run.RunUntil(() => backdrop.IsWindowVisible()));
-                Assert.False(Facebook.Unity.FB.IsLoggedIn);
-                Assert.True(run.RunUntil(() => !backdrop.IsWindowVisible()));
-                Assert.True(Facebook.Unity.FB.IsLoggedIn);
-            }
-            finally
-            {
-                Facebook.Unity.FB.LogOut();
-            }
+            Player.RunFrames(5);
+            UIBaseWindow backdrop = UIMainController.Instance.GetWindow("BackForFb");
+            SceneLoader.Instance.StartFacebook();
+            Assert.True(run.RunUntil(() => backdrop.IsWindowVisible()));
+            Assert.False(Facebook.Unity.FB.IsLoggedIn);
+            Assert.True(run.RunUntil(() => !backdrop.IsWindowVisible()));
+            Assert.True(Facebook.Unity.FB.IsLoggedIn);
         }
     }
 
@@ -239,7 +219,7 @@ public class InterfaceTests
     public void TheFpsCounterShowsInDebugModeAndDebugRowsFollowTheirValues()
     {
         GeneralSettings settings = ResourceManager.GetGeneralSettings();
-        using (GameRun run = NewRun())
+        using (GameRun run = new GameRun())
         {
             try
             {

@@ -1,12 +1,9 @@
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Core;
 using Assets.Scripts.Cutscene;
 using Assets.Scripts.Quests;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using Area730.Notifications;
 using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
@@ -172,7 +171,6 @@ public class StartPlaySaveTests
         finally
         {
             Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", null);
-            Facebook.Unity.FB.LogOut();
         }
     }
 

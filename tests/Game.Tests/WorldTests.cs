@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Assets.Scripts.Core;
 using Assets.Scripts.Cutscene;
 using CharacterSystem;
@@ -13,12 +12,6 @@ public class WorldTests
 {
     private readonly List<string> _errors = new List<string>();
     private bool _quitting;
-
-    /// <summary>A new run as a new process of the game: the storage singleton is made again.</summary>
-    private static GameRun NewRun()
-    {
-        return new GameRun();
-    }
 
     /// <summary>Presses Play and runs until the garden and its location are in place.</summary>
     private void Play(GameRun run)
@@ -69,7 +62,7 @@ public class WorldTests
     [Fact]
     public void J24_AliceIsPlacedIdlesFromHerActionFilesWalksTheWaypointsAndIsSpawnedFromTheSave()
     {
-        using (var run = NewRun())
+        using (var run = new GameRun())
         {
             Play(run);
             BaseCharacter alice = GameController.Instance.GetCharacterByName("Alice");
@@ -110,7 +103,7 @@ public class WorldTests
     [Fact]
     public void J25_TheMagicBoxWardrobePutsUnlockedSkinsOnAliceAndKeepsThemAcrossASave()
     {
-        using (var run = NewRun())
+        using (var run = new GameRun())
         {
             Play(run);
             BaseCharacter alice = GameController.Instance.GetCharacterByName("Alice");
@@ -152,7 +145,7 @@ public class WorldTests
     [Fact]
     public void J26_AnAnimalRewardBringsThePetWhichIsFedFromItsIconAndTileAndGivesItsRewardThroughThePopup()
     {
-        using (var run = NewRun())
+        using (var run = new GameRun())
         {
             Play(run);
             new AnimalReward("Cat").ReceiveReward();
@@ -223,7 +216,7 @@ public class WorldTests
     [Fact]
     public void J27_BuildingsStepAndAreCustomizedForCoinsOrFreeOnTheLocationFromItsBundle()
     {
-        using (var run = NewRun())
+        using (var run = new GameRun())
         {
             Play(run);
             LocationController locations = GameController.Instance.Locations;
