@@ -29,13 +29,7 @@ public class EconomyTests
             File.WriteAllText(Path.Combine(run.SaveFolder, "data.json"), save);
         }
         Start.Taps.Apply("SceneLoader StartGame");
-        Assert.True(run.RunUntil(GardenReady));
-    }
-
-    private static bool GardenReady()
-    {
-        return SceneManager.GetActiveScene().name == "GardenScene" && GameController.HasInstance && Game.GameStarted
-            && !UIMainController.Instance.GetWindow("SceneLoadingScreen").IsWindowVisible();
+        Assert.True(run.RunUntil(GameRun.GardenReady));
     }
 
     private static string SaveAndRead(GameRun run)
@@ -274,7 +268,7 @@ public class EconomyTests
             Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene"));
             Game.CompleteMatch3Level(1, 0);
             SceneLoader.Instance.LoadGarden();
-            Assert.True(run.RunUntil(GardenReady));
+            Assert.True(run.RunUntil(GameRun.GardenReady));
 
             Assert.True(Window<UIBaseWindow>("FacebookReminder").IsWindowOpen());
             Assert.Equal(1, Progress.FacebookReminderAttemtsCount);
@@ -326,7 +320,7 @@ public class EconomyTests
 
             Game.Match3LevelStarted(true);
             Game.QuitMatch3Level();
-            Assert.True(run.RunUntil(GardenReady));
+            Assert.True(run.RunUntil(GameRun.GardenReady));
             Assert.False(GlobalStorageController.Instance.LocalStorage.CachedUserProgress["Progress"]["Match3LevelStarted"].AsBool);
 
             // A level left unfinished when the game closed costs a heart at the next start.

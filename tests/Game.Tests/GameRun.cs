@@ -45,6 +45,13 @@ public sealed class GameRun : IDisposable
         UnityEngine.Random.InitState(1);
     }
 
+    /// <summary>The garden is up once its loading screen (which waits on the loopback server) is gone.</summary>
+    public static bool GardenReady()
+    {
+        return SceneManager.GetActiveScene().name == "GardenScene" && GameController.HasInstance && GameController.Instance.GameStarted
+            && !UIMainController.Instance.GetWindow("SceneLoadingScreen").IsWindowVisible();
+    }
+
     public bool RunUntil(Func<bool> condition, int maxFrames = 3000)
     {
         return Player.RunUntil(condition, maxFrames);

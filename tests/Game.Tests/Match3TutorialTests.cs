@@ -3,7 +3,6 @@ using System.Linq;
 using Assets.Scripts.Core;
 using Match3Engine;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using SimpleJSON;
 using Xunit;
 
@@ -25,13 +24,6 @@ public class Match3TutorialTests
     {
         JSONNode fues = GlobalStorageController.Instance.LocalStorage.GetLocalSaves()["ScheduledFUEs"];
         return Enumerable.Range(0, fues.Count).Any(i => fues[i]["name"].Value == key);
-    }
-
-    /// <summary>The garden is up once its loading screen (which waits on the loopback server) is gone.</summary>
-    private static bool GardenReady()
-    {
-        System.Threading.Thread.Sleep(1);
-        return SceneManager.GetActiveScene().name == "GardenScene" && GameController.Instance.GameStarted && !UIMainController.Instance.GetWindow("SceneLoadingScreen").IsWindowVisible();
     }
 
     private static void Tap(Slot s)
@@ -174,7 +166,7 @@ public class Match3TutorialTests
             FUEController fue = GameController.Instance.FUE;
             foreach ((int level, int next) in Chain)
             {
-                Assert.True(run.RunUntil(GardenReady));
+                Assert.True(run.RunUntil(GameRun.GardenReady));
                 StorageController.Instance.Progress.Match3Level = level;
                 GameController.Instance.RefillHearts();
                 if (level == 95 || level == 557)
@@ -195,7 +187,7 @@ public class Match3TutorialTests
                 // Levels 2, 29 and 31 save with SaveAll(), which waits until the player is out of the match-3 scene.
                 Assert.True(saved() == (level != 2 && level != 29 && level != 31), "save of level " + level);
                 Start.Taps.Apply("UIRoot/Match3UI/SettingsPanel OnButtonCloseMatch3Click");
-                Assert.True(run.RunUntil(GardenReady));
+                Assert.True(run.RunUntil(GameRun.GardenReady));
                 Assert.True(saved(), "save of level " + level);
             }
             Assert.Empty(errors);
