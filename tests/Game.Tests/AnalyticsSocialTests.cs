@@ -19,8 +19,7 @@ public class AnalyticsSocialTests
     internal static void ToGarden(GameRun run, string tap = "SceneLoader StartGame")
     {
         Player.RunFrames(3);
-        Taps.Apply(tap);
-        Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
+        run.StartGame(tap);
     }
 
     internal static bool Sent(string start, string text = "")

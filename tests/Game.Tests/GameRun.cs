@@ -3,6 +3,7 @@ using System.IO;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 /// <summary>Runs the game as the start program joins it, in a fresh save folder.</summary>
 public sealed class GameRun : IDisposable
@@ -43,6 +44,13 @@ public sealed class GameRun : IDisposable
         typeof(FacebookActions).GetField("OnFbLogin", flags).SetValue(null, null);
         Facebook.Unity.FB.LogOut();
         UnityEngine.Random.InitState(1);
+    }
+
+    /// <summary>Presses Play on the start screen (or the start button this tap names) and runs until the game has started.</summary>
+    public void StartGame(string tap = "SceneLoader StartGame")
+    {
+        Taps.Apply(tap);
+        Assert.True(RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
     }
 
     /// <summary>The garden is up once its loading screen (which waits on the loopback server) is gone.</summary>

@@ -12,8 +12,7 @@ public class Match3Tests
     private static GameRun Garden(int level)
     {
         var run = new GameRun();
-        SceneLoader.Instance.StartGame();
-        Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
+        run.StartGame();
         StorageController.Instance.Progress.Match3Level = level;
         StorageController.Instance.Progress.ScheduledFUEs.AddRange(new[] { "match3_fue", "match3_fue_v2" });
         return run;

@@ -161,8 +161,7 @@ public class Match3TutorialTests
         {
             var errors = new List<string>();
             Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + stack); };
-            SceneLoader.Instance.StartGame();
-            Assert.True(run.RunUntil(() => GameController.Instance != null && GameController.Instance.GameStarted, 5000));
+            run.StartGame();
             FUEController fue = GameController.Instance.FUE;
             foreach ((int level, int next) in Chain)
             {
