@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using Area730.Notifications;
 using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
@@ -32,15 +31,6 @@ public class StartPlaySaveTests
             WriteSave(run.SaveFolder, save);
         }
         return run;
-    }
-
-    /// <summary>The next start on the same save folder.</summary>
-    private static void Restart(GameRun run)
-    {
-        GameRun.NewProcess();
-        Host.Setup(run.SaveFolder);
-        SceneManager.LoadScene("GameStart");
-        Player.Step();
     }
 
     private static bool Scene(string name) => SceneManager.GetActiveScene().name == name;
@@ -141,11 +131,11 @@ public class StartPlaySaveTests
             Assert.False(run.RunUntil(InGarden, 300));
             Assert.True(Scene("GameStart"));
 
-            Restart(run);
+            run.Restart();
             Play();
             G.AddRewardCoins(40);
 
-            Restart(run);
+            run.Restart();
             ServerOffline();
             Play();
             Assert.Equal(40, G.GetCoins());
@@ -181,7 +171,6 @@ public class StartPlaySaveTests
         finally
         {
             Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", null);
-            Facebook.Unity.FB.LogOut();
         }
     }
 
@@ -349,7 +338,7 @@ public class StartPlaySaveTests
             Assert.True(QuestSystem.Instance.AllQuests["plant_flowers"].TryStart());
             S.SaveAll();
 
-            Restart(run);
+            run.Restart();
             Play();
             Quest quest = QuestSystem.Instance.AllQuests["plant_flowers"];
             Assert.Equal(Quest.State.Building, quest.Status);
