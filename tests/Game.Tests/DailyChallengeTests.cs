@@ -72,7 +72,7 @@ public class DailyChallengeTests
 
             Assert.Same(normal, system.GetCurrentPlayingChallenge());
             Assert.True(StorageController.Instance.DCHistory.GetItemById("dc_normal").Match3LevelStarted);
-            Assert.True(run.RunUntil(() => LevelLoadController.LoadedLevelNum == 1 && LevelLoadController.CurrSequenceLength == 3));
+            Assert.True(run.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Match3Scene" && LevelLoadController.LoadedLevelNum == 1 && LevelLoadController.CurrSequenceLength == 3));
             new LevelAnalyticsCollector(1).OnLevelCompleted(4);
             normal.StartMatch3Level(true);
             new LevelAnalyticsCollector(2).OnLevelCompleted(2);

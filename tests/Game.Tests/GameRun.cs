@@ -31,7 +31,8 @@ public sealed class GameRun : IDisposable
 
     /// <summary>
     /// What a new process of the start has: the game's statics (the cached local save, the asset
-    /// cache, the login handlers of earlier runs' objects, the Facebook sign-in) start empty, and a
+    /// cache, the login handlers of earlier runs' objects, the Facebook sign-in, a run of levels
+    /// that an earlier run set but never loaded) start empty, and a
     /// save still on its way to the server has landed. The random sequence starts from one seed, so
     /// that a run's boards repeat.
     /// </summary>
@@ -43,6 +44,7 @@ public sealed class GameRun : IDisposable
         ((System.Collections.IDictionary)typeof(ResourceManager).GetField("_cache", flags).GetValue(null)).Clear();
         typeof(FacebookActions).GetField("OnFbLogin", flags).SetValue(null, null);
         Facebook.Unity.FB.LogOut();
+        Match3Engine.LevelLoadController.SetLevelSequence(Match3Engine.LevelSequenceMod.None, new int[0], 0);
         UnityEngine.Random.InitState(1);
     }
 
