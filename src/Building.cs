@@ -75,6 +75,12 @@ public class Building
         UpdateGameObjectCurrentSkin(BuildingTransitionType.None);
     }
 
+    /// <summary>The linked scene object (null before the location is loaded).</summary>
+    public BuildingGameObject GetGameObject()
+    {
+        return _gameObject;
+    }
+
     public bool IsDefaultState()
     {
         return CurrentState == State.Default;

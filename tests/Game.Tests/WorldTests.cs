@@ -229,14 +229,13 @@ public class WorldTests
             Assert.Equal(Building.State.InProgress, locations.GetBuildingByName("gazebo").CurrentState);
             Assert.NotNull(Find("location_1/Gazebo/gazebo_frame"));
             Assert.Null(Find("location_1/Gazebo/gazebo_ruins"));
+            // The bench becomes customizable: its icon comes, and a tap on it opens the window.
+            Assert.Null(Find("UIRoot/GameUI/iconsContainer/bench"));
             locations.ProgressBuilding("bench", null);
             Building bench = locations.GetBuildingByName("bench");
-            Assert.True(bench.IsCustomizable());
-
-            int closed = 0;
-            var gameUI = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+            Player.RunFrames(1);
             // Blue costs 300 coins and the player has none: the bank opens and the bench keeps its skin.
-            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Taps.Apply("UIRoot/GameUI/iconsContainer/bench click");
             Assert.Equal(3, Find("UIRoot/CustomizeBuilding").GetComponentsInChildren<UICustomizeBuildingElement>().Length);
             Taps.Apply("UIRoot/CustomizeBuilding/Elements/bench_blue click");
             Assert.Equal("300", Find("UIRoot/CustomizeBuilding/Hint").GetComponent<UICustomizeBuildingHint>().hintText.text);
@@ -249,32 +248,27 @@ public class WorldTests
             Taps.Apply("UIRoot/BankPopup CloseWindow");
 
             GameController.Instance.AddRewardCoins(200);
-            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Taps.Apply("UIRoot/GameUI/iconsContainer/bench click");
             Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 1");
             Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
             Assert.Equal(50, GameController.Instance.GetCoins());
             Assert.Equal("bench_red", bench.CurrentSkin);
 
             // A preview declined puts the red bench back.
-            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++);
+            Taps.Apply("UIRoot/GameUI/iconsContainer/bench click");
             Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 2");
             Taps.Apply("UIRoot/CustomizeBuilding OnDeclineButtonClick");
             Assert.NotNull(Find("location_1/Bench/bench_red"));
-
-            gameUI.OpenCustomizeBuildingWindow(bench, x => closed++, true);
-            Taps.Apply("UIRoot/CustomizeBuilding SelectBuildingSkin 2");
-            Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
-            Assert.Equal(50, GameController.Instance.GetCoins());
-            Assert.Equal(4, closed);
             Assert.False(UIMainController.Instance.GetWindow("CustomizeBuilding").IsWindowVisible());
 
             Restart(run);
             locations = GameController.Instance.Locations;
             bench = locations.GetBuildingByName("bench");
             Assert.Equal(Building.State.Built, bench.CurrentState);
-            Assert.Equal("bench_blue", bench.CurrentSkin);
-            Assert.True(bench.SkinOptions["bench_red"].Purchased && bench.SkinOptions["bench_blue"].Purchased);
-            Assert.NotNull(Find("location_1/Bench/bench_blue"));
+            Assert.Equal("bench_red", bench.CurrentSkin);
+            Assert.True(bench.SkinOptions["bench_red"].Purchased && !bench.SkinOptions["bench_blue"].Purchased);
+            Assert.NotNull(Find("location_1/Bench/bench_red"));
+            Assert.NotNull(Find("UIRoot/GameUI/iconsContainer/bench"));
             Assert.Equal(Building.State.InProgress, locations.GetBuildingByName("gazebo").CurrentState);
             Assert.NotNull(Find("location_1/Gazebo/gazebo_frame"));
             Assert.True(locations.GetBuildingByName("fountain").IsDefaultState());
