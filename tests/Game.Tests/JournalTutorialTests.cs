@@ -1,4 +1,5 @@
 using System.Reflection;
+using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
 using TMPro;
 using UnityEngine;
@@ -109,6 +110,42 @@ public class JournalTutorialTests
             Garden.Window<UIGameFUEWindow>("GameFUE").GetComponentInChildren<UIFUEObjectUnlockBooster>().OnBoosterButtonClick();
             Assert.True(GameController.Instance.IsBoosterSelected(BoosterType.Hammer));
             Assert.False(GameController.Instance.FUE.IsFUEWindowVisible());
+        }
+    }
+
+    [Fact]
+    public void TheCustomizationTutorialPicksAFreeSkinInTheOpenWindowAndTheRecustomizationOneEndsAtTheBenchIcon()
+    {
+        using (var run = Garden.Start())
+        {
+            GameController.Instance.CompleteMatch3Level(9, 0);
+            foreach (string name in new[] { "repair_fountain", "plant_flowers" })
+            {
+                QuestSystem.Instance.TryStartQuest(Garden.Quest(name));
+                Garden.Quest(name).RestartTimer(DateTimeUtils.GetCurrentTime());
+                Player.RunFrames(1);
+                Garden.Settle(run);
+            }
+            Garden.Window<UIGameFUEWindow>("GameFUE").CloseWindow();
+            Start.Taps.Apply("UIRoot/GameUI OpenJournal");
+            Start.Taps.Apply("UIRoot/Journal/Quests/List/fix_bench OnButtonCompleteClick");
+            Garden.Settle(run);
+            Assert.Equal(new[] { "customization" }, Garden.Overlays());
+            Start.Taps.Apply("UIRoot/GameFUE/customization OnCustomizeButtonClick 1");
+            Start.Taps.Apply("UIRoot/CustomizeBuilding OnAcceptButtonClick");
+            Assert.Equal("bench_red", GameController.Instance.Locations.GetBuildingByName("bench").CurrentSkin);
+            Assert.False(GameController.Instance.FUE.IsFUEWindowVisible());
+
+            StorageController.Instance.Progress.Match3Level = 4;
+            GameController.Instance.CompleteMatch3Level(0, 0);
+            SceneLoader.Instance.LoadGarden();
+            Assert.True(run.RunUntil(() => GameController.Instance.FUE.IsFUEWindowVisible()));
+            Garden.Settle(run);
+            Assert.Equal(new[] { "recustomization" }, Garden.Overlays());
+            Start.Taps.Apply("UIRoot/GameUI/iconsContainer/bench click");
+            Player.RunFrames(2);
+            Assert.False(GameController.Instance.FUE.IsFUEWindowVisible());
+            Assert.Equal(CameraController.CommandPriority.Default, Object.FindObjectOfType<CameraController>().MinCommandPriority);
         }
     }
 }
