@@ -33,6 +33,9 @@ public class UIPetAnimal : UILockedObject
             if (_pCharacter == null)
             {
                 _pCharacter = (PetCharacter)GameController.Instance.GetCharacterByName(Origin.CharacterName);
+                // Subscribed once found (the pet may be unlocked after the tile exists) and removed
+                // in OnDestroy, so the character does not keep calling a destroyed tile.
+                if (_pCharacter != null) _pCharacter.OnEatStateChange += PCharOnOnEatStateChange;
             }
 
             return _pCharacter;
@@ -48,16 +51,6 @@ public class UIPetAnimal : UILockedObject
 		FeedPetButton.onClick.AddListener(OnButtonFeedPetClick);
 	}
 
-	public void Start()
-	{
-		if (PCharacter != null)
-		{
-			// Subscribed here and removed in OnDestroy, so the character does not keep calling a
-			// destroyed tile.
-			PCharacter.OnEatStateChange += PCharOnOnEatStateChange;
-		}
-	}
-	
 	private void OnDestroy()
 	{
 		if (PCharacter != null)

@@ -145,10 +145,17 @@ public class WorldTests
     [Fact]
     public void J26_AnAnimalRewardBringsThePetWhichIsFedFromItsIconAndTileAndGivesItsRewardThroughThePopup()
     {
-        using (var run = new GameRun())
+        string data = AnalyticsSocialTests.ServerFolder("ads.json", "[{\"id\":\"cat\",\"always\":{\"reward\":{\"type\":\"animal\",\"animal\":\"Cat\"}}}]");
+        System.IO.Directory.CreateSymbolicLink(data + "/bundles", Host.DefaultServerDataPath() + "/bundles");
+        using (var run = new GameRun(serverData: data))
         {
             Play(run);
-            new AnimalReward("Cat").ReceiveReward();
+            // The pets' tiles are made before the cat is won from a video.
+            Taps.Apply("UIRoot/GameUI OpenMagicBox");
+            Taps.Apply("UIRoot/MagicBox CloseWindow");
+            Taps.Apply("UIRoot/GameUI OnAdsButtonClick");
+            Taps.Apply("UIRoot/RewardedVideo OnYesButtonClick");
+            Assert.True(run.RunUntil(() => GameController.Instance.GetCharacterByName("Cat") != null, 50));
             var cat = (PetCharacter)GameController.Instance.GetCharacterByName("Cat");
             PetAnimal pet = cat.AnimalPet;
             Assert.Equal(PetAnimal.EatState.NeedEat, pet.CurrentEatState);
@@ -162,6 +169,7 @@ public class WorldTests
             Taps.Apply("UIRoot/MagicBox/Pets/cat/FeedPetButton click");
             Assert.Equal(1, pet.CurrentEatingCount);
             Assert.Equal(PetAnimal.EatState.BetweenEating, pet.CurrentEatState);
+            Assert.Null(Find("UIRoot/MagicBox/Pets/cat/FeedPetButton"));
             Taps.Apply("UIRoot/MagicBox CloseWindow");
             Assert.Null(Find("UIRoot/GameUI/characterIconsContainer/Cat"));
             Taps.Apply("UIRoot/GameUI/characterIconsContainer OnIconClick Cat");
