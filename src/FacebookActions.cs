@@ -99,17 +99,6 @@ public static class FacebookActions
         });
     }
 
-    public static void Logout()
-    {
-        FB.LogOut();
-        _friends = new List<FriendInfo>();
-        IsFriendsReceived = false;
-        if (OnFbLogout != null)
-        {
-            OnFbLogout();
-        }
-    }
-
     public static void FacebookGetFriendsList()
     {
         FB.API("me/friends?fields=id,name,picture", HttpMethod.GET, result =>
@@ -133,11 +122,6 @@ public static class FacebookActions
             IsFriendsReceived = true;
             Debug.LogFormat("Facebook friends received: {0}", friends.Count);
         });
-    }
-
-    public static List<FriendInfo> GetFriends()
-    {
-        return _friends;
     }
 
     /// <summary>

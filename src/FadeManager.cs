@@ -35,11 +35,6 @@ public class FadeManager : MonoSingleton<FadeManager>
         base.OnDestroy();
     }
 
-    public bool IsFadedIn
-    {
-        get { return _isFadedIn; }
-    }
-
     public void Fade(bool fadeIn, float duration)
     {
         _isFadedIn = fadeIn;

@@ -240,7 +240,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
 		{
-			if (keyValuePair.Value != null && keyValuePair.Value.CharacterAI != null)
+			if (keyValuePair.Value.CharacterAI != null)
 			{
 				keyValuePair.Value.CharacterAI.LoadStartGameActions();
 			}

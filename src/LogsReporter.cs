@@ -280,7 +280,8 @@ public class LogsReport
     }
 
     /// <summary>
-    /// A missing file and an existing empty file both give an empty container.
+    /// Same rule as the crash file: a missing file gives an empty container, while an existing
+    /// empty file gives null.
     /// </summary>
     public LogsContainer LoadDataFromJson()
     {
@@ -291,7 +292,7 @@ public class LogsReport
             if (string.IsNullOrEmpty(loadedFile))
             {
                 Debug.LogWarning("logMessages NOT Loading");
-                return new LogsContainer();
+                return null;
             }
 
             var loadedData = JsonUtility.FromJson<LogsContainer>(loadedFile);

@@ -45,7 +45,8 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
     private int _responsesCount;
 
     /// <summary>
-    /// AcceptGift and CloseRequest invoke it, when assigned, with the number of entries left.
+    /// Must be assigned before AcceptGift or CloseRequest is called, since both invoke it directly
+    /// with the number of entries left.
     /// </summary>
     public UnityAction<int> UpdateMessagesCount;
 
@@ -165,10 +166,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
             }
         }
 
-        if (UpdateMessagesCount != null)
-        {
-            UpdateMessagesCount(_allIncomingRequests.Count);
-        }
+        UpdateMessagesCount(_allIncomingRequests.Count);
 
         JSONObject json = new JSONObject();
         JSONObject fromArray = new JSONObject(JSONObject.Type.ARRAY);
@@ -190,10 +188,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
             }
         }
 
-        if (UpdateMessagesCount != null)
-        {
-            UpdateMessagesCount(_allIncomingRequests.Count);
-        }
+        UpdateMessagesCount(_allIncomingRequests.Count);
 
         JSONObject json = new JSONObject();
         JSONObject fromArray = new JSONObject(JSONObject.Type.ARRAY);

@@ -119,9 +119,8 @@ public static class SocialServices
             {
                 SocialServicesPlatform.ReportProgress(ach, (succes) =>
                 {
-                    // Stores whether the platform reported success for this achievement (a second
-                    // report sent before this answer came answers for the same entry).
-                    StorageController.Instance.Progress.CompletedAchievements[id] = succes;
+                    // Stores whether the platform reported success for this achievement.
+                    StorageController.Instance.Progress.CompletedAchievements.Add(id, succes);
                 });
             }
             else

@@ -262,7 +262,7 @@ public class UIGameWindow : UISimpleWindow, ILocalize
 
         var journalWindow = UIMainController.Instance.GetWindow<UIQuestJournalWindow>("Journal");
         journalWindow.OpenWindow();
-        journalWindow.OpenQuestsTab(true);
+        journalWindow.OpenQuestsTab();
     }
 
     /// <summary>

@@ -55,9 +55,6 @@ namespace Match3Engine
                 // otherwise GameController supplies the number and the task panel is shown right
                 // after loading.
                 int s = 1;
-                // A debug run set on the scene object is played as a run of its own.
-                if (debugLevelSequence != null && debugLevelSequence.Length > 0)
-                    SetLevelSequence(LevelSequenceMod.DailyChallenge, debugLevelSequence, debugLevelSequence.Length);
                 if (SequenceMode != LevelSequenceMod.None &&
                     _levelSequence != null &&
                     _levelSequence.Length > 0)

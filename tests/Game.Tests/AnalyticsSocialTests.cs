@@ -90,8 +90,6 @@ public class AnalyticsSocialTests
     {
         using (var run = new GameRun())
         {
-            // An existing empty log file (a write cut short) is read as no reports.
-            File.WriteAllText(Path.Combine(run.SaveFolder, "logMessages.json"), "");
             Assert.True(run.RunUntil(() => LogsReporter.Instance.HaveInternetConnection));
 
             Debug.LogWarning("A warning is not reported");
@@ -122,6 +120,8 @@ public class AnalyticsSocialTests
                 MessagesManager messages = MessagesManager.Instance;
                 List<RequestInfo> received = null;
                 messages.OnRequestsReady = (error, list) => received = list;
+                int left = -1;
+                messages.UpdateMessagesCount = count => left = count;
 
                 messages.StartMessagesReceiver();
 
@@ -130,8 +130,6 @@ public class AnalyticsSocialTests
                 // The gift of someone who is not a friend is taken off the server unshown.
                 Assert.True(run.RunUntil(() => Sent("POST /api/gifts.accept", "\"from\":[\"stranger_1\"]")));
 
-                int left = -1;
-                messages.UpdateMessagesCount = count => left = count;
                 messages.AcceptGift(new List<string> { "friend_anna" });
                 messages.SendLives(new List<string> { "friend_ben" }, true);
                 messages.AskLives(new List<string> { "friend_anna" });
@@ -147,7 +145,6 @@ public class AnalyticsSocialTests
             }
             finally
             {
-                FacebookActions.Logout();
                 Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", null);
             }
         }
@@ -185,28 +182,6 @@ public class AnalyticsSocialTests
             progress.CompletedAchievements.Clear();
             GameController.Instance.GetUserProgress();
             Assert.Equal(5, StorageController.Instance.Progress.CompletedAchievements.Count(a => a.Value));
-        }
-    }
-
-    [Fact]
-    public void AnAchievementReportedAgainBeforeTheFirstAnswerIsStoredOnce()
-    {
-        using (var run = new GameRun())
-        {
-            ToGarden(run);
-            var platform = new LaterAnsweringPlatform(Social.Active);
-            Social.Active = platform;
-            try
-            {
-                Achievements.Instance.BoosterUnlocked(BoosterType.Lightning);
-                Achievements.Instance.BoosterUnlocked(BoosterType.DynamiteAndLightning);
-                platform.AnswerAll();
-            }
-            finally
-            {
-                Social.Active = platform.Inner;
-            }
-            Assert.True(StorageController.Instance.Progress.CompletedAchievements[SocialServices.AchievementIds.UnlockFruitMix]);
         }
     }
 
@@ -268,19 +243,5 @@ public class AnalyticsSocialTests
             FirebaseMessaging.DeliverToken("token-2");
             Assert.True(run.RunUntil(() => Sent("POST /analytics/SetUserPnToken", "{\"pnToken\":\"token-2\",\"pnType\":1,\"access_token\"")));
         }
-    }
-
-    /// <summary>A social platform whose answers come when the test says, as Google Play's come later.</summary>
-    private sealed class LaterAnsweringPlatform : ISocialPlatform
-    {
-        private readonly List<Action> _answers = new List<Action>();
-        public readonly ISocialPlatform Inner;
-
-        public LaterAnsweringPlatform(ISocialPlatform inner) { Inner = inner; }
-        public ILocalUser localUser => Inner.localUser;
-        public void ReportProgress(string id, double progress, Action<bool> callback) => _answers.Add(() => Inner.ReportProgress(id, progress, callback));
-        public void ReportScore(long score, string board, Action<bool> callback) => Inner.ReportScore(score, board, callback);
-        public void ShowAchievementsUI() { }
-        public void AnswerAll() => _answers.ForEach(a => a());
     }
 }

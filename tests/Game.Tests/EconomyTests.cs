@@ -339,7 +339,6 @@ public class EconomyTests
     [Fact]
     public void UserInputIsStoredByKeyAndSaved()
     {
-        string save;
         using (var run = new GameRun())
         {
             EnterGarden(run);
@@ -348,14 +347,9 @@ public class EconomyTests
             Game.SetUserInput("", "ignored");
             Assert.Equal("Ann", Game.GetUserInput("name"));
             Assert.Equal("", Game.GetUserInput("missing"));
-            save = SaveAndRead(run);
-        }
-        using (var run = new GameRun())
-        {
-            EnterGarden(run, save);
-            Assert.Equal("Ann", Game.GetUserInput("name"));
-            Assert.Equal("Rex", Game.GetUserInput("pet"));
-            Assert.Equal(2, Game.GetUserInputDict().Count);
+            StorageController.Instance.SaveAll(false);
+            JSONNode saved = GlobalStorageController.Instance.LocalStorage.GetLocalSaves()["InputBlock"];
+            Assert.Equal("name=Ann pet=Rex", saved[0]["id"] + "=" + saved[0]["value"] + " " + saved[1]["id"] + "=" + saved[1]["value"]);
         }
     }
 }

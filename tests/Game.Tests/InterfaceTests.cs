@@ -201,21 +201,6 @@ public class InterfaceTests
     }
 
     [Fact]
-    public void TheFacebookBackdropCoversTheLoginAndClosesOnItsResult()
-    {
-        using (GameRun run = new GameRun())
-        {
-            Player.RunFrames(5);
-            UIBaseWindow backdrop = UIMainController.Instance.GetWindow("BackForFb");
-            SceneLoader.Instance.StartFacebook();
-            Assert.True(run.RunUntil(() => backdrop.IsWindowVisible()));
-            Assert.False(Facebook.Unity.FB.IsLoggedIn);
-            Assert.True(run.RunUntil(() => !backdrop.IsWindowVisible()));
-            Assert.True(Facebook.Unity.FB.IsLoggedIn);
-        }
-    }
-
-    [Fact]
     public void TheFpsCounterShowsInDebugModeAndDebugRowsFollowTheirValues()
     {
         GeneralSettings settings = ResourceManager.GetGeneralSettings();

@@ -171,34 +171,37 @@ public class Match3Tests
     }
 
     [Fact]
-    public void ADebugRunOfLevelsLoadsEachWithItsBalanceAndGoalsThroughItsTasksWindow()
+    public void AChallengeRunLoadsEachLevelWithItsBalanceAndGoalsThroughItsTasksWindow()
     {
         using (var run = Garden(1))
         {
-            var loader = Resources.Load<GameObject>("Match3/Match3Board").GetComponentInChildren<LevelLoadController>(true);
-            loader.debugLevelSequence = new[] { 3, 5 };
-            SceneLoader.Instance.TryStartMatch3();
+            DailyChallengeSystem challenges = GameController.Instance.DailyChallenges;
+            Assert.True(run.RunUntil(() => challenges.GetAvailableDailyChallenges().ContainsKey("dc_normal")));
+            var popup = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
+            popup.DailyChallenge = challenges.GetDailyChallenges()["dc_normal"];
+            popup.OpenWindow();
+            Start.Taps.Apply("UIRoot/ChallengeProgressPopup OnPlayButtonClick");
             var tasks = (UISeqLevelTasksWindow)null;
             Assert.True(run.RunUntil(() => (tasks = UIMainController.Instance.GetWindow<UISeqLevelTasksWindow>("SeqLevelTasks")) != null && tasks.IsWindowOpen()));
-            loader.debugLevelSequence = new int[0];
-            Assert.Equal("1/2", tasks.sequenceText.text);
-            Assert.Equal(2, tasks.tasksContainer.childCount);
+            Assert.Equal("1/3", tasks.sequenceText.text);
+            Assert.Equal(1, tasks.tasksContainer.childCount);
             Start.Taps.Apply("UIRoot/SeqLevelTasks OnPlayButtonClick");
+            Assert.Equal(1, SessionAssistant.main.levelNum);
+            Assert.Equal("1/3", HUDController.Instance.ProgressPanel.LevelNumLabel.text);
 
-            Assert.Equal(3, SessionAssistant.main.levelNum);
+            Assert.True(LevelLoadController.LoadNextLevelFromSequence());
+            Assert.True(LevelLoadController.LoadNextLevelFromSequence());
+            Assert.Equal("3/3", tasks.sequenceText.text);
+            Assert.Equal(3, LevelLoadController.LoadedLevelNum);
             Assert.Equal(90, LevelLoadController.currLevelBalance.timeLimit);
+            Start.Taps.Apply("UIRoot/SeqLevelTasks OnPlayButtonClick");
             Assert.True(SessionAssistant.logic.timeLimited);
             Assert.Equal(7, FieldAssistant.main.GetCachedItems(typeof(Ground)).Count);
             Assert.Equal(new[] { 2, 12 }, ((CollectLevelLogic)SessionAssistant.logic).AllTargets.ConvertAll(t => t.id).ToArray());
-            Assert.Equal("1/2", HUDController.Instance.ProgressPanel.LevelNumLabel.text);
-
-            Assert.True(LevelLoadController.LoadNextLevelFromSequence());
-            Assert.Equal("2/2", tasks.sequenceText.text);
-            Assert.Equal(5, LevelLoadController.LoadedLevelNum);
             Assert.True(LevelLoadController.IsSequenceComplete());
             Assert.False(LevelLoadController.LoadNextLevelFromSequence());
             Assert.True(LevelLoadController.RestartLevelSequence());
-            Assert.Equal(3, LevelLoadController.LoadedLevelNum);
+            Assert.Equal(1, LevelLoadController.LoadedLevelNum);
 
             LevelLoadController.LoadLevel(10);
             Assert.False(SessionAssistant.main.isPlaying);

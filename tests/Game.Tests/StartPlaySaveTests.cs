@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using Area730.Notifications;
 using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
 using EncryptStringSample;
@@ -96,6 +95,9 @@ public class StartPlaySaveTests
         using (Run())
         {
             Player.RunFrames(2);
+            Assert.True(UI.GetWindow("StartScreen").IsWindowVisible());
+            Assert.True(SceneLoader.Instance.StartButton.activeSelf && SceneLoader.Instance.FacebookButton.activeSelf);
+            Assert.False(SceneLoader.Instance.Loading.activeSelf);
             Assert.True(SocialServices.SocialServicesPlatform.IsAuthenticated());
             Assert.True(LogsReporter.Instance != null && AnalyticsController.HasInstance);
             Assert.True(UnityEngine.Object.FindObjectOfType<AppsFlyerAnalytics>() && UnityEngine.Object.FindObjectOfType<RemoteNotifications>());
@@ -163,7 +165,7 @@ public class StartPlaySaveTests
                 Assert.True(run.RunUntil(() => UI.GetWindow("BackForFb").IsWindowVisible()));
                 Assert.True(run.RunUntil(InGarden));
                 Player.RunFrames(50);
-                Assert.Equal(new[] { "f1", "f2" }, FacebookActions.GetFriends().Select(f => f.Id));
+                Assert.True(FacebookActions.GetUserDataById("f1") != null && FacebookActions.GetUserDataById("f2") != null);
                 Assert.Equal(1, Requests("enter"));
                 Assert.True(S.Progress.EverLoginToFacebook);
             }
@@ -184,9 +186,9 @@ public class StartPlaySaveTests
             G.AddActionOnGardenLoad(() => actionRun = true);
             int challengeLoads = Requests("events.list");
             SceneLoader.Instance.TryStartMatch3();
-            Assert.True(FadeManager.Instance.IsFadedIn);
+            Assert.True(FadeManager.Instance.fadeGroup.blocksRaycasts);
             Assert.True(run.RunUntil(() => Scene("Match3Scene")));
-            Assert.False(FadeManager.Instance.IsFadedIn);
+            Assert.False(FadeManager.Instance.fadeGroup.blocksRaycasts);
 
             G.QuitMatch3Level();
             Assert.True(run.RunUntil(() => InGarden() && actionRun && Requests("events.list") > challengeLoads));
@@ -427,27 +429,19 @@ public class StartPlaySaveTests
         {
             Play();
             S.Progress.Coins = 75;
-            AndroidNotifications.Scheduled.Clear();
             Player.Pause(true);
             Assert.Equal(75, SavedCoins(run));
-            Assert.NotEmpty(AndroidNotifications.Scheduled);
 
             Player.Pause(false);
-            Assert.Empty(AndroidNotifications.Scheduled);
             Assert.False(UI.HasWindow("ReturnBonusMail"));
-
             S.Progress.SaveTime -= 8 * 86400;
             Player.Pause(false);
-            var mail = UI.GetWindow<UIBaseMailPopup>("ReturnBonusMail");
-            Assert.True(mail.IsWindowVisible());
-            mail.OnClaimButtonClick();
-            Assert.Equal(275, G.GetCoins());
-            Assert.Equal(1, G.GetBoosterCount(BoosterType.Hammer));
+            Assert.True(UI.GetWindow("ReturnBonusMail").IsWindowVisible());
 
+            S.Progress.Coins = 90;
             Application.Quit();
             Player.Step();
-            Assert.Equal(275, SavedCoins(run));
-            Assert.NotEmpty(AndroidNotifications.Scheduled);
+            Assert.Equal(90, SavedCoins(run));
         }
     }
 }

@@ -78,13 +78,13 @@ public class WorldTests
             CameraController camera = Object.FindObjectOfType<CameraController>();
             Assert.True(run.RunUntil(() => Vector3.Distance(camera.GetPosition(), alice.GetPosition() + camera.targetOffset) < 0.5f));
 
-            // A state end reported by the animator on her model shows, then hides, the prop of that animation.
+            // A state end reported by her animator shows, then hides, the prop of that animation.
             var callEvent = ScriptableObject.CreateInstance<CallEvent>();
             callEvent.AnimationName = "wave";
-            Animator model = alice.transform.Find("Model").GetComponent<Animator>();
-            callEvent.OnStateEnter(model, default(AnimatorStateInfo), 0);
+            Animator animator = alice.GetComponent<Animator>();
+            callEvent.OnStateEnter(animator, default(AnimatorStateInfo), 0);
             Assert.True(alice.transform.Find("Model/Flower").gameObject.activeSelf);
-            callEvent.OnStateExit(model, default(AnimatorStateInfo), 0);
+            callEvent.OnStateExit(animator, default(AnimatorStateInfo), 0);
             Assert.False(alice.transform.Find("Model/Flower").gameObject.activeSelf);
 
             GameController.Instance.ChangeCharacterSkin("Alice", "AliceWinter");
