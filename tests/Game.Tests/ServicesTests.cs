@@ -79,6 +79,21 @@ public class ServicesTests
     }
 
     [Fact]
+    public void TheNoLivesAdStartsTheLevelOnceItsLifeHasArrived()
+    {
+        using (var run = new GameRun())
+        {
+            GameController game = StartGarden(run);
+            while (game.TrySubstractHeart()) { }
+            Taps.Apply("UIRoot/GameUI OnStartMatch3ButtonClick");
+            Taps.Apply("UIRoot/TasksForLevel OnPlayButtonClick");
+            Taps.Apply("UIRoot/GetMoreLives OnAdButtonClick");
+            Assert.True(run.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Match3Scene"));
+            Assert.Equal(1, game.GetHearts());
+        }
+    }
+
+    [Fact]
     public void AdUnitsAreOfferedByPurchaseHistory()
     {
         using (var run = new GameRun())
