@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using Assets.Scripts.Core;
-using Facebook.Unity;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -289,7 +288,10 @@ public class EconomyTests
             Assert.Equal(followUs.pageUrl, urls[1]);
             Assert.Equal(2, Progress.FacebookReminderAttemtsCount);
 
-            FB.LogInWithReadPermissions();
+            // The reminder's login brings the one-time Facebook bonus.
+            Start.Taps.Apply("UIRoot/FacebookReminder OnLoginButtonClick");
+            Assert.True(run.RunUntil(FacebookActions.IsFacebookLoggedIn));
+            Assert.Equal(ResourceManager.GetGameSettings().follow_us_reward_value + 100, Game.GetCoins());
             Progress.Match3Level = 30;
             Game.CheckForLevelCompletedReminders();
             Assert.Equal(1, Progress.InviteFriendsAttemtsCount);
