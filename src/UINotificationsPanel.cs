@@ -1,8 +1,8 @@
 /*
  * GameUI's notifications column: one element per unread mail, kept in step with GameController's
  * saved mails and its MailAdded and MailRemoved events, the daily-challenge element, shown
- * while a challenge is on offer, and the special-offer element, which opens the offer on the
- * default location.
+ * while a challenge is on offer, which opens the journal where the challenges are listed, and
+ * the special-offer element, which opens the offer on the default location.
  */
 using System.Collections.Generic;
 using Assets.Scripts.Core;
@@ -64,6 +64,11 @@ public class UINotificationsPanel : MonoBehaviour
     public void SetEnableSpecialOfferElement(bool enable)
     {
         specialOfferElement.SetActive(enable);
+    }
+
+    public void OnChallengeElementClick()
+    {
+        UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").OpenJournal();
     }
 
     public void OnSpecialOfferElementClick()

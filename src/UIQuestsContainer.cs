@@ -1,7 +1,8 @@
 /*
  * The journal's quest list: one row (a copy of questTemplate) per quest of the current day and of
  * the event packs that is available or building. Completed quests' rows are removed, new
- * available quests' rows are added (growing in when animated).
+ * available quests' rows are added (growing in when animated). The daily challenges on offer get
+ * their own list: one row each, a copy of challengeTemplate made beside it, anew at each refresh.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -13,12 +14,15 @@ public class UIQuestsContainer : MonoBehaviour
 {
     public UIQuestElement questTemplate;
     public Transform questsRoot;
+    public UIDailyChallengeItem challengeTemplate;
 
     private readonly List<UIQuestElement> _elements = new List<UIQuestElement>();
+    private readonly List<UIDailyChallengeItem> _challenges = new List<UIDailyChallengeItem>();
 
     public void Init()
     {
         questTemplate.gameObject.SetActive(false);
+        challengeTemplate.gameObject.SetActive(false);
     }
 
     public void RemoveAllQuests()
@@ -70,6 +74,7 @@ public class UIQuestsContainer : MonoBehaviour
                 element.transform.DOScale(1f, 0.3f);
             }
         }
+        AddAvailableChallenges();
     }
 
     public UIQuestElement GetFirstQuestElement()
@@ -83,6 +88,27 @@ public class UIQuestsContainer : MonoBehaviour
         RemoveCompletedQuests();
         AddAvalailableQuests(true);
         UpdateAllTexts();
+    }
+
+    /// <summary>An expired challenge's row has removed itself; the others are replaced by rows of the challenges on offer now.</summary>
+    private void AddAvailableChallenges()
+    {
+        foreach (UIDailyChallengeItem row in _challenges)
+        {
+            if (row != null)
+            {
+                Destroy(row.gameObject);
+            }
+        }
+        _challenges.Clear();
+        foreach (DailyChallenge challenge in GameController.Instance.DailyChallenges.GetAvailableDailyChallenges().Values)
+        {
+            UIDailyChallengeItem row = Instantiate(challengeTemplate, challengeTemplate.transform.parent, false);
+            row.gameObject.SetActive(true);
+            row.name = challenge.Id;
+            row.Origin = challenge;
+            _challenges.Add(row);
+        }
     }
 
     private static IEnumerable<Quest> GetShownQuests()

@@ -29,16 +29,13 @@ public class DailyChallengeTests
         {
             DailyChallengeSystem system = GameController.Instance.DailyChallenges;
             DailyChallenge normal = system.GetDailyChallenges()["dc_normal"];
-            UIDailyChallengeItem row;
-            using (Player.Batch(true))
-            {
-                row = new GameObject("ChallengeRow").AddComponent<UIDailyChallengeItem>();
-            }
-            row.Origin = normal;
+            Start.Taps.Apply("UIRoot/GameUI/notificationsPanel OnChallengeElementClick");
+            var rows = GameObject.Find("UIRoot/Journal/Quests/Challenges").GetComponentsInChildren<UIDailyChallengeItem>();
+            UIDailyChallengeItem row = rows.Single(x => x.name == "dc_normal");
 
-            // The unknown type is skipped; the challenge that has already ended is failed.
+            // The unknown type is skipped; the challenge that has already ended is failed; the journal lists the others.
             Assert.Equal(new[] { "dc_loss", "dc_normal", "dc_row" }, system.GetDailyChallenges().Keys.OrderBy(k => k));
-            Assert.Equal(new[] { "dc_normal", "dc_row" }, system.GetAvailableDailyChallenges().Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "dc_normal", "dc_row" }, rows.Select(x => x.name).OrderBy(k => k));
             Assert.Equal(DailyChallengeState.Failed, StorageController.Instance.DCHistory.GetItemById("dc_loss").CurrentState);
             Assert.True(UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.challengeElement.activeSelf);
             Assert.Equal("Win 3 levels", row.descriptionTextElement.text);
@@ -64,11 +61,9 @@ public class DailyChallengeTests
         {
             DailyChallengeSystem system = GameController.Instance.DailyChallenges;
             DailyChallenge normal = system.GetDailyChallenges()["dc_normal"];
-            var popup = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
-            popup.DailyChallenge = normal;
-            popup.OpenWindow();
-
-            popup.OnPlayButtonClick();
+            Start.Taps.Apply("UIRoot/GameUI/notificationsPanel OnChallengeElementClick");
+            Start.Taps.Apply("UIRoot/Journal/Quests/Challenges/dc_normal OnButtonClick");
+            Start.Taps.Apply("UIRoot/ChallengeProgressPopup OnPlayButtonClick");
 
             Assert.Same(normal, system.GetCurrentPlayingChallenge());
             Assert.True(StorageController.Instance.DCHistory.GetItemById("dc_normal").Match3LevelStarted);
