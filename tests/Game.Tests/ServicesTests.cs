@@ -165,9 +165,12 @@ public class ServicesTests
     [Fact]
     public void CoinOfferWithoutEnoughCoinsOpensTheBankThenSellsOnceCoinsSuffice()
     {
-        using (var run = new GameRun())
+        using (var run = new GameRun(serverData: ServerData(Payment("pay-1", "offer_pack_1"), Payment("pay-2", "offer_pack_2"), Payment("pay-3", "offer_starter"))))
         {
             GameController game = StartGarden(run);
+            // The group offer and the starter pack are sold out: the coin offer, last in the data, is left.
+            Assert.True(run.RunUntil(() => Requests("payments.consume") == 1, 200));
+            game.TrySpendCoins(game.GetCoins());
             var panel = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel;
             var popup = UIMainController.Instance.GetWindow<UISpecialOfferPopup>("SpecialOfferPopup");
             Assert.True(panel.specialOfferElement.activeSelf);
@@ -183,7 +186,7 @@ public class ServicesTests
             game.AddRewardCoins(120);
             Taps.Apply("UIRoot/SpecialOfferPopup OnBuyButtonClick");
             Assert.Equal(20, game.GetCoins());
-            Assert.Equal(3, game.GetBoosterCount(BoosterType.Hammer));
+            Assert.Equal(2 + 3, game.GetBoosterCount(BoosterType.Hammer));
             Assert.True(StorageController.Instance.IAPHistory.IsOfferViewed(popup.Offer));
         }
     }
@@ -196,11 +199,9 @@ public class ServicesTests
         {
             GameController game = StartGarden(run);
             Assert.True(run.RunUntil(() => Requests("payments.consume") == 1, 200));
-            var group = game.SpecialOffers.GetSpecialOffer("weekend_packs");
-            Assert.True(group.IsTimedOffer());
-            Assert.True(group.IsAvailableOnLocation(SpecialOfferLocation.Default));
-
-            game.SpecialOffers.ShowSpecialOffer(group);
+            var popup = UIMainController.Instance.GetWindow<UISpecialOfferPopup>("SpecialOfferPopup");
+            Taps.Apply("UIRoot/GameUI/notificationsPanel OnSpecialOfferElementClick");
+            Assert.True(popup.Offer.IsTimedOffer());
             var elements = UIMainController.Instance.GetWindow("SpecialOfferPopup").GetComponentsInChildren<UISpecialOfferElement>(false);
             Assert.Equal(new[] { "weekend_small", "weekend_big" }, elements.Select(x => x.MiniPack.Id));
             Assert.Equal(new[] { true, false }, elements.Select(x => x.transform.Find("_soldOutMark").gameObject.activeSelf));
@@ -213,7 +214,10 @@ public class ServicesTests
             File.WriteAllText(Path.Combine(data, "payments.json"), "[" + Payment("pay-1", "offer_pack_1") + "," + Payment("pay-2", "offer_pack_2") + "]");
             Assert.True(run.RunUntil(() => Requests("payments.consume") == 2, 500));
             Assert.Equal(1800, game.GetCoins());
-            Assert.False(group.IsAvailableOnLocation(SpecialOfferLocation.Default));
+
+            // Sold out, the group offer makes way for the next one in the data.
+            Taps.Apply("UIRoot/GameUI/notificationsPanel OnSpecialOfferElementClick");
+            Assert.Equal("starter_pack", popup.Offer.Id);
         }
     }
 }
