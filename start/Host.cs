@@ -1,8 +1,9 @@
 /*
  * Sets up what the player provides before the first scene loads: the Resources folder beside
- * the game, the persistent-data folder, the scenes' contents, and the loopback server stand-in
+ * the game, the persistent-data folder, the scenes' contents, the loopback server stand-in
  * (on the port of GeneralSettings.serverBaseUrl, or GAME_SERVER_PORT when several runs share the
- * machine) to which the host map sends the hosts the scripts name.
+ * machine) to which the host map sends the hosts the scripts name, and the Facebook friends: the
+ * server data's friends.json unless GAME_FB_FRIENDS names a file.
  */
 using System;
 using System.IO;
@@ -41,6 +42,10 @@ namespace Start
             Player.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
             Player.PersistentDataPath = persistentDataPath ?? DefaultPersistentDataPath();
             Directory.CreateDirectory(Player.PersistentDataPath);
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_FB_FRIENDS")))
+            {
+                Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", Path.Combine(DefaultServerDataPath(), "friends.json"));
+            }
             var serverUrl = new Uri(ResourceManager.GetGeneralSettings().serverBaseUrl);
             string portSetting = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
             int port = string.IsNullOrEmpty(portSetting) ? serverUrl.Port : int.Parse(portSetting);

@@ -143,34 +143,24 @@ public class StartPlaySaveTests
     }
 
     [Fact]
-    public void J03_FacebookPlayStartsTheGameOnceWithTheFriendsAfterAFailedLogin()
+    public void J03_FacebookPlayStartsTheGameOnceWithTheShippedFriendsAfterAFailedLogin()
     {
-        string friends = Path.GetTempFileName();
-        File.WriteAllText(friends, Json("{'data':[{'id':'f1','name':'Ann'},{'id':'f2','name':'Bob'}]}"));
-        Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", friends);
-        try
+        using (GameRun run = Run())
         {
-            using (GameRun run = Run())
-            {
-                WebRequests.HostMap["m.facebook.com"] = "127.0.0.1:9";
-                Taps.Apply("UIRoot/StartScreen/FacebookButton FacebookLogin");
-                Player.RunFrames(100);
-                Assert.True(SceneLoader.Instance.StartButton.activeSelf);
-                Assert.False(FacebookActions.IsFacebookLoggedIn());
+            WebRequests.HostMap["m.facebook.com"] = "127.0.0.1:9";
+            Taps.Apply("UIRoot/StartScreen/FacebookButton FacebookLogin");
+            Player.RunFrames(100);
+            Assert.True(SceneLoader.Instance.StartButton.activeSelf);
+            Assert.False(FacebookActions.IsFacebookLoggedIn());
 
-                WebRequests.HostMap["m.facebook.com"] = "127.0.0.1:" + Host.Server.Port;
-                Taps.Apply("UIRoot/StartScreen/FacebookButton FacebookLogin");
-                Assert.True(run.RunUntil(() => UI.GetWindow("BackForFb").IsWindowVisible()));
-                Assert.True(run.RunUntil(InGarden));
-                Player.RunFrames(50);
-                Assert.Equal(new[] { "f1", "f2" }, FacebookActions.GetFriends().Select(f => f.Id));
-                Assert.Equal(1, Requests("enter"));
-                Assert.True(S.Progress.EverLoginToFacebook);
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", null);
+            WebRequests.HostMap["m.facebook.com"] = "127.0.0.1:" + Host.Server.Port;
+            Taps.Apply("UIRoot/StartScreen/FacebookButton FacebookLogin");
+            Assert.True(run.RunUntil(() => UI.GetWindow("BackForFb").IsWindowVisible()));
+            Assert.True(run.RunUntil(InGarden));
+            Player.RunFrames(50);
+            Assert.Equal("Ben", FacebookActions.GetUserDataById("friend_ben").Name);
+            Assert.Equal(1, Requests("enter"));
+            Assert.True(S.Progress.EverLoginToFacebook);
         }
     }
 
