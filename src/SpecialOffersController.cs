@@ -43,11 +43,6 @@ public class SpecialOffersController
         UpdateSpecialOfferNotificationOnDefaultLocation();
     }
 
-    public SpecialOffer GetSpecialOffer(string id)
-    {
-        return _offers.FirstOrDefault(x => x.Id == id);
-    }
-
     /// <summary>
     /// The first offer, in data order, that is available at the location.
     /// </summary>

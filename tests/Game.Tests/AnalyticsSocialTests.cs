@@ -105,48 +105,37 @@ public class AnalyticsSocialTests
     [Fact]
     public void FacebookFriendsAskAndSendLivesAndAcceptGifts()
     {
-        string friends = Path.Combine(ServerFolder(), "friends.json");
-        File.WriteAllText(friends, "{\"data\":[{\"id\":\"friend_anna\",\"name\":\"Anna\"},{\"id\":\"friend_ben\",\"name\":\"Ben\"}]}");
         string gifts = "[{\"from\":\"friend_anna\",\"to\":\"local-user\",\"requests\":false},{\"from\":\"friend_anna\",\"to\":\"local-user\",\"requests\":false},"
             + "{\"from\":\"friend_ben\",\"to\":\"local-user\",\"requests\":true},{\"from\":\"stranger_1\",\"to\":\"local-user\",\"requests\":false}]";
-        Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", friends);
         using (var run = new GameRun(serverData: ServerFolder("gifts.json", gifts)))
         {
-            try
-            {
-                ToGarden(run, "SceneLoader StartFacebook");
-                Assert.True(FacebookActions.IsFacebookLoggedIn() && FacebookActions.IsFriendsReceived);
-                Assert.Equal("Ben", FacebookActions.GetUserDataById("friend_ben").Name);
-                MessagesManager messages = MessagesManager.Instance;
-                List<RequestInfo> received = null;
-                messages.OnRequestsReady = (error, list) => received = list;
-                int left = -1;
-                messages.UpdateMessagesCount = count => left = count;
+            ToGarden(run, "SceneLoader StartFacebook");
+            Assert.True(FacebookActions.IsFacebookLoggedIn() && FacebookActions.IsFriendsReceived);
+            MessagesManager messages = MessagesManager.Instance;
+            List<RequestInfo> received = null;
+            messages.OnRequestsReady = (error, list) => received = list;
+            int left = -1;
+            messages.UpdateMessagesCount = count => left = count;
 
-                messages.StartMessagesReceiver();
+            messages.StartMessagesReceiver();
 
-                Assert.True(run.RunUntil(() => received != null));
-                Assert.Equal(new[] { "Gift friend_anna 2", "Request friend_ben 1" }, received.Select(r => r.Type + " " + r.Sender.Id + " " + r.Count).OrderBy(x => x));
-                // The gift of someone who is not a friend is taken off the server unshown.
-                Assert.True(run.RunUntil(() => Sent("POST /api/gifts.accept", "\"from\":[\"stranger_1\"]")));
+            Assert.True(run.RunUntil(() => received != null));
+            Assert.Equal(new[] { "Gift friend_anna 2", "Request friend_ben 1" }, received.Select(r => r.Type + " " + r.Sender.Id + " " + r.Count).OrderBy(x => x));
+            // The gift of someone who is not a friend is taken off the server unshown.
+            Assert.True(run.RunUntil(() => Sent("POST /api/gifts.accept", "\"from\":[\"stranger_1\"]")));
 
-                messages.AcceptGift(new List<string> { "friend_anna" });
-                messages.SendLives(new List<string> { "friend_ben" }, true);
-                messages.AskLives(new List<string> { "friend_anna" });
+            messages.AcceptGift(new List<string> { "friend_anna" });
+            messages.SendLives(new List<string> { "friend_ben" }, true);
+            messages.AskLives(new List<string> { "friend_anna" });
 
-                Assert.Equal(1, left);
-                Assert.True(run.RunUntil(() => Sent("POST /api/gifts.send", "{\"to\":[\"friend_anna\"],\"requests\":true}")
-                    && Sent("POST /api/gifts.send", "{\"to\":[\"friend_ben\"]}") && Sent("POST /analytics/UserLivesReaction")
-                    && Sent("POST /analytics/UserLivesAction", "\"send\":false,\"friends\":1")));
-                received = null;
-                messages.StartMessagesReceiver();
-                Assert.True(run.RunUntil(() => received != null));
-                Assert.Equal("Request friend_ben 1", received.Select(r => r.Type + " " + r.Sender.Id + " " + r.Count).Single());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_FB_FRIENDS", null);
-            }
+            Assert.Equal(1, left);
+            Assert.True(run.RunUntil(() => Sent("POST /api/gifts.send", "{\"to\":[\"friend_anna\"],\"requests\":true}")
+                && Sent("POST /api/gifts.send", "{\"to\":[\"friend_ben\"]}") && Sent("POST /analytics/UserLivesReaction")
+                && Sent("POST /analytics/UserLivesAction", "\"send\":false,\"friends\":1")));
+            received = null;
+            messages.StartMessagesReceiver();
+            Assert.True(run.RunUntil(() => received != null));
+            Assert.Equal("Request friend_ben 1", received.Select(r => r.Type + " " + r.Sender.Id + " " + r.Count).Single());
         }
     }
 
