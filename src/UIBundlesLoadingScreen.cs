@@ -1,7 +1,7 @@
 /*
  * Shows location loading progress as text. The updater starts before the window opens and stops
  * before it closes. Each update copies GameController's progress string and skips the update while
- * Locations is null.
+ * Locations is null. The back key does not close it.
  */
 using TMPro;
 
@@ -9,6 +9,12 @@ public class UIBundlesLoadingScreen : UIBaseWindow
 {
     public TMP_Text progressTextElement;
     public UIUpdater progressTextUpdater;
+
+    protected override void CreateWindow()
+    {
+        base.CreateWindow();
+        PreventWindowEscape(true);
+    }
 
     public override void OpenWindow()
     {

@@ -70,6 +70,20 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void BackWhileALoadingScreenIsUpLeavesTheLoadGoing()
+    {
+        using (GameRun run = new GameRun())
+        {
+            UIMainController ui = EnterGarden(run);
+            Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+            Tap("UIRoot/TasksForLevel OnPlayButtonClick", 1);
+            Assert.Same(ui.GetWindow("SceneLoadingScreen"), ui.GetTopWindow());
+            Tap("back");
+            Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene"));
+        }
+    }
+
+    [Fact]
     public void TheLanguageToggleRelabelsTheGardenAndPluralsFollowTheLanguage()
     {
         using (GameRun run = new GameRun())
