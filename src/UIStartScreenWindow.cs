@@ -31,6 +31,12 @@ public class UIStartScreenWindow : UIBaseWindow
         ShowStartButtons();
     }
 
+    /// <summary>The back key opens the quit popup, as it does in the garden.</summary>
+    public override void TryCloseWindowByEscapeButton()
+    {
+        UIMainController.Instance.ShowQuitGameWindow();
+    }
+
     private void ShowStartButtons()
     {
         bool debugMode = ResourceManager.GetGeneralSettings().DebugMode;

@@ -70,6 +70,17 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void BackOnTheStartScreenOpensTheQuitPopup()
+    {
+        using (new GameRun())
+        {
+            Tap("back");
+            Assert.Same(UIMainController.Instance.GetWindow("QuitGame"), UIMainController.Instance.GetTopWindow());
+            Assert.True(UIMainController.Instance.GetWindow("StartScreen").IsWindowVisible());
+        }
+    }
+
+    [Fact]
     public void BackWhileALoadingScreenIsUpLeavesTheLoadGoing()
     {
         using (GameRun run = new GameRun())
