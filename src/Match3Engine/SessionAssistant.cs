@@ -477,8 +477,6 @@ namespace Match3Engine
                     yield return new WaitForSeconds(0.1f);
                     continue;
                 }
-                _swapA = null;
-                _swapB = null;
                 FreeGnomes();
                 if (_turnPending)
                 {
@@ -486,6 +484,8 @@ namespace Match3Engine
                     EndTurn();
                     continue;
                 }
+                _swapA = null;
+                _swapB = null;
                 if (isPlaying && !_ending)
                 {
                     if (logic.IsComplete())

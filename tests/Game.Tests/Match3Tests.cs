@@ -162,9 +162,11 @@ public class Match3Tests
             PlayOut(run, 1, 1);
             Assert.Equal("24", panel.MovesCountLabel.text);
 
-            HUDController.ShowExplosionChainPopup(At(3, 3).transform.position, 2);
+            // A move whose matches chain shows the chain popup.
+            PlayOut(run, 1, 1);
+            Assert.True(run.RunUntil(() => SessionAssistant.main.CanIWait(), 300));
             var chain = UIMainController.Instance.windowsRoot.GetComponentInChildren<UIExplosionChainPopupTween>();
-            Assert.Equal("Boom x2", chain.GetComponentInChildren<TMPro.TMP_Text>().text);
+            Assert.Equal("Boom x3", chain.GetComponentInChildren<TMPro.TMP_Text>().text);
             Player.RunFrames(60);
             Assert.True(chain == null);
         }
