@@ -137,6 +137,35 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void LevelGoalsAndThePetsTabTitleReadAsTextsInBothLanguages()
+    {
+        using (GameRun run = new GameRun())
+        {
+            try
+            {
+                UIMainController ui = EnterGarden(run);
+                Transform goals = ui.GetWindow<UIMatch3TaskWindow>("TasksForLevel").tasksContainer;
+                Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+                Assert.Equal("Collect the red fruits 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Tap("back");
+                Tap("UIRoot/GameUI OnSettingsButtonClick");
+                Tap("UIRoot/GameUI/Settings/Russian set_isOn True");
+                Tap("back");
+                Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+                Assert.Equal("Соберите красные фрукты 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Tap("back");
+                Tap("UIRoot/GameUI OpenMagicBox");
+                Tap("UIRoot/MagicBox OpenPetsTab true");
+                Assert.Equal("Кот: кормить раз в 1 ч", GameObject.Find("UIRoot/MagicBox/Pets").GetComponent<UIPetsContainer>().bottomTextElement.text);
+            }
+            finally
+            {
+                Language.SwitchLanguage("English");
+            }
+        }
+    }
+
+    [Fact]
     public void TheGardenHudCountsAndItsButtonsOpenTheirWindows()
     {
         using (GameRun run = new GameRun())
