@@ -1,7 +1,8 @@
 /*
  * Shows location loading progress as text. The updater starts before the window opens and stops
  * before it closes. Each update copies GameController's progress string and skips the update while
- * Locations is null. The back key does not close it.
+ * Locations is null.
+ * The back key does not close it.
  */
 using TMPro;
 

@@ -2,8 +2,8 @@
  * Loading screen whose status text and progress bar come from a swappable BaseLoadingMode.
  * OpenWindow picks a skin, starts a looping text tween and starts an updater that copies the
  * mode's progress into the slider. CloseWindow kills the tween, hides the hint and stops the
- * updater. ChangeLoadingMode swaps the mode and restarts both while the screen is shown. The back
- * key does not close it, so a load under way goes on.
+ * updater. ChangeLoadingMode swaps the mode and restarts both while the screen is shown.
+ * The back key does not close it, so a load under way goes on.
  */
 using System.Collections.Generic;
 using DG.Tweening;
