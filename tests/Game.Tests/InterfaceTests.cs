@@ -70,6 +70,31 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void BackOnTheStartScreenOpensTheQuitPopup()
+    {
+        using (new GameRun())
+        {
+            Tap("back");
+            Assert.Same(UIMainController.Instance.GetWindow("QuitGame"), UIMainController.Instance.GetTopWindow());
+            Assert.True(UIMainController.Instance.GetWindow("StartScreen").IsWindowVisible());
+        }
+    }
+
+    [Fact]
+    public void BackWhileALoadingScreenIsUpLeavesTheLoadGoing()
+    {
+        using (GameRun run = new GameRun())
+        {
+            UIMainController ui = EnterGarden(run);
+            Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+            Tap("UIRoot/TasksForLevel OnPlayButtonClick", 1);
+            Assert.Same(ui.GetWindow("SceneLoadingScreen"), ui.GetTopWindow());
+            Tap("back");
+            Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene"));
+        }
+    }
+
+    [Fact]
     public void TheLanguageToggleRelabelsTheGardenAndPluralsFollowTheLanguage()
     {
         using (GameRun run = new GameRun())
@@ -103,6 +128,35 @@ public class InterfaceTests
                 Assert.Equal("English", Language.CurrentLanguage);
                 Assert.Equal("Full", game.heartsTimerTextElement.text);
                 Assert.Equal("NoSuchKey", Language.Get("NoSuchKey", "Common"));
+            }
+            finally
+            {
+                Language.SwitchLanguage("English");
+            }
+        }
+    }
+
+    [Fact]
+    public void LevelGoalsAndThePetsTabTitleReadAsTextsInBothLanguages()
+    {
+        using (GameRun run = new GameRun())
+        {
+            try
+            {
+                UIMainController ui = EnterGarden(run);
+                Transform goals = ui.GetWindow<UIMatch3TaskWindow>("TasksForLevel").tasksContainer;
+                Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+                Assert.Equal("Collect the red fruits 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Tap("back");
+                Tap("UIRoot/GameUI OnSettingsButtonClick");
+                Tap("UIRoot/GameUI/Settings/Russian set_isOn True");
+                Tap("back");
+                Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
+                Assert.Equal("Соберите красные фрукты 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Tap("back");
+                Tap("UIRoot/GameUI OpenMagicBox");
+                Tap("UIRoot/MagicBox OpenPetsTab true");
+                Assert.Equal("Кот: кормить раз в 1 ч", GameObject.Find("UIRoot/MagicBox/Pets").GetComponent<UIPetsContainer>().bottomTextElement.text);
             }
             finally
             {
