@@ -118,15 +118,7 @@ public class JournalTutorialTests
     {
         using (var run = Garden.Start())
         {
-            GameController.Instance.CompleteMatch3Level(9, 0);
-            foreach (string name in new[] { "repair_fountain", "plant_flowers" })
-            {
-                QuestSystem.Instance.TryStartQuest(Garden.Quest(name));
-                Garden.Quest(name).RestartTimer(DateTimeUtils.GetCurrentTime());
-                Player.RunFrames(1);
-                Garden.Settle(run);
-            }
-            Garden.Window<UIGameFUEWindow>("GameFUE").CloseWindow();
+            Garden.FinishTheFirstQuests(run);
             Start.Taps.Apply("UIRoot/GameUI OpenJournal");
             Start.Taps.Apply("UIRoot/Journal/Quests/List/fix_bench OnButtonCompleteClick");
             Garden.Settle(run);

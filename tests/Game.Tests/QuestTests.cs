@@ -54,6 +54,20 @@ public static class Garden
         return Names(Window<UIGameFUEWindow>("GameFUE").transform);
     }
 
+    /// <summary>Level 10 reached, the first two quests done and the tutorial overlay they leave closed.</summary>
+    public static void FinishTheFirstQuests(GameRun run)
+    {
+        GameController.Instance.CompleteMatch3Level(9, 0);
+        foreach (string name in new[] { "repair_fountain", "plant_flowers" })
+        {
+            QuestSystem.Instance.TryStartQuest(Quest(name));
+            Quest(name).RestartTimer(DateTimeUtils.GetCurrentTime());
+            Player.RunFrames(1);
+            Settle(run);
+        }
+        Window<UIGameFUEWindow>("GameFUE").CloseWindow();
+    }
+
     public static Quest Quest(string name)
     {
         return QuestSystem.Instance.GetQuestByName(name);
@@ -149,15 +163,7 @@ public class QuestTests
     {
         using (var run = Garden.Start())
         {
-            GameController.Instance.CompleteMatch3Level(9, 0);
-            foreach (string name in new[] { "repair_fountain", "plant_flowers" })
-            {
-                QuestSystem.Instance.TryStartQuest(Garden.Quest(name));
-                Garden.Quest(name).RestartTimer(DateTimeUtils.GetCurrentTime());
-                Player.RunFrames(1);
-                Garden.Settle(run);
-            }
-            Garden.Window<UIGameFUEWindow>("GameFUE").CloseWindow();
+            Garden.FinishTheFirstQuests(run);
 
             QuestSystem.Instance.TryStartQuest(Garden.Quest("clean_path"));
             Garden.Settle(run);
