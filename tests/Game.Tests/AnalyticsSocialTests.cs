@@ -204,10 +204,11 @@ public class AnalyticsSocialTests
             GameController.Instance.TrySubstractHeart("test");
             Player.RunFrames(2);
 
+            // Read before the pause, so that a second passing before the read cannot put it below the delay.
+            int full = StorageController.Instance.Progress.NextHeartRecoveryTime - DateTimeUtils.GetCurrentTime();
             Player.Pause(true);
 
             List<Notification> scheduled = AndroidNotifications.Scheduled.ToList();
-            int full = StorageController.Instance.Progress.NextHeartRecoveryTime - DateTimeUtils.GetCurrentTime();
             Assert.InRange(scheduled.Single(n => n.Title == "Hearts are full").DelayMs, (full - 2) * 1000L, full * 1000L);
             Assert.Equal(new[] { 14, 7, 3 }, scheduled.Where(n => n.Title == "We miss you").Select(n => (int)Math.Round(n.DelayMs / 86400000.0)));
             Player.Pause(false);
