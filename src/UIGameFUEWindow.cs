@@ -2,7 +2,8 @@
  * The "GameFUE" window that holds the garden tutorial overlays. LoadFUE puts a copy of the
  * overlay prefab named like the tutorial (Resources "UI/FUE/<name>") into the window and opens
  * it; UnloadFUE removes that overlay (an empty name removes none) and closes the window when no
- * overlay is left. Closing the window removes every overlay.
+ * overlay is left. Closing the window removes every overlay. The back key does not close it, so a
+ * tutorial is not left half done.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,12 @@ public class UIGameFUEWindow : UIBaseWindow
     public const string PREFABS_PATH = "UI/FUE";
 
     private readonly Dictionary<string, GameObject> _overlays = new Dictionary<string, GameObject>();
+
+    protected override void CreateWindow()
+    {
+        base.CreateWindow();
+        PreventWindowEscape(true);
+    }
 
     public void LoadFUE(string fueName)
     {

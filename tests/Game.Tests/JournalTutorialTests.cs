@@ -114,7 +114,7 @@ public class JournalTutorialTests
     }
 
     [Fact]
-    public void TheCustomizationTutorialPicksAFreeSkinInTheOpenWindowAndTheRecustomizationOneEndsAtTheBenchIcon()
+    public void TheCustomizationTutorialPicksAFreeSkinInTheOpenWindowAndTheRecustomizationOneEndsAtTheBenchIconNotByTheBackKey()
     {
         using (var run = Garden.Start())
         {
@@ -134,6 +134,9 @@ public class JournalTutorialTests
             Assert.True(run.RunUntil(() => GameController.Instance.FUE.IsFUEWindowVisible()));
             Garden.Settle(run);
             Assert.Equal(new[] { "recustomization" }, Garden.Overlays());
+            Start.Taps.Apply("back");
+            Player.RunFrames(1);
+            Assert.True(Garden.Window<UIGameFUEWindow>("GameFUE").IsWindowOpen());
             Start.Taps.Apply("UIRoot/GameUI/iconsContainer/bench click");
             Player.RunFrames(2);
             Assert.False(GameController.Instance.FUE.IsFUEWindowVisible());

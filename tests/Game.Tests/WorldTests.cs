@@ -122,6 +122,7 @@ public class WorldTests
             new DressReward("AliceSummer").ReceiveReward();
             window.wardrobeContainer.UpdateContainer();
             Assert.False(window.transform.Find("Wardrobe/AliceSummer/LockedSprite").gameObject.activeSelf);
+            Assert.Equal("Summer dress", window.transform.Find("Wardrobe/AliceSummer").GetComponent<UILockedObject>().textElement.text);
             Taps.Apply("UIRoot/MagicBox/Wardrobe/AliceSummer OnIconSkinClick");
             Assert.Equal("AliceSummer", alice.GetCurrentCharacterSkin());
             Assert.True(window.wardrobeContainer.GetByOrigin(window.wardrobeContainer.currentCharacterSkin).IsActive);
@@ -190,8 +191,12 @@ public class WorldTests
 
             int coins = GameController.Instance.GetCoins();
             int hammers = GameController.Instance.GetBoosterCount(BoosterType.Hammer);
+            Language.SwitchLanguage("Russian");
             Taps.Apply("UIRoot/GameUI/characterIconsContainer OnIconClick Cat");
-            Assert.True(UIMainController.Instance.GetWindow("PetRewardPopup").IsWindowVisible());
+            Language.SwitchLanguage("English");
+            var popup = UIMainController.Instance.GetWindow<UIPetRewardPopup>("PetRewardPopup");
+            Assert.True(popup.IsWindowVisible());
+            Assert.Equal("Кот", popup.petNameText.text);
             Assert.Equal(0, pet.CurrentEatingCount);
             Taps.Apply("UIRoot/PetRewardPopup OnClaimButtonClick");
             Assert.True(GameController.Instance.GetCoins() == coins + 50 || GameController.Instance.GetBoosterCount(BoosterType.Hammer) == hammers + 1);
