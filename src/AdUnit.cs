@@ -67,12 +67,11 @@ public class AdUnit
         unit.LivesRequestsMin = json["lrMin"].AsInt;
         unit.LivesRequestsMax = json["lrMax"].AsInt;
 
-        // An "always" section enables the default location and takes its reward and cap from that
-        // section.
-        if (json["always"] != null)
+        // An "always" section whose reward is known enables the default location and takes its
+        // reward and cap from that section.
+        if (json["always"] != null && unit.AddRewardByJSON(json["always"]["reward"]))
         {
             unit.LocationFlags |= AdLocation.Default;
-            unit.AddRewardByJSON(json["always"]["reward"]);
             unit.AlwaysCap = json["always"]["cap"].AsInt;
         }
 
@@ -145,7 +144,7 @@ public class AdUnit
         string type = (string) json["type"];
 
         // An unknown type leaves AlwaysReward unset, and the method then returns false; the caller
-        // ignores that result.
+        // then leaves the default location off.
         switch (type)
         {
             case "dress":

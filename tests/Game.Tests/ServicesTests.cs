@@ -116,6 +116,20 @@ public class ServicesTests
     }
 
     [Fact]
+    public void AUnitWhoseRewardIsUnknownIsPassedOverForTheNextOne()
+    {
+        string data = ServerData();
+        File.WriteAllText(Path.Combine(data, "ads.json"), "[{\"id\":\"gems\",\"always\":{\"reward\":{\"type\":\"gems\"}}},{\"id\":\"coins\",\"always\":{\"reward\":{\"type\":\"coins\",\"coins\":50}}}]");
+        using (var run = new GameRun(serverData: data))
+        {
+            GameController game = StartGarden(run);
+            Taps.Apply("UIRoot/GameUI OnAdsButtonClick");
+            Taps.Apply("UIRoot/RewardedVideo OnYesButtonClick");
+            Assert.True(run.RunUntil(() => game.GetCoins() == 50, 50));
+        }
+    }
+
+    [Fact]
     public void CompletedPaymentsAreGrantedOnceAndConsumedOnTheServer()
     {
         string data = ServerData(Payment("pay-1", "coins_pack_2"), Payment("pay-2", "offer_pack_1"), Payment("pay-3", "coins_pack_3", "refunded"), Payment("pay-4", "offer_starter"));
