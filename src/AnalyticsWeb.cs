@@ -83,13 +83,13 @@ public class AnalyticsWeb : MonoBehaviour
         json.AddField("snType", (int)_snType);
         json.AddField("clientType", (int)_clientType);
         json.AddField("langCode", Application.systemLanguage.ToString());
-        json.AddField("clientVersion", "1.0");
+        json.AddField("clientVersion", _clientVersion.ToString());
         json.AddField("snUserId", userUid);
         StartCoroutine(Request("CreateAccount", json, (resp, error) =>
         {
 			var parsedResp = SimpleJSON.JSONNode.Parse(resp);
-			var jsonObjResp = parsedResp.AsObject;
-			var success = jsonObjResp["success"].AsBool;
+			var jsonObjResp = parsedResp != null ? parsedResp.AsObject : null;
+			var success = jsonObjResp != null && jsonObjResp["success"].AsBool;
 			// The callback gets the result before success is checked, so callers hear about
 			// failures too.
 			if (null != callBack)
@@ -164,6 +164,7 @@ public class AnalyticsWeb : MonoBehaviour
             }
             callBack(response, www.error);
         }
+        www.Dispose();
     }
 
     /// <summary>

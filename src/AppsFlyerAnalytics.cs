@@ -60,7 +60,7 @@ public class AppsFlyerAnalytics : MonoBehaviour
 		// quantity is always 1.
 		var eventValues = new Dictionary<string, string>
 		{
-			{AnalyticsConstants.AF_REVENUE , System.Convert.ToSingle(product.metadata.localizedPrice).ToString()},
+			{AnalyticsConstants.AF_REVENUE , System.Convert.ToSingle(product.metadata.localizedPrice).ToString(System.Globalization.CultureInfo.InvariantCulture)},
 			{AnalyticsConstants.AF_CONTENT_ID, product.definition.id },
 			{AnalyticsConstants.AF_CURRENCY, product.metadata.isoCurrencyCode},
 			{AnalyticsConstants.AF_QUANTITY, "1"}
@@ -88,7 +88,7 @@ public class AppsFlyerAnalytics : MonoBehaviour
 	{
 		var eventValues = new Dictionary<string, string>
 		{
-			{AnalyticsConstants.AF_REVENUE , revenue.ToString()},
+			{AnalyticsConstants.AF_REVENUE , revenue.ToString(System.Globalization.CultureInfo.InvariantCulture)},
 			{AnalyticsConstants.AF_CONTENT_ID, productId},
 			{AnalyticsConstants.AF_CURRENCY, currency},
 			{AnalyticsConstants.AF_QUANTITY, "1"}

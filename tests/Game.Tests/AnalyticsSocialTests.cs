@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Area730.Notifications;
 using Assets.Scripts.Core;
 using Facebook.Unity;
@@ -9,6 +11,7 @@ using Firebase.Messaging;
 using Match3Engine;
 using Start;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
@@ -83,6 +86,52 @@ public class AnalyticsSocialTests
             Assert.True(loggedIn);
             Assert.Equal(0, PlayerPrefs.GetInt("EventsInCache"));
         }
+    }
+
+    [Fact]
+    public void AnalyticsWebLoginTellsItsCallerOfAFailedAccountRequest()
+    {
+        using (var run = new GameRun())
+        {
+            UnityEngine.Networking.WebRequests.HostMap["analytics.example"] = "127.0.0.1:9";
+            bool? loggedIn = null;
+            AnalyticsWeb.Init(AnalyticsWeb.SNType.MOBILE_ANDROID, AnalyticsWeb.SNClientType.ANDROID, 1, 2).Login("device-1", success => loggedIn = success);
+            Assert.True(run.RunUntil(() => loggedIn != null));
+            Assert.False(loggedIn);
+        }
+    }
+
+    [Fact]
+    public void AppsFlyerGetsPurchaseRevenueWithADecimalPointWhateverTheLocale()
+    {
+        using (var run = new GameRun())
+        {
+            ToGarden(run);
+            string payload = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", "{\"orderId\":\"GPA.1\"}" }, { "signature", "sig" } });
+            var product = (Product)Set(new Product(), "definition", Set(new ProductDefinition(), "id", "coins_pack_1"));
+            Set(product, "metadata", Set(new ProductMetadata(), "localizedPrice", 0.99m));
+            Set(product, "receipt", JsonSerializer.Serialize(new Dictionary<string, string> { { "TransactionID", "t-1" }, { "Payload", payload } }));
+            AppsFlyer.TrackedEvents.Clear();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AnalyticsController.Instance.TrackIAP(product, 0.99f);
+                UnityEngine.Object.FindObjectOfType<AppsFlyerAnalytics>().TrackPurchase("coins_pack_1", 0.99f, "USD");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(new[] { "0.99", "0.99" }, AppsFlyer.TrackedEvents.Where(e => e.Key == AnalyticsConstants.AF_PURCHASE).Select(e => e.Value[AnalyticsConstants.AF_REVENUE]));
+        }
+    }
+
+    /// <summary>Sets a property that only the store would set.</summary>
+    private static object Set(object item, string property, object value)
+    {
+        item.GetType().GetProperty(property).SetValue(item, value);
+        return item;
     }
 
     [Fact]
