@@ -94,9 +94,11 @@ public class LocalStorage
             Debug.LogError("APP PERS DATAPATH IS NULL OR EMPTY");
         }
         // File.Create truncates any existing file, so each save replaces the whole contents.
-        var file = File.Create(Application.persistentDataPath + "/" + "data.json");
-        file.Write(bytes, 0, bytes.Length);
-        file.Flush();
-        file.Close();
+        using (var file = File.Create(Application.persistentDataPath + "/" + "data.json"))
+        {
+            file.Write(bytes, 0, bytes.Length);
+            file.Flush();
+            file.Close();
+        }
     }
 }

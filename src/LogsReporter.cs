@@ -280,8 +280,7 @@ public class LogsReport
     }
 
     /// <summary>
-    /// Same rule as the crash file: a missing file gives an empty container, while an existing
-    /// empty file gives null.
+    /// A missing file and an existing empty file both give an empty container.
     /// </summary>
     public LogsContainer LoadDataFromJson()
     {
@@ -292,7 +291,7 @@ public class LogsReport
             if (string.IsNullOrEmpty(loadedFile))
             {
                 Debug.LogWarning("logMessages NOT Loading");
-                return null;
+                return new LogsContainer();
             }
 
             var loadedData = JsonUtility.FromJson<LogsContainer>(loadedFile);

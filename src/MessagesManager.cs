@@ -43,6 +43,10 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
     /// Counts answers to the two incoming queries of the current receive; reaching 2 completes it.
     /// </summary>
     private int _responsesCount;
+    /// <summary>
+    /// Set when either incoming query of the current receive fails.
+    /// </summary>
+    private bool _responsesError;
 
     /// <summary>
     /// Must be assigned before AcceptGift or CloseRequest is called, since both invoke it directly
@@ -207,6 +211,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
         // counter.
         _allIncomingRequests = new List<RequestInfo>();
         _responsesCount = 0;
+        _responsesError = false;
 
         JSONObject json = new JSONObject();
         json.AddField("requests", true);
@@ -263,8 +268,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
                 }
             }
 
-            // Each answer passes its own error flag; OnRequestsReady gets the flag of whichever
-            // answer arrives second.
+            // Each answer passes its own error flag; OnRequestsReady gets true if either failed.
             OnReceiveRequstsList(!string.IsNullOrEmpty(error));
         });
 
@@ -325,12 +329,13 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
         // Fires only on the second answer, and only if the player is still logged in by then;
         // otherwise the merged list is never announced.
         _responsesCount++;
+        _responsesError |= error;
 
         if (FacebookActions.IsFacebookLoggedIn() && _responsesCount == 2)
         {
             if (OnRequestsReady != null)
             {
-                OnRequestsReady(error, _allIncomingRequests);
+                OnRequestsReady(_responsesError, _allIncomingRequests);
             }
             _receiverTimer = RECEIVER_TIMEOUT;
             _receiverIsStarted = true;           

@@ -34,5 +34,6 @@ public class NetworkUtilities : MonoSingleton<NetworkUtilities>
             yield return null;
         }
         callback(www.isDone && www.error == null);
+        www.Dispose();
     }
 }

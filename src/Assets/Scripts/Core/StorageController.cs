@@ -1494,10 +1494,12 @@ namespace Assets.Scripts.Core
                 return false;
             }
 
-            FileStream fs = File.Create(Application.persistentDataPath + "/" + GetBundlesFileName());
-            fs.Write(bytes, 0, bytes.Length);
-            fs.Flush();
-            fs.Close();
+            using (FileStream fs = File.Create(Application.persistentDataPath + "/" + GetBundlesFileName()))
+            {
+                fs.Write(bytes, 0, bytes.Length);
+                fs.Flush();
+                fs.Close();
+            }
             
             return ReadBundlesJson();
         }
@@ -1522,11 +1524,10 @@ namespace Assets.Scripts.Core
                 Debug.Log("Try to write file to path: " + Application.persistentDataPath + "/" + GetBundlesFileName());
             }
             string json = Encoding.UTF8.GetString(File.ReadAllBytes(Application.persistentDataPath + "/" + GetBundlesFileName()));
-            // The parse happens outside the try block, so malformed JSON is not caught here.
-            JSONNode cls = JSONNode.Parse(json);
            
             try
             {
+                JSONNode cls = JSONNode.Parse(json);
                 // The file must hold a data object that maps bundle names to integer versions. If
                 // data is missing, the foreach fails and the catch returns false, but bundles
                 // registered before the failure stay registered.
