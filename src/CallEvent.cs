@@ -2,8 +2,8 @@
  * Animator state behaviour that links a state to a named animation. Entering the state shows the
  * objects AnimationObjectsActivator lists under AnimationName. Leaving it reports AnimationEnd to
  * CharacterAnimatorController and hides those objects again, unless OnlyActivate is set, in which
- * case exit does nothing. Both components are looked up on the animator's object on first use and
- * then cached.
+ * case exit does nothing. Both components are looked up on the animator's object or its parents
+ * (the animator may sit on a child of the character) on first use and then cached.
  */
 using UnityEngine;
 
@@ -20,7 +20,7 @@ public class CallEvent : StateMachineBehaviour
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         if(animObjActivator == null)
-            animObjActivator = animator.gameObject.GetComponent<AnimationObjectsActivator>();
+            animObjActivator = animator.gameObject.GetComponentInParent<AnimationObjectsActivator>();
 
         if(animObjActivator != null)
             animObjActivator.SetActiveGameObject(AnimationName, true);
@@ -32,12 +32,12 @@ public class CallEvent : StateMachineBehaviour
             return;
 
         if (animController == null)
-            animController = animator.gameObject.GetComponent<CharacterSystem.CharacterAnimatorController>();
+            animController = animator.gameObject.GetComponentInParent<CharacterSystem.CharacterAnimatorController>();
     
         animController.AnimationEnd(AnimationName);
 
         if(animObjActivator == null)
-            animObjActivator = animator.gameObject.GetComponent<AnimationObjectsActivator>();
+            animObjActivator = animator.gameObject.GetComponentInParent<AnimationObjectsActivator>();
 
         if (animObjActivator != null)
             animObjActivator.SetActiveGameObject(AnimationName, false);

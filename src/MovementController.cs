@@ -65,13 +65,14 @@ public class MovementController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only clears the moving state. Waypoints left in Path are still followed on the next Update,
-    /// so ResetMovement is needed to abandon a route.
+    /// Ends the walk where the agent stands, as an arrival: the waypoints left in Path are dropped,
+    /// then it turns to its final facing or is removed.
     /// </summary>
     public void Stop()
     {
         if (IsMoving)
         {
+            ResetMovement();
             AgentStop();
         }
     }

@@ -32,7 +32,9 @@ namespace CharacterSystem
             get
             {
                 if (!_animator)
-                    _animator = GetComponent<Animator>() ?? transform.root.GetComponentInChildren<Animator>();
+                    _animator = GetComponent<Animator>();
+                if (!_animator)
+                    _animator = transform.root.GetComponentInChildren<Animator>();
                 return _animator;
             }
         }
@@ -104,6 +106,7 @@ namespace CharacterSystem
                     Animator.SetBool(animName, true);
                     _lastBoolAnim = animName;
                     currentAnimation = animName;
+                    CancelInvoke("SetBoolFalse");
                     Invoke("SetBoolFalse", animTime);
                 }
                 else
@@ -118,8 +121,8 @@ namespace CharacterSystem
         }
 
         /// <summary>
-        /// Clears whichever name is in currentAnimation when the delay runs out. If another bool
-        /// animation starts before then, the newer one is the one switched off.
+        /// Clears currentAnimation when its delay runs out. A bool animation started before then
+        /// cancels the earlier call, so each one stays on for its own delay.
         /// </summary>
         void SetBoolFalse()
         {

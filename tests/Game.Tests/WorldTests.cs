@@ -101,6 +101,47 @@ public class WorldTests
     }
 
     [Fact]
+    public void AStateEndReportedByAnAnimatorOnAlicesModelReachesHerPropsAndController()
+    {
+        using (var run = new GameRun())
+        {
+            Play(run);
+            BaseCharacter alice = GameController.Instance.GetCharacterByName("Alice");
+            // A rig carries its animator on the model under the character.
+            Animator model = alice.transform.Find("Model").gameObject.AddComponent<Animator>();
+            var callEvent = ScriptableObject.CreateInstance<CallEvent>();
+            callEvent.AnimationName = "wave";
+            callEvent.OnStateEnter(model, default(AnimatorStateInfo), 0);
+            Assert.True(alice.transform.Find("Model/Flower").gameObject.activeSelf);
+            callEvent.OnStateExit(model, default(AnimatorStateInfo), 0);
+            Assert.False(alice.transform.Find("Model/Flower").gameObject.activeSelf);
+            AssertNoErrors(run);
+        }
+    }
+
+    [Fact]
+    public void AliceStoppedMidWalkStaysWhereSheStoppedAndTurnsToHerFinalFacing()
+    {
+        using (var run = new GameRun())
+        {
+            Play(run);
+            BaseCharacter alice = GameController.Instance.GetCharacterByName("Alice");
+            alice.CharacterAI.Pause(true);
+            MovementController walk = alice.MovementController;
+            walk.MoveToTarget(new Vector3(0, 0, 9), 2f, 2);
+            Assert.True(run.RunUntil(() => walk.Path.Count > 0));
+            Player.RunFrames(5);
+            walk.Stop();
+            Vector3 stopped = alice.GetPosition();
+            Player.RunFrames(200);
+            Assert.False(walk.IsMoving);
+            Assert.Equal(stopped, alice.GetPosition());
+            Assert.True(Quaternion.Angle(alice.transform.rotation, Quaternion.Euler(0, 270, 0)) < 1f);
+            AssertNoErrors(run);
+        }
+    }
+
+    [Fact]
     public void J25_TheMagicBoxWardrobePutsUnlockedSkinsOnAliceAndKeepsThemAcrossASave()
     {
         using (var run = new GameRun())
