@@ -25,8 +25,11 @@ public class FpsCounterC : MonoBehaviour
         if (isEnable)
         {
             timeleft -= Time.deltaTime;
-            accum += Time.timeScale / Time.deltaTime;
-            ++frames;
+            if (Time.deltaTime > 0)
+            {
+                accum += Time.timeScale / Time.deltaTime;
+                ++frames;
+            }
 
             if (timeleft <= 0.0)
             {

@@ -58,7 +58,7 @@ public static class GameReminders
     {
         int currentLevel = MonoSingleton<StorageController>.Instance.Progress.Match3Level;
 
-        if (currentLevel != minLevel && (currentLevel <= minLevel || currentLevel < lastLevel + levelsBetween)) return;
+        if ((currentLevel != minLevel || lastLevel == currentLevel) && (currentLevel <= minLevel || currentLevel < lastLevel + levelsBetween)) return;
         if (maxAttempts != 0 && maxAttempts <= attempts) return;
         
         lastLevel = currentLevel;

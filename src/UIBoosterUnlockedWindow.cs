@@ -19,7 +19,9 @@ public class UIBoosterUnlockedWindow : UIPopupWindow
     //
     public UIPopupWindow SetData(BoosterType boosterType) 
     {
-        // The container is not cleared first, so each SetData call adds another icon.
+        // The icon of an earlier booster is removed first, so the popup shows only this one.
+        foreach (Transform old in BoosterContainer)
+            Destroy(old.gameObject);
         RectTransform booster = Instantiate(ResourceManager.GetResource<RectTransform>("UI/Match3/Boosters/" + boosterType.ToString()));
         booster.SetParent(BoosterContainer, false);
 

@@ -33,6 +33,8 @@ public class UIDailyChallengeItem : UIObject<DailyChallenge>
         }
 
         descriptionTextElement.text = descriptionString;
+        if (Origin == null)
+            return;
         // Progress reads as current unlock count over total level count, using the
         // "ProgressCounter" format string.
         progressTextElement.text = string.Format(Language.Get("ProgressCounter", "Journal"), Origin.GetCurrentMatch3UnlockCount(), Origin.Match3LevelListLength());

@@ -318,9 +318,9 @@ public class UIGameWindow : UISimpleWindow, ILocalize
 
     public void UpdateFUEElements()
     {
-        // Skipped while the window is hidden, so the arrows stay off. ShowBottomElements
-        // recomputes them when the row comes back.
-        if (IsWindowVisible())
+        // Skipped while the window or its bottom row is hidden, so the arrows stay off.
+        // ShowBottomElements recomputes them when the row comes back.
+        if (IsWindowVisible() && _isBottomElementsShown)
         {
             ShowFUETutorialArrows();
         }
@@ -490,6 +490,7 @@ public class UIGameWindow : UISimpleWindow, ILocalize
         magicBoxButtonAnimation.HideElement();
         match3LevelButtonAnimation.HideElement();
         notificationsPanel.gameObject.SetActive(false);
+        _isBottomElementsShown = false;
         HideFUETutorialArrows();
     }
 
@@ -499,6 +500,7 @@ public class UIGameWindow : UISimpleWindow, ILocalize
         magicBoxButtonAnimation.ShowElement();
         match3LevelButtonAnimation.ShowElement();
         notificationsPanel.gameObject.SetActive(true);
+        _isBottomElementsShown = true;
         ShowFUETutorialArrows();
     }
 

@@ -20,7 +20,6 @@ public class UIPetAnimal : UILockedObject
 
 	
     private PetCharacter _pCharacter;
-    private bool isActive;
 
     /// <summary>
     /// Looked up by Origin's character name on first access and then cached; while the lookup
@@ -191,7 +190,7 @@ public class UIPetAnimal : UILockedObject
 
 		// Order of priority: the active text first, then the locked text, then the
 		// already-received text for Available pets, and otherwise the pet's name.
-		if (isActive)
+		if (IsActive)
 		{
 			text = string.Format(Language.Get("AppliedSkin", "Journal"));
 		}
@@ -221,7 +220,8 @@ public class UIPetAnimal : UILockedObject
 		if(pet != null)
 			pet.GetFeedPet();
         // Refreshes the character's pet info after feeding.
-        PCharacter.UpdatePetInfo();
+        if (PCharacter != null)
+            PCharacter.UpdatePetInfo();
 	}
 	
 	private void OnButtonTakeRewardClick()
@@ -238,7 +238,8 @@ public class UIPetAnimal : UILockedObject
 			petWindow.OpenPopup(x => 
 				{
 					pet.ApplyPetReward(rew);
-					PCharacter.UpdatePetInfo();
+					if (PCharacter != null)
+						PCharacter.UpdatePetInfo();
 				});
 		}
 	}
