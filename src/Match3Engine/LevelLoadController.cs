@@ -349,12 +349,13 @@ namespace Match3Engine
             // Reset first so that a level without a balance entry ends up null rather than keeping
             // the previous level's entry.
             currLevelBalance = null;
-            foreach (LevelBalance lb in _levelsBalance.levels)
-                if (lb.levelId == levelStr)
-                {
-                    currLevelBalance = lb;
-                    break;
-                }
+            if (_levelsBalance != null)
+                foreach (LevelBalance lb in _levelsBalance.levels)
+                    if (lb.levelId == levelStr)
+                    {
+                        currLevelBalance = lb;
+                        break;
+                    }
 
             return currFieldData;
         }

@@ -41,21 +41,23 @@ namespace Match3Engine
             // http://msdn.microsoft.com/en-us/library/system.xml.serialization.xmlserializer.aspx
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
             
-            if(_inputStream == null){
-                _inputStream = new FileStream(_filename, FileMode.Open);
+            // A file is opened for reading on each call; a caller-supplied stream is read once.
+            Stream stream = _inputStream;
+            if(stream == null){
+                stream = new FileStream(_filename, FileMode.Open, FileAccess.Read);
             }
 
             // Prohibiting DTDs and removing the resolver makes a document with a DTD fail instead
             // of being expanded, and keeps external resources from being fetched.
             var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
             T obj;
-            using (XmlReader reader = XmlReader.Create(_inputStream, settings)) {
+            // With default settings, disposing the reader leaves the stream open, so the stream is
+            // closed by its own using, and this includes a caller-supplied stream, also when
+            // Deserialize throws.
+            using (stream)
+            using (XmlReader reader = XmlReader.Create(stream, settings)) {
                 obj = (T) xmlSerializer.Deserialize(reader);
             }
-            // With default settings, disposing the reader leaves the stream open, so it is closed
-            // here, and this includes a caller-supplied stream; if Deserialize throws, this line
-            // is skipped.
-            _inputStream.Close();
 
             return obj;
         }

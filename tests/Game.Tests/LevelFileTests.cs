@@ -37,4 +37,43 @@ public class LevelFileTests
 
         Assert.ThrowsAny<System.Exception>(() => loader.Load<LevelData>());
     }
+
+    [Fact]
+    public void LevelLoaderXmlReadsItsFileAgainOnEachLoad()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "<root><Level><LevelId>7</LevelId></Level></root>");
+        var loader = new LevelLoaderXML(path);
+
+        Assert.Equal("7", loader.Load<LevelData>().levelData.LevelId);
+        Assert.Equal("7", loader.Load<LevelData>().levelData.LevelId);
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void ALevelLoadsWithoutTheBalanceAsset()
+    {
+        using (var run = new GameRun())
+        {
+            run.StartGame();
+            // Game data with the level file but without Levels/Match3Levels, read by a new process.
+            string resources = UnityEngine.Player.ResourcesPath;
+            string levels = Path.Combine(run.SaveFolder, "Resources", "Levels");
+            Directory.CreateDirectory(levels);
+            File.Copy(Path.Combine(resources, "Levels", "st005.xml"), Path.Combine(levels, "st005.xml"));
+            UnityEngine.Player.ResourcesPath = Path.GetDirectoryName(levels);
+            typeof(LevelLoadController).GetField("_levelsBalance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            LevelLoadController.currFieldData = null;
+            try
+            {
+                Assert.Equal("st005", LevelLoadController.GetFieldData(5).LevelId);
+                Assert.Null(LevelLoadController.currLevelBalance);
+            }
+            finally
+            {
+                UnityEngine.Player.ResourcesPath = resources;
+                LevelLoadController.currFieldData = null;
+            }
+        }
+    }
 }
