@@ -61,7 +61,8 @@ namespace Match3Engine
             // Loops until a level-1 stone exists and the session is both idle per CanIWait and
             // playing. Colliders are on while waiting so play can continue toward such a stone,
             // and off once one is found. If play has stopped, the loop waits for it to resume and
-            // starts over, checking for the stone again.
+            // starts over, checking for the stone again; once idle, the stone is looked for again,
+            // since the cascade that was still running may have broken it.
             Stone damagedStone = null;
             while (true)
             {
@@ -74,6 +75,8 @@ namespace Match3Engine
                     yield return new WaitUntil(() => { return SessionAssistant.main.isPlaying; });
                     continue;
                 }
+                if (!HasDamagedStone(ref damagedStone))
+                    continue;
                 break;
             }
             // Both are raised here and lowered after the click wait; the increments and decrements

@@ -73,6 +73,10 @@ namespace Match3Engine
                     yield return new WaitUntil(() => SessionAssistant.main.isPlaying);
                     continue;
                 }
+                if (!Get2Rainbows(ref rainbowA, ref rainbowB))
+                {
+                    continue;
+                }
 
                 break;
             }

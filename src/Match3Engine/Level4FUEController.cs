@@ -270,7 +270,8 @@ namespace Match3Engine
 		/// The loop waits until a pumpkin exists, CanIWait is true, play is active and inTask is
 		/// free. Each check starts over after play resumes, and after inTask is released the loop
 		/// waits one more frame before checking again. Claiming inTask happens in the same step as
-		/// the final check.
+		/// the final check, which looks for the pumpkin again, since it may have been used or
+		/// exploded while the field settled.
 		/// </summary>
 		private IEnumerator PumkinTutorRoutine()
 		{
@@ -297,7 +298,7 @@ namespace Match3Engine
 					yield return new WaitWhile(() => inTask);
 					yield return 0;
 				}
-				else
+				else if (GetPumpkinPowerup())
 				{
 					inTask = true;
 					break;

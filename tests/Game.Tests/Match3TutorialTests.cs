@@ -152,11 +152,16 @@ public class Match3TutorialTests
         Assert.True(done, "tutorial of level " + level);
     }
 
+    /// <summary>Step assets an earlier run loaded still point at the prefabs its reset destroyed.</summary>
+    private static void ForgetStepAssets()
+    {
+        ((System.Collections.IDictionary)typeof(Resources).GetField("_cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+    }
+
     [Fact]
     public void EachTutorialRunsOnItsLevelByTapsThenClearsItsKeySchedulesTheNextAndSaves()
     {
-        // Step assets an earlier run loaded still point at the prefabs its reset destroyed.
-        ((System.Collections.IDictionary)typeof(Resources).GetField("_cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        ForgetStepAssets();
         using (var run = new GameRun())
         {
             var errors = new List<string>();
@@ -190,6 +195,93 @@ public class Match3TutorialTests
                 Assert.True(saved(), "save of level " + level);
             }
             Assert.Empty(errors);
+        }
+    }
+
+    /// <summary>A new player enters that level (the first session schedules its tutorial) and the board is still.</summary>
+    private static GameRun Enter(int level)
+    {
+        ForgetStepAssets();
+        var run = new GameRun();
+        run.StartGame();
+        Assert.True(run.RunUntil(GameRun.GardenReady));
+        StorageController.Instance.Progress.Match3Level = level;
+        SceneLoader.Instance.TryStartMatch3();
+        Assert.True(run.RunUntil(() => SessionAssistant.main != null && SessionAssistant.main.isPlaying && FieldCamera.Instance.IsFieldShown && SessionAssistant.main.CanIWait()));
+        return run;
+    }
+
+    private static Slot At(int x, int y)
+    {
+        return FieldAssistant.main.GetSlot(x, y);
+    }
+
+    /// <summary>Runs until the tutorial shows its mask, or the board has been still with every slot taking taps for ten frames.</summary>
+    private static UIImageMaskController Outcome(GameRun run)
+    {
+        int free = 0;
+        run.RunUntil(() => Object.FindObjectOfType<UIImageMaskController>() != null
+            || (free = SessionAssistant.main.CanIWait() && FieldAssistant.main.allSlots.TrueForAll(On) ? free + 1 : 0) >= 10, 600);
+        Assert.True(free >= 10 || Object.FindObjectOfType<UIImageMaskController>() != null, "the tutorial is stuck");
+        return Object.FindObjectOfType<UIImageMaskController>();
+    }
+
+    [Fact]
+    public void Level101TutorialLooksAgainForACrackedStoneThatTheSameCascadeBroke()
+    {
+        using (var run = Enter(101))
+        {
+            // A bomb's blast cracks the stone at (1,1) and sets off a second bomb whose blast breaks it.
+            FieldAssistant.main.AddPowerup(0, 1, 1);
+            FieldAssistant.main.AddPowerup(1, 2, 0);
+            Tap(At(0, 1));
+            Tap(At(0, 1));
+            Assert.True(run.RunUntil(() => !On(At(1, 1)), 30));
+            Assert.True(run.RunUntil(() => At(1, 1).block == null, 60));
+            UIImageMaskController mask = Outcome(run);
+            if (mask != null)
+            {
+                Slot lit = FieldAssistant.main.allSlots.Find(s => (Vector2)FieldCamera.Instance.camera.WorldToScreenPoint(s.transform.position) == mask.position);
+                Assert.True(lit.block is Stone && lit.block.level == 1);
+            }
+        }
+    }
+
+    [Fact]
+    public void Level29TutorialLooksAgainForARainbowPairWhenABlastTakesOneBeforeTheBoardSettles()
+    {
+        using (var run = Enter(29))
+        {
+            FieldAssistant.main.AddPowerup(0, 0, 1);
+            Tap(At(0, 0));
+            Tap(At(0, 0));
+            // The pair shows while the blast is still on its way to (2,0).
+            Chip hit = FieldAssistant.main.AddRainbow(At(2, 0));
+            FieldAssistant.main.AddRainbow(At(3, 0));
+            Assert.True(run.RunUntil(() => !On(At(3, 0)), 5));
+            Assert.True(run.RunUntil(() => hit.destroing, 30));
+            if (Outcome(run) != null)
+            {
+                List<Slot> pair = FieldAssistant.main.allSlots.FindAll(On);
+                Assert.Equal(2, pair.Count);
+                Assert.True(pair.TrueForAll(s => s.GetChip().powerup == Chip.PowerupType.Rainbow));
+                Assert.Equal(1, Mathf.Abs(pair[0].x - pair[1].x) + Mathf.Abs(pair[0].y - pair[1].y));
+            }
+        }
+    }
+
+    [Fact]
+    public void Level4PumpkinGuideLooksAgainForThePumpkinWhenItIsSetOffBeforeTheBoardSettles()
+    {
+        using (var run = Enter(4))
+        {
+            // The level's guides play through; the pumpkin guide still waits for a pumpkin.
+            Play(4);
+            // A pumpkin appears and is set off at once; its guide sees it while the blast runs.
+            FieldAssistant.main.AddPowerup(2, 2, 2);
+            Tap(At(2, 2));
+            Tap(At(2, 2));
+            Assert.Null(Outcome(run));
         }
     }
 }
