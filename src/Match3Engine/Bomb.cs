@@ -170,6 +170,14 @@ namespace Match3Engine
         yield break;
       }
 
+      if (_chip.parentSlot == null)
+      {
+        Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
+        matching = false;
+        _chip.destroing = false;
+        yield break;
+      }
+
       matching = true;
       var anim = GetComponent<Animation>();
       _chip.animation.Play("Destroy");
@@ -181,14 +189,6 @@ namespace Match3Engine
         MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[Radius].GetObject()
           .Spawn(null, transform.position);
         MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[Radius].GetObject().Spawn(null, transform.position);
-      }
-
-      if (_chip.parentSlot == null)
-      {
-        Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
-        matching = false;
-        _chip.destroing = false;
-        yield break;
       }
 
       var parentSlot = _chip.parentSlot.slot;

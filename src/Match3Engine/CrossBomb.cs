@@ -75,6 +75,14 @@ namespace Match3Engine
         yield break;
       }
 
+      if (chip.parentSlot == null)
+      {
+        Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
+        matching = false;
+        chip.destroing = false;
+        yield break;
+      }
+
       matching = true;
       var anim = GetComponent<Animation>();
 
@@ -83,14 +91,6 @@ namespace Match3Engine
       MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[1].GetObject()
         .Spawn(null, transform.position);
       MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn(null, transform.position);
-
-      if (chip.parentSlot == null)
-      {
-        Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
-        matching = false;
-        chip.destroing = false;
-        yield break;
-      }
 
       var sx = chip.parentSlot.slot.x;
       var sy = chip.parentSlot.slot.y;

@@ -195,7 +195,7 @@ namespace Match3Engine
                 {
                     mask.opacity = x;
                     mask.ApplyParams();
-                }, toOpacity, duration);
+                }, toOpacity, duration).SetTarget(mask);
             }
             if (fromScale != toScale)
             {
@@ -205,18 +205,19 @@ namespace Match3Engine
                 {
                     mask.scale.x = mask.scale.y = x;
                     mask.ApplyParams();
-                }, toScale, duration);
+                }, toScale, duration).SetTarget(mask);
             }
             return mask;
         }
 
         /// <summary>
-        /// Fades opacity to zero over delay seconds and destroys the object 0.01 s later, so the
-        /// fade finishes before removal. _currMask is cleared at once, not when the object is
-        /// destroyed.
+        /// Stops the entrance tweens, fades opacity to zero over delay seconds and destroys the
+        /// object 0.01 s later, so the fade finishes before removal. _currMask is cleared at once,
+        /// not when the object is destroyed.
         /// </summary>
         virtual protected void HideMask(UIImageMaskController mask, float delay = 0.5f)
         {
+            mask.DOKill();
             DOTween.To(() => mask.opacity, x =>
             {
                 mask.opacity = x;

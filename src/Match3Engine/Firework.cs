@@ -252,7 +252,7 @@ namespace Match3Engine
           if (c.id == 17)
           {
             // block requirement
-            var randBlocks = Utils.GetRandomElements(new List<Slot>(FieldAssistant.main.allSlots), x => x.GetBlock() && x.GetBlock().color >= 0 && !x.GetBlock().persistant, pointsCount - destSlots.Count);
+            var randBlocks = Utils.GetRandomElements(new List<Slot>(FieldAssistant.main.allSlots), x => x.GetBlock() && x.GetBlock().color >= 0 && !x.GetBlock().persistant && !globalSelectedSlots.Contains(x), pointsCount - destSlots.Count);
             if (randBlocks != null)
             {
               lockedCollectChipSlots.AddRange(randBlocks);
@@ -305,12 +305,15 @@ namespace Match3Engine
       // random
       if (destSlots.Count < pointsCount)
       {
-        // Remaining targets are random slots holding a chip or block that are not claimed; these
-        // are not added to the claimed list.
+        // Remaining targets are random slots holding a chip or block that are not claimed; each
+        // is claimed as it is picked, and the picking stops when no such slot is left.
         for(int i = destSlots.Count; i < pointsCount; i++)
         {
-          destSlots.Add(FieldAssistant.main.GetRandomSlot(x => (x.GetChip() || x.GetBlock()) &&
-          !globalSelectedSlots.Contains(x), x => true));
+          var slot = FieldAssistant.main.GetRandomSlot(x => (x.GetChip() || x.GetBlock()) &&
+          !globalSelectedSlots.Contains(x), x => true);
+          if (slot == null) break;
+          destSlots.Add(slot);
+          globalSelectedSlots.Add(slot);
         }
       }
 
