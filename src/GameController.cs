@@ -238,11 +238,11 @@ public class GameController : MonoSingleton<GameController>
 		{
 			return;
 		}
-		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
+		foreach (KeyValuePair<string, BaseCharacter> pair in this._characters)
 		{
-			if (keyValuePair.Value.CharacterAI != null)
+			if (pair.Value.CharacterAI != null)
 			{
-				keyValuePair.Value.CharacterAI.LoadStartGameActions();
+				pair.Value.CharacterAI.LoadStartGameActions();
 			}
 		}
 	}
@@ -576,19 +576,17 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public bool TrySubstractHeart(string type = "")
 	{
-		bool result;
 		if (MonoSingleton<StorageController>.Instance.Progress.Hearts > 0)
 		{
 			this.RemoveOneHeart(type);
 			MonoSingleton<StorageController>.Instance.Progress.WinningStreak = 0;
 			MonoSingleton<StorageController>.Instance.Progress.LosingStreak++;
-			result = true;
+			return true;
 		}
 		else
 		{
-			result = false;
+			return false;
 		}
-		return result;
 	}
 
 	/// <summary>
@@ -681,8 +679,8 @@ public class GameController : MonoSingleton<GameController>
 	public bool TryBuy3Boosters(BoosterType boosterType, bool fromMatch3 = false)
 	{
 		int boosterPrice = ResourceManager.GetGameSettings().GetBoosterPrice(boosterType);
-		bool flag = this.TrySpendCoins(boosterPrice);
-		if (flag)
+		bool spent = this.TrySpendCoins(boosterPrice);
+		if (spent)
 		{
 			this.AddBooster(boosterType, 3);
 			if (MonoSingleton<AnalyticsController>.HasInstance)
@@ -690,7 +688,7 @@ public class GameController : MonoSingleton<GameController>
 				MonoSingleton<AnalyticsController>.Instance.TrackBuyPowerUp(boosterType, boosterPrice, fromMatch3);
 			}
 		}
-		return flag;
+		return spent;
 	}
 
 	/// <summary>
@@ -712,14 +710,13 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public bool UseBooster(BoosterType type)
 	{
-		bool result = false;
 		if (MonoSingleton<StorageController>.Instance.Progress.Boosters.ContainsKey(type) && MonoSingleton<StorageController>.Instance.Progress.Boosters[type] > 0)
 		{
 			MonoSingleton<StorageController>.Instance.Progress.Boosters[type]--;
 			MonoSingleton<StorageController>.Instance.SaveAll(true);
-			result = true;
+			return true;
 		}
-		return result;
+		return false;
 	}
 
 	public int GetBoosterCount(BoosterType type)
@@ -781,10 +778,7 @@ public class GameController : MonoSingleton<GameController>
 		if (this._animationObjects.Contains(animationObject))
 		{
 			this._animationObjects.Remove(animationObject);
-			Debug.LogErrorFormat("This object already present in dictionary _animationObjects. ObjectName: {0}", new object[]
-			{
-				animationObject.ObjectName
-			});
+			Debug.LogErrorFormat("This object already present in dictionary _animationObjects. ObjectName: {0}", animationObject.ObjectName);
 		}
 		this._animationObjects.Add(animationObject);
 	}
@@ -827,14 +821,14 @@ public class GameController : MonoSingleton<GameController>
 		{
 			characterName = "Alice";
 		}
-		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
+		foreach (KeyValuePair<string, BaseCharacter> pair in this._characters)
 		{
-			if ((UnityEngine.Object)keyValuePair.Value == (UnityEngine.Object)null)
+			if (pair.Value == null)
 			{
 			}
-			else if (keyValuePair.Value.characterName == characterName)
+			else if (pair.Value.characterName == characterName)
 			{
-				keyValuePair.Value.SetCharacterSkin(skinId);
+				pair.Value.SetCharacterSkin(skinId);
 			}
 		}
 	}
@@ -870,16 +864,14 @@ public class GameController : MonoSingleton<GameController>
 
 	public BaseCharacter GetCharacterByName(string charName)
 	{
-		BaseCharacter result;
 		if (string.IsNullOrEmpty(charName))
 		{
-			result = null;
+			return null;
 		}
 		else
 		{
-			result = ((!this._characters.ContainsKey(charName)) ? null : this._characters[charName]);
+			return (!this._characters.ContainsKey(charName)) ? null : this._characters[charName];
 		}
-		return result;
 	}
 
 	public Dictionary<string, BaseCharacter> GetAllCharacters()
@@ -970,10 +962,7 @@ public class GameController : MonoSingleton<GameController>
 			{
 				if (ResourceManager.GetGeneralSettings().DebugMode)
 				{
-					Debug.LogFormat("Character {0} has in charactersList, but not been in the scene", new object[]
-					{
-						pair
-					});
+					Debug.LogFormat("Character {0} has in charactersList, but not been in the scene", pair);
 				}
 			}
 			else
@@ -997,10 +986,7 @@ public class GameController : MonoSingleton<GameController>
 			{
 				if (ResourceManager.GetGeneralSettings().DebugMode)
 				{
-					Debug.LogErrorFormat("Character {0} has in charactersList, but not been in the scene", new object[]
-					{
-						pair
-					});
+					Debug.LogErrorFormat("Character {0} has in charactersList, but not been in the scene", pair);
 				}
 			}
 			else
@@ -1114,12 +1100,7 @@ public class GameController : MonoSingleton<GameController>
 		valueChangedArgs.Old = MonoSingleton<StorageController>.Instance.Progress.Hearts;
 		MonoSingleton<StorageController>.Instance.Progress.Hearts--;
 		valueChangedArgs.New = MonoSingleton<StorageController>.Instance.Progress.Hearts;
-		Debug.LogWarningFormat("Heart substracted (prev: {0}, current: {1}, type: {2})", new object[]
-		{
-			valueChangedArgs.Old,
-			valueChangedArgs.New,
-			type
-		});
+		Debug.LogWarningFormat("Heart substracted (prev: {0}, current: {1}, type: {2})", valueChangedArgs.Old, valueChangedArgs.New, type);
 		this.InvokeHeartsChanged(valueChangedArgs);
 		if (this.OnLoseLife != null)
 		{
