@@ -262,18 +262,18 @@ public class GameController : MonoSingleton<GameController>
 	/// location assets load and the camera centres on the main character, and then the one-shot
 	/// callback or the save runs.
 	/// </summary>
-	private void SceneManager_activeSceneChanged(Scene arg0, Scene arg1)
+	private void SceneManager_activeSceneChanged(Scene previousScene, Scene newScene)
 	{
 		// Clears animation objects that belonged to the previous scene, then re-creates navigation
 		// points and saved characters, but only once storage is ready.
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && MonoSingleton<StorageController>.Instance.isReady)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && MonoSingleton<StorageController>.Instance.isReady)
 		{
 			this.ClearAnimationObjList();
 			this.LoadNavigationPointsToScene();
 			MonoSingleton<StorageController>.Instance.SpawnSavedCharacters();
 			MonoSingleton<StorageController>.Instance.WaitForReapply = false;
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			foreach (System.Action action in this._actionsOnGardenLoad)
 			{
@@ -281,7 +281,7 @@ public class GameController : MonoSingleton<GameController>
 			}
 			this._actionsOnGardenLoad.Clear();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.Locations != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.Locations != null)
 		{
 			this.Locations.LoadLocationAssets();
 			if (this._mainCharacter != null)
@@ -295,7 +295,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		// The booster selection is cleared on every return to the garden. A pending OnGardenLoaded
 		// callback takes the place of the automatic SaveAll for this load.
-		if (arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			SimpleMonoSingleton<MessagesManager>.Instance.Init();
 			this.ClearSelectedBoosters();
@@ -309,15 +309,15 @@ public class GameController : MonoSingleton<GameController>
 				MonoSingleton<StorageController>.Instance.SaveAll(false);
 			}
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.FUE != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.FUE != null)
 		{
 			this.FUE.ShowGardenSceneFUE();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.SpecialOffers != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.SpecialOffers != null)
 		{
 			this.SpecialOffers.UpdateSpecialOfferNotificationOnDefaultLocation();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.DailyChallenges != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.DailyChallenges != null)
 		{
 			this.DailyChallenges.LoadDailyChallengesFromServer();
 		}
@@ -327,7 +327,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		// Reminders are checked only when coming from Match3Scene into GardenScene with a winning
 		// streak above zero, which means right after a won level.
-		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && MonoSingleton<SceneLoader>.Instance.LastSceneName == "Match3Scene" && arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && MonoSingleton<SceneLoader>.Instance.LastSceneName == "Match3Scene" && newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			this.CheckForLevelCompletedReminders();
 		}
@@ -800,15 +800,15 @@ public class GameController : MonoSingleton<GameController>
 		{
 			return null;
 		}
-		List<AnimationObject> list = new List<AnimationObject>();
+		List<AnimationObject> matches = new List<AnimationObject>();
 		foreach (AnimationObject animationObject in this._animationObjects)
 		{
 			if (animationObject.ObjectName == objName)
 			{
-				list.Add(animationObject);
+				matches.Add(animationObject);
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	/// <summary>
@@ -909,29 +909,29 @@ public class GameController : MonoSingleton<GameController>
 		}
 		else
 		{
-			GameObject bundleAssetByName = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<GameObject>("location_all", characterPrefabName, true);
+			GameObject prefab = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<GameObject>("location_all", characterPrefabName, true);
 			// A missing bundle asset makes this a silent no-op.
-			if (bundleAssetByName == null)
+			if (prefab == null)
 			{
 				return;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(bundleAssetByName);
-			gameObject.name = characterPrefabName;
-			gameObject.transform.position = new Vector3(position.x, position.y, position.z);
-			gameObject.transform.rotation = Quaternion.Euler(rotation);
-			BaseCharacter component = gameObject.GetComponent<BaseCharacter>();
-			if (component)
+			GameObject characterObject = UnityEngine.Object.Instantiate<GameObject>(prefab);
+			characterObject.name = characterPrefabName;
+			characterObject.transform.position = new Vector3(position.x, position.y, position.z);
+			characterObject.transform.rotation = Quaternion.Euler(rotation);
+			BaseCharacter character = characterObject.GetComponent<BaseCharacter>();
+			if (character)
 			{
-				if (component.CharacterAI)
+				if (character.CharacterAI)
 				{
-					component.CharacterAI.Enable(idleEnabled);
-					if (component.CharacterAI.MainCharacter)
+					character.CharacterAI.Enable(idleEnabled);
+					if (character.CharacterAI.MainCharacter)
 					{
-						this._mainCharacter = component;
+						this._mainCharacter = character;
 					}
 				}
-				component.SetCharacterSkin(skinName);
-				this.AddCharacter(component);
+				character.SetCharacterSkin(skinName);
+				this.AddCharacter(character);
 			}
 		}
 	}
@@ -941,11 +941,11 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public void RemoveCharacterFromScene(string characterName)
 	{
-		BaseCharacter characterByName = this.GetCharacterByName(characterName);
-		if (characterByName != null)
+		BaseCharacter character = this.GetCharacterByName(characterName);
+		if (character != null)
 		{
-			this.RemoveCharacter(characterByName);
-			UnityEngine.Object.Destroy(characterByName.gameObject);
+			this.RemoveCharacter(character);
+			UnityEngine.Object.Destroy(character.gameObject);
 		}
 	}
 
@@ -1008,8 +1008,8 @@ public class GameController : MonoSingleton<GameController>
 	public void LoadNavigationPointsToScene()
 	{
 		GameObject navigationPoints = ResourceManager.GetNavigationPoints();
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(navigationPoints);
-		gameObject.transform.position = Vector3.zero;
+		GameObject instance = UnityEngine.Object.Instantiate<GameObject>(navigationPoints);
+		instance.transform.position = Vector3.zero;
 	}
 
 	/// <summary>
@@ -1219,8 +1219,8 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	private void CheckForReturnBonus()
 	{
-		int min = DateTimeUtils.GetCurrentTime() - MonoSingleton<StorageController>.Instance.GetLastSessionTime();
-		double totalDays = new System.TimeSpan(0, 0, min).TotalDays;
+		int secondsAway = DateTimeUtils.GetCurrentTime() - MonoSingleton<StorageController>.Instance.GetLastSessionTime();
+		double totalDays = new System.TimeSpan(0, 0, secondsAway).TotalDays;
 		foreach (int rewardDay in ResourceManager.GetGameSettings().rewardDays)
 		{
 			if (totalDays > (double)rewardDay)
@@ -1238,20 +1238,20 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	private void AddReturnBonus(int rewardDay)
 	{
-		Mail mailById = this.MailSystem.GetMailById(string.Format("MissingFor{0}Days", rewardDay));
-		if (mailById == null)
+		Mail mail = this.MailSystem.GetMailById(string.Format("MissingFor{0}Days", rewardDay));
+		if (mail == null)
 		{
 			return;
 		}
-		if (!UIMainController.Instance.HasWindow(mailById.PrefabName))
+		if (!UIMainController.Instance.HasWindow(mail.PrefabName))
 		{
-			GameObject gameObject = Resources.Load<GameObject>("MailWindows/" + mailById.PrefabName);
+			GameObject popupPrefab = Resources.Load<GameObject>("MailWindows/" + mail.PrefabName);
 			UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
-			window.AddChildPopup(gameObject.GetComponent<UIBaseWindow>());
+			window.AddChildPopup(popupPrefab.GetComponent<UIBaseWindow>());
 		}
-		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mailById.PrefabName).OpenMailPopup(mailById, delegate(PopupCallbackParameters x)
+		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mail.PrefabName).OpenMailPopup(mail, delegate(PopupCallbackParameters x)
 		{
-			this.ClaimMail(mailById, true);
+			this.ClaimMail(mail, true);
 		});
 	}
 
