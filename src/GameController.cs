@@ -208,7 +208,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		else
 		{
-			FacebookActions.OnFbLogin += new FacebookActions.FbLoginCallBack(this.OnFbLogin);
+			FacebookActions.OnFbLogin += this.OnFbLogin;
 		}
 		this.FUE.ShowGardenSceneFUE();
 	}
@@ -224,7 +224,7 @@ public class GameController : MonoSingleton<GameController>
 		this.SpecialOffers = new SpecialOffersController();
 		this.Ads = new AdsController();
 		this.Locations.LoadLocationAssets();
-		SceneManager.activeSceneChanged += new UnityAction<Scene, Scene>(this.SceneManager_activeSceneChanged);
+		SceneManager.activeSceneChanged += this.SceneManager_activeSceneChanged;
 		this.LoadStartCharactersIdles();
 	}
 
@@ -762,7 +762,7 @@ public class GameController : MonoSingleton<GameController>
 
 	public bool IsAnyBoosterExists()
 	{
-		return MonoSingleton<StorageController>.Instance.Progress.Boosters.Any((KeyValuePair<BoosterType, int> x) => x.Value > 0);
+		return MonoSingleton<StorageController>.Instance.Progress.Boosters.Any(x => x.Value > 0);
 	}
 
 	public void ClearAnimationObjList()
@@ -1223,7 +1223,7 @@ public class GameController : MonoSingleton<GameController>
 		double totalDays = new System.TimeSpan(0, 0, secondsAway).TotalDays;
 		foreach (int rewardDay in ResourceManager.GetGameSettings().rewardDays)
 		{
-			if (totalDays > (double)rewardDay)
+			if (totalDays > rewardDay)
 			{
 				this.AddReturnBonus(rewardDay);
 				break;
