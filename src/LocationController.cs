@@ -172,7 +172,7 @@ public class LocationController
         }
 
         MemoryStream stream = new MemoryStream(textAsset.bytes);
-        XmlReader reader = XmlReader.Create((Stream)stream);
+        XmlReader reader = XmlReader.Create(stream);
 
         reader.MoveToContent();
 

@@ -61,7 +61,7 @@ public class ProgressFixator
         }
 
         var stream = new System.IO.MemoryStream(textAsset.bytes);
-        var reader = System.Xml.XmlReader.Create((System.IO.Stream)stream);
+        var reader = System.Xml.XmlReader.Create(stream);
         var queue = new System.Collections.Generic.List<Cutscene.ActionStage>();
 
         try

@@ -111,7 +111,7 @@ public class SuperSonicAdsProvider : MonoSingleton<SuperSonicAdsProvider>, IAdsP
 	{
 		if (ResourceManager.GetGeneralSettings().DebugMode)
 		{
-			Debug.Log(string.Concat("SUPERSONIC::OnVideoRewardedVideoAdRewarded ", placement.getPlacementName(), " ", placement.getRewardAmount(), " ", placement.getRewardName()));
+			Debug.Log("SUPERSONIC::OnVideoRewardedVideoAdRewarded " + placement.getPlacementName() + " " + placement.getRewardAmount() + " " + placement.getRewardName());
 		}
 		// The viewer is credited here; the close handler only refreshes ad state.
 		GameController.Instance.Ads.OnAdViewed();
