@@ -17,19 +17,19 @@ public class ProgressFixator
         bool chapterIsFixed = false;
 
         var gameSettings = ResourceManager.GetGameSettings();
-        foreach(var kvp in gameSettings.GetProgressFixes())
+        foreach(var fixId in gameSettings.GetProgressFixes())
         {
-            if (!IsFixApplied(kvp))
+            if (!IsFixApplied(fixId))
             {
                 // A fix whose XML is missing or fails to parse yields null, and the stages are
                 // skipped.
-                var fixActions = ReadFixActions(kvp);
+                var fixActions = ReadFixActions(fixId);
                 if (fixActions != null)
                     fixActions.ForEach(x => ProcessActionStage(x));
 
                 // The id is recorded even when no stages ran, so a fix that failed to load is not
                 // tried again.
-                ApplyFixToProgress(kvp);
+                ApplyFixToProgress(fixId);
                 chapterIsFixed = true;
             }
         }
