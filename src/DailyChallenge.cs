@@ -52,12 +52,12 @@ public class DailyChallenge
     /// <summary>
     /// Returns null for an unknown type or a challenge without settings or levels.
     /// </summary>
-    public static DailyChallenge CreateSpecialOfferByJSON(JSONNode json)
+    public static DailyChallenge CreateDailyChallengeByJSON(JSONNode json)
     {
         DailyChallenge challenge = new DailyChallenge();
         challenge.Id = json["id"];
         string type = json["type"];
-        challenge.Type = DailyChallengeExtensions.GetCurrencyType(type ?? string.Empty);
+        challenge.Type = DailyChallengeExtensions.GetDailyChallengeType(type ?? string.Empty);
         challenge.StartTime = json["start"].AsInt;
         challenge.EndTime = json["end"].AsInt;
         challenge._settings = GameController.Instance.DailyChallenges.GetDailyChallengeSO(challenge.Id);
@@ -93,7 +93,7 @@ public class DailyChallenge
         return now < EndTime ? Availability.Available : Availability.Expired;
     }
 
-    public bool IsTimedOffer()
+    public bool IsTimedChallenge()
     {
         return EndTime > 0;
     }
@@ -118,7 +118,7 @@ public class DailyChallenge
     /// </summary>
     public bool CheckExpiredNow()
     {
-        if (Expired || !IsTimedOffer() || GetSecondsLeft() > 0)
+        if (Expired || !IsTimedChallenge() || GetSecondsLeft() > 0)
         {
             return false;
         }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 public static class DailyChallengeExtensions
 {
-    private static Dictionary<string, DailyChallengeType> _currencyTypes = new Dictionary<string, DailyChallengeType>
+    private static Dictionary<string, DailyChallengeType> _dailyChallengeTypes = new Dictionary<string, DailyChallengeType>
     {
         {
             "row",
@@ -23,11 +23,11 @@ public static class DailyChallengeExtensions
         }
     };
 
-    public static DailyChallengeType GetCurrencyType(string typeString)
+    public static DailyChallengeType GetDailyChallengeType(string typeString)
     {
         DailyChallengeType type;
 
-        if (!_currencyTypes.TryGetValue(typeString.ToLower(), out type))
+        if (!_dailyChallengeTypes.TryGetValue(typeString.ToLower(), out type))
         {
             type = DailyChallengeType.Unknown;
         }

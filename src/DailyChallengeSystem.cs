@@ -133,7 +133,7 @@ public class DailyChallengeSystem
             return;
         }
 
-        _timedChallengesArray = _challenges.Values.Where(x => x.IsTimedOffer()).ToArray();
+        _timedChallengesArray = _challenges.Values.Where(x => x.IsTimedChallenge()).ToArray();
     }
 
     /// <summary>
@@ -171,7 +171,7 @@ public class DailyChallengeSystem
         
         for (int i = 0; i < jsonData.Count; i++)
         {
-            DailyChallenge dc = DailyChallenge.CreateSpecialOfferByJSON(jsonData[i]);
+            DailyChallenge dc = DailyChallenge.CreateDailyChallengeByJSON(jsonData[i]);
 
             if (dc != null)
             {

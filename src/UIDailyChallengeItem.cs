@@ -61,7 +61,7 @@ public class UIDailyChallengeItem : UIObject<DailyChallenge>
     {
         if(_timerElement != null)
         {
-            if(Origin.IsTimedOffer())
+            if(Origin.IsTimedChallenge())
             {
                 _timerUpdater.StartUpdater(UpdateTimerText);
                 _timerElement.SetActive(true);
