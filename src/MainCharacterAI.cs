@@ -246,19 +246,19 @@ public class MainCharacterAI : MonoBehaviour
         // one that returns true, so all of them are refreshed each time.
         if (_conditionTimer > 1F)
         {
-            bool factionAvailable = false;
+            bool anyActionAvailable = false;
 
             foreach (KeyValuePair<string, ActionStage> kp in AvailableActions)
             {
                 if (kp.Value.UpdateConditions())
                 {
-                    factionAvailable = true;
+                    anyActionAvailable = true;
                 }
             }
 
             // A one-shot set with no template whose conditions pass is replaced by the defaults
             // without waiting for the queue.
-            if (_ClearAfterRun && (!factionAvailable))
+            if (_ClearAfterRun && (!anyActionAvailable))
             {
                 LoadDefaultActions();
             }
