@@ -142,7 +142,7 @@ public class SceneLoader : MonoSingleton<SceneLoader>
     /// Closes the loading screen opened by Load for every scene except the garden; in the garden it
     /// stays open.
     /// </summary>
-    private void SceneManagerOnActiveSceneChanged(Scene arg0, Scene scene)
+    private void SceneManagerOnActiveSceneChanged(Scene previousScene, Scene scene)
     {
         if (!"GardenScene".Equals(scene.name))
         {
