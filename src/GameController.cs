@@ -1249,7 +1249,7 @@ public class GameController : MonoSingleton<GameController>
 			UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
 			window.AddChildPopup(popupPrefab.GetComponent<UIBaseWindow>());
 		}
-		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mail.PrefabName).OpenMailPopup(mail, delegate(PopupCallbackParameters x)
+		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mail.PrefabName).OpenMailPopup(mail, x =>
 		{
 			this.ClaimMail(mail, true);
 		});
