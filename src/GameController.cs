@@ -208,7 +208,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		else
 		{
-			FacebookActions.OnFbLogin += new FacebookActions.FbLoginCallBack(this.OnFbLogin);
+			FacebookActions.OnFbLogin += this.OnFbLogin;
 		}
 		this.FUE.ShowGardenSceneFUE();
 	}
@@ -224,7 +224,7 @@ public class GameController : MonoSingleton<GameController>
 		this.SpecialOffers = new SpecialOffersController();
 		this.Ads = new AdsController();
 		this.Locations.LoadLocationAssets();
-		SceneManager.activeSceneChanged += new UnityAction<Scene, Scene>(this.SceneManager_activeSceneChanged);
+		SceneManager.activeSceneChanged += this.SceneManager_activeSceneChanged;
 		this.LoadStartCharactersIdles();
 	}
 
@@ -238,11 +238,11 @@ public class GameController : MonoSingleton<GameController>
 		{
 			return;
 		}
-		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
+		foreach (KeyValuePair<string, BaseCharacter> pair in this._characters)
 		{
-			if (keyValuePair.Value.CharacterAI != null)
+			if (pair.Value.CharacterAI != null)
 			{
-				keyValuePair.Value.CharacterAI.LoadStartGameActions();
+				pair.Value.CharacterAI.LoadStartGameActions();
 			}
 		}
 	}
@@ -262,18 +262,18 @@ public class GameController : MonoSingleton<GameController>
 	/// location assets load and the camera centres on the main character, and then the one-shot
 	/// callback or the save runs.
 	/// </summary>
-	private void SceneManager_activeSceneChanged(Scene arg0, Scene arg1)
+	private void SceneManager_activeSceneChanged(Scene previousScene, Scene newScene)
 	{
 		// Clears animation objects that belonged to the previous scene, then re-creates navigation
 		// points and saved characters, but only once storage is ready.
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && MonoSingleton<StorageController>.Instance.isReady)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && MonoSingleton<StorageController>.Instance.isReady)
 		{
 			this.ClearAnimationObjList();
 			this.LoadNavigationPointsToScene();
 			MonoSingleton<StorageController>.Instance.SpawnSavedCharacters();
 			MonoSingleton<StorageController>.Instance.WaitForReapply = false;
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			foreach (System.Action action in this._actionsOnGardenLoad)
 			{
@@ -281,7 +281,7 @@ public class GameController : MonoSingleton<GameController>
 			}
 			this._actionsOnGardenLoad.Clear();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.Locations != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.Locations != null)
 		{
 			this.Locations.LoadLocationAssets();
 			if (this._mainCharacter != null)
@@ -295,7 +295,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		// The booster selection is cleared on every return to the garden. A pending OnGardenLoaded
 		// callback takes the place of the automatic SaveAll for this load.
-		if (arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			SimpleMonoSingleton<MessagesManager>.Instance.Init();
 			this.ClearSelectedBoosters();
@@ -309,15 +309,15 @@ public class GameController : MonoSingleton<GameController>
 				MonoSingleton<StorageController>.Instance.SaveAll(false);
 			}
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.FUE != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.FUE != null)
 		{
 			this.FUE.ShowGardenSceneFUE();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.SpecialOffers != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.SpecialOffers != null)
 		{
 			this.SpecialOffers.UpdateSpecialOfferNotificationOnDefaultLocation();
 		}
-		if (arg1 == SceneManager.GetSceneByName("GardenScene") && this.DailyChallenges != null)
+		if (newScene == SceneManager.GetSceneByName("GardenScene") && this.DailyChallenges != null)
 		{
 			this.DailyChallenges.LoadDailyChallengesFromServer();
 		}
@@ -327,7 +327,7 @@ public class GameController : MonoSingleton<GameController>
 		}
 		// Reminders are checked only when coming from Match3Scene into GardenScene with a winning
 		// streak above zero, which means right after a won level.
-		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && MonoSingleton<SceneLoader>.Instance.LastSceneName == "Match3Scene" && arg1 == SceneManager.GetSceneByName("GardenScene"))
+		if (MonoSingleton<StorageController>.Instance.Progress.WinningStreak > 0 && MonoSingleton<SceneLoader>.Instance.LastSceneName == "Match3Scene" && newScene == SceneManager.GetSceneByName("GardenScene"))
 		{
 			this.CheckForLevelCompletedReminders();
 		}
@@ -576,19 +576,17 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public bool TrySubstractHeart(string type = "")
 	{
-		bool result;
 		if (MonoSingleton<StorageController>.Instance.Progress.Hearts > 0)
 		{
 			this.RemoveOneHeart(type);
 			MonoSingleton<StorageController>.Instance.Progress.WinningStreak = 0;
 			MonoSingleton<StorageController>.Instance.Progress.LosingStreak++;
-			result = true;
+			return true;
 		}
 		else
 		{
-			result = false;
+			return false;
 		}
-		return result;
 	}
 
 	/// <summary>
@@ -681,8 +679,8 @@ public class GameController : MonoSingleton<GameController>
 	public bool TryBuy3Boosters(BoosterType boosterType, bool fromMatch3 = false)
 	{
 		int boosterPrice = ResourceManager.GetGameSettings().GetBoosterPrice(boosterType);
-		bool flag = this.TrySpendCoins(boosterPrice);
-		if (flag)
+		bool spent = this.TrySpendCoins(boosterPrice);
+		if (spent)
 		{
 			this.AddBooster(boosterType, 3);
 			if (MonoSingleton<AnalyticsController>.HasInstance)
@@ -690,7 +688,7 @@ public class GameController : MonoSingleton<GameController>
 				MonoSingleton<AnalyticsController>.Instance.TrackBuyPowerUp(boosterType, boosterPrice, fromMatch3);
 			}
 		}
-		return flag;
+		return spent;
 	}
 
 	/// <summary>
@@ -712,14 +710,13 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public bool UseBooster(BoosterType type)
 	{
-		bool result = false;
 		if (MonoSingleton<StorageController>.Instance.Progress.Boosters.ContainsKey(type) && MonoSingleton<StorageController>.Instance.Progress.Boosters[type] > 0)
 		{
 			MonoSingleton<StorageController>.Instance.Progress.Boosters[type]--;
 			MonoSingleton<StorageController>.Instance.SaveAll(true);
-			result = true;
+			return true;
 		}
-		return result;
+		return false;
 	}
 
 	public int GetBoosterCount(BoosterType type)
@@ -765,7 +762,7 @@ public class GameController : MonoSingleton<GameController>
 
 	public bool IsAnyBoosterExists()
 	{
-		return MonoSingleton<StorageController>.Instance.Progress.Boosters.Any((KeyValuePair<BoosterType, int> x) => x.Value > 0);
+		return MonoSingleton<StorageController>.Instance.Progress.Boosters.Any(x => x.Value > 0);
 	}
 
 	public void ClearAnimationObjList()
@@ -781,10 +778,7 @@ public class GameController : MonoSingleton<GameController>
 		if (this._animationObjects.Contains(animationObject))
 		{
 			this._animationObjects.Remove(animationObject);
-			Debug.LogErrorFormat("This object already present in dictionary _animationObjects. ObjectName: {0}", new object[]
-			{
-				animationObject.ObjectName
-			});
+			Debug.LogErrorFormat("This object already present in dictionary _animationObjects. ObjectName: {0}", animationObject.ObjectName);
 		}
 		this._animationObjects.Add(animationObject);
 	}
@@ -806,15 +800,15 @@ public class GameController : MonoSingleton<GameController>
 		{
 			return null;
 		}
-		List<AnimationObject> list = new List<AnimationObject>();
+		List<AnimationObject> matches = new List<AnimationObject>();
 		foreach (AnimationObject animationObject in this._animationObjects)
 		{
 			if (animationObject.ObjectName == objName)
 			{
-				list.Add(animationObject);
+				matches.Add(animationObject);
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	/// <summary>
@@ -827,14 +821,14 @@ public class GameController : MonoSingleton<GameController>
 		{
 			characterName = "Alice";
 		}
-		foreach (KeyValuePair<string, BaseCharacter> keyValuePair in this._characters)
+		foreach (KeyValuePair<string, BaseCharacter> pair in this._characters)
 		{
-			if ((UnityEngine.Object)keyValuePair.Value == (UnityEngine.Object)null)
+			if (pair.Value == null)
 			{
 			}
-			else if (keyValuePair.Value.characterName == characterName)
+			else if (pair.Value.characterName == characterName)
 			{
-				keyValuePair.Value.SetCharacterSkin(skinId);
+				pair.Value.SetCharacterSkin(skinId);
 			}
 		}
 	}
@@ -870,16 +864,14 @@ public class GameController : MonoSingleton<GameController>
 
 	public BaseCharacter GetCharacterByName(string charName)
 	{
-		BaseCharacter result;
 		if (string.IsNullOrEmpty(charName))
 		{
-			result = null;
+			return null;
 		}
 		else
 		{
-			result = ((!this._characters.ContainsKey(charName)) ? null : this._characters[charName]);
+			return (!this._characters.ContainsKey(charName)) ? null : this._characters[charName];
 		}
-		return result;
 	}
 
 	public Dictionary<string, BaseCharacter> GetAllCharacters()
@@ -917,29 +909,29 @@ public class GameController : MonoSingleton<GameController>
 		}
 		else
 		{
-			GameObject bundleAssetByName = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<GameObject>("location_all", characterPrefabName, true);
+			GameObject prefab = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<GameObject>("location_all", characterPrefabName, true);
 			// A missing bundle asset makes this a silent no-op.
-			if (bundleAssetByName == null)
+			if (prefab == null)
 			{
 				return;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(bundleAssetByName);
-			gameObject.name = characterPrefabName;
-			gameObject.transform.position = new Vector3(position.x, position.y, position.z);
-			gameObject.transform.rotation = Quaternion.Euler(rotation);
-			BaseCharacter component = gameObject.GetComponent<BaseCharacter>();
-			if (component)
+			GameObject characterObject = UnityEngine.Object.Instantiate<GameObject>(prefab);
+			characterObject.name = characterPrefabName;
+			characterObject.transform.position = new Vector3(position.x, position.y, position.z);
+			characterObject.transform.rotation = Quaternion.Euler(rotation);
+			BaseCharacter character = characterObject.GetComponent<BaseCharacter>();
+			if (character)
 			{
-				if (component.CharacterAI)
+				if (character.CharacterAI)
 				{
-					component.CharacterAI.Enable(idleEnabled);
-					if (component.CharacterAI.MainCharacter)
+					character.CharacterAI.Enable(idleEnabled);
+					if (character.CharacterAI.MainCharacter)
 					{
-						this._mainCharacter = component;
+						this._mainCharacter = character;
 					}
 				}
-				component.SetCharacterSkin(skinName);
-				this.AddCharacter(component);
+				character.SetCharacterSkin(skinName);
+				this.AddCharacter(character);
 			}
 		}
 	}
@@ -949,11 +941,11 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	public void RemoveCharacterFromScene(string characterName)
 	{
-		BaseCharacter characterByName = this.GetCharacterByName(characterName);
-		if (characterByName != null)
+		BaseCharacter character = this.GetCharacterByName(characterName);
+		if (character != null)
 		{
-			this.RemoveCharacter(characterByName);
-			UnityEngine.Object.Destroy(characterByName.gameObject);
+			this.RemoveCharacter(character);
+			UnityEngine.Object.Destroy(character.gameObject);
 		}
 	}
 
@@ -970,10 +962,7 @@ public class GameController : MonoSingleton<GameController>
 			{
 				if (ResourceManager.GetGeneralSettings().DebugMode)
 				{
-					Debug.LogFormat("Character {0} has in charactersList, but not been in the scene", new object[]
-					{
-						pair
-					});
+					Debug.LogFormat("Character {0} has in charactersList, but not been in the scene", pair);
 				}
 			}
 			else
@@ -997,10 +986,7 @@ public class GameController : MonoSingleton<GameController>
 			{
 				if (ResourceManager.GetGeneralSettings().DebugMode)
 				{
-					Debug.LogErrorFormat("Character {0} has in charactersList, but not been in the scene", new object[]
-					{
-						pair
-					});
+					Debug.LogErrorFormat("Character {0} has in charactersList, but not been in the scene", pair);
 				}
 			}
 			else
@@ -1022,8 +1008,8 @@ public class GameController : MonoSingleton<GameController>
 	public void LoadNavigationPointsToScene()
 	{
 		GameObject navigationPoints = ResourceManager.GetNavigationPoints();
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(navigationPoints);
-		gameObject.transform.position = Vector3.zero;
+		GameObject instance = UnityEngine.Object.Instantiate<GameObject>(navigationPoints);
+		instance.transform.position = Vector3.zero;
 	}
 
 	/// <summary>
@@ -1114,12 +1100,7 @@ public class GameController : MonoSingleton<GameController>
 		valueChangedArgs.Old = MonoSingleton<StorageController>.Instance.Progress.Hearts;
 		MonoSingleton<StorageController>.Instance.Progress.Hearts--;
 		valueChangedArgs.New = MonoSingleton<StorageController>.Instance.Progress.Hearts;
-		Debug.LogWarningFormat("Heart substracted (prev: {0}, current: {1}, type: {2})", new object[]
-		{
-			valueChangedArgs.Old,
-			valueChangedArgs.New,
-			type
-		});
+		Debug.LogWarningFormat("Heart substracted (prev: {0}, current: {1}, type: {2})", valueChangedArgs.Old, valueChangedArgs.New, type);
 		this.InvokeHeartsChanged(valueChangedArgs);
 		if (this.OnLoseLife != null)
 		{
@@ -1238,11 +1219,11 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	private void CheckForReturnBonus()
 	{
-		int min = DateTimeUtils.GetCurrentTime() - MonoSingleton<StorageController>.Instance.GetLastSessionTime();
-		double totalDays = new System.TimeSpan(0, 0, min).TotalDays;
+		int secondsAway = DateTimeUtils.GetCurrentTime() - MonoSingleton<StorageController>.Instance.GetLastSessionTime();
+		double totalDays = new System.TimeSpan(0, 0, secondsAway).TotalDays;
 		foreach (int rewardDay in ResourceManager.GetGameSettings().rewardDays)
 		{
-			if (totalDays > (double)rewardDay)
+			if (totalDays > rewardDay)
 			{
 				this.AddReturnBonus(rewardDay);
 				break;
@@ -1257,20 +1238,20 @@ public class GameController : MonoSingleton<GameController>
 	/// </summary>
 	private void AddReturnBonus(int rewardDay)
 	{
-		Mail mailById = this.MailSystem.GetMailById(string.Format("MissingFor{0}Days", rewardDay));
-		if (mailById == null)
+		Mail mail = this.MailSystem.GetMailById(string.Format("MissingFor{0}Days", rewardDay));
+		if (mail == null)
 		{
 			return;
 		}
-		if (!UIMainController.Instance.HasWindow(mailById.PrefabName))
+		if (!UIMainController.Instance.HasWindow(mail.PrefabName))
 		{
-			GameObject gameObject = Resources.Load<GameObject>("MailWindows/" + mailById.PrefabName);
+			GameObject popupPrefab = Resources.Load<GameObject>("MailWindows/" + mail.PrefabName);
 			UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
-			window.AddChildPopup(gameObject.GetComponent<UIBaseWindow>());
+			window.AddChildPopup(popupPrefab.GetComponent<UIBaseWindow>());
 		}
-		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mailById.PrefabName).OpenMailPopup(mailById, delegate(PopupCallbackParameters x)
+		UIMainController.Instance.GetWindow<UIBaseMailPopup>(mail.PrefabName).OpenMailPopup(mail, x =>
 		{
-			this.ClaimMail(mailById, true);
+			this.ClaimMail(mail, true);
 		});
 	}
 
