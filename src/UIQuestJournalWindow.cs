@@ -142,16 +142,12 @@ public class UIQuestJournalWindow : UISimpleWindow
 
     public int GetAllEventPackQuestCount()
     {
-        var quest = MonoSingleton<QuestSystem>.Instance;
-        int allEvenQuestCount = quest.GetUnlockedEventPackQuestsCount();
-        return allEvenQuestCount;
+        return MonoSingleton<QuestSystem>.Instance.GetUnlockedEventPackQuestsCount();
     }
 
     public int GetAllCompletedEventPackQuestCount()
     {
-        var quest = MonoSingleton<QuestSystem>.Instance;
-        int allEvenQuestCount = quest.GetUnlockedEventPackCompletedQuestsCount();
-        return allEvenQuestCount;
+        return MonoSingleton<QuestSystem>.Instance.GetUnlockedEventPackCompletedQuestsCount();
     }
 
     private void UpdateQuests()
@@ -167,11 +163,11 @@ public class UIQuestJournalWindow : UISimpleWindow
 
 		DayNumberText.text = Language.Get("Day." + _lastDay.Id, "Quests");
 
-        int allCompletedEvenQuestCount = GetAllCompletedEventPackQuestCount();
+        int allCompletedEventQuestCount = GetAllCompletedEventPackQuestCount();
         // Remaining quests across the day and the unlocked event packs. For example, 5 day quests
         // with 2 done plus 3 event quests with 1 done gives 5 + 3 - (2 + 1) = 5.
         int needQuests = currentDay.GetTotalQuestsCount() + GetAllEventPackQuestCount()
-            - (currentDay.GetCompletedQuestsCount() + allCompletedEvenQuestCount);
+            - (currentDay.GetCompletedQuestsCount() + allCompletedEventQuestCount);
         // True only when the remaining count differs from the one stored at the previous update.
         var completeNewQuests = PreviosQuestCompleted(needQuests);
 
@@ -183,10 +179,10 @@ public class UIQuestJournalWindow : UISimpleWindow
         int completedQuestsCount = currentDay.GetCompletedQuestsCount();
         // Also passed to the bar: one less than the completed count, floored at 0, so 3 completed
         // gives 2.
-        float completedCount = 0;
+        float previousCompletedCount = 0;
 
 		if(completedQuestsCount > 0)
-		    completedCount = completedQuestsCount - 1;
+		    previousCompletedCount = completedQuestsCount - 1;
         
         int allQuestCount = currentDay.GetTotalQuestsCount();
         // With one quest left, the gift lights turn on and the bar is given one more completed
@@ -199,7 +195,7 @@ public class UIQuestJournalWindow : UISimpleWindow
         else
             giftLights.gameObject.SetActive(false);
         
-        dailyQuestProgress.SetData(allQuestCount, completedQuestsCount, completedCount, completeNewQuests);
+        dailyQuestProgress.SetData(allQuestCount, completedQuestsCount, previousCompletedCount, completeNewQuests);
 	}
 
     private void UpdateStoryPhotos()
@@ -227,16 +223,15 @@ public class UIQuestJournalWindow : UISimpleWindow
 
     private bool PreviosQuestCompleted(int needQuests)
     {
-        bool isComplete = false;
         // The first call, or the first call after the stored count became 0, only records the
         // value and reports no change.
         if (_prevQuestsDifference == 0)
         {
             _prevQuestsDifference = needQuests;
-            return isComplete;
+            return false;
         }
         if (_prevQuestsDifference == needQuests) {
-            return isComplete;
+            return false;
         }
         _prevQuestsDifference = needQuests;
         return true;
