@@ -18,15 +18,15 @@ public class UICustomizeBuildingWindow : UIBaseWindow
     public UICustomizeBuildingHint hintElement;
     public GameObject elementsPoolContainer;
 
-    private readonly List<UICustomizeBuildingElement> _list = new List<UICustomizeBuildingElement>();
+    private readonly List<UICustomizeBuildingElement> _elements = new List<UICustomizeBuildingElement>();
     private Action<PopupCallbackParameters> _callback;
 
     private Building _targetBuilding;
     /// <summary>
-    /// _skinAfter keeps the skin the building had when the window opened, for the analytics check.
+    /// _skinAtOpen keeps the skin the building had when the window opened, for the analytics check.
     /// _selectedSkin starts equal to it, so accepting without a click keeps the current skin.
     /// </summary>
-    private BuildingSkinOption _skinAfter;
+    private BuildingSkinOption _skinAtOpen;
     private BuildingSkinOption _selectedSkin;
     private bool _freeCustomization;
 
@@ -71,12 +71,12 @@ public class UICustomizeBuildingWindow : UIBaseWindow
         _callback = callback;
 
         _targetBuilding = building;
-        _skinAfter = _targetBuilding.GetCurrentBuildingSkin();
+        _skinAtOpen = _targetBuilding.GetCurrentBuildingSkin();
         _selectedSkin = _targetBuilding.GetCurrentBuildingSkin();
         _freeCustomization = freeCustomization;
 
         var skinOptions = _targetBuilding.SkinOptions;
-        // Old elements go back to the pool first, so _list indexes follow the new fill order,
+        // Old elements go back to the pool first, so _elements indexes follow the new fill order,
         // which SelectBuildingSkin relies on.
         ClearElements();
         FillElements(skinOptions.Values);
@@ -126,15 +126,15 @@ public class UICustomizeBuildingWindow : UIBaseWindow
 
     public void SelectBuildingSkin(int index)
     {
-        // The index is into _list, which follows SkinOptions.Values order; an index outside the
+        // The index is into _elements, which follows SkinOptions.Values order; an index outside the
         // list throws ArgumentOutOfRangeException.
-        OnElementClick(_list[index]);
+        OnElementClick(_elements[index]);
     }
 
     private void ClearElements()
     {
         _elementsPool.DestroyAll();
-        _list.Clear();
+        _elements.Clear();
     }
 
     private void FillElements(IEnumerable<BuildingSkinOption> skinOptions)
@@ -156,7 +156,7 @@ public class UICustomizeBuildingWindow : UIBaseWindow
         newElement.transform.SetParent(customizeBuildingsRoot, false);
 
         newElement.button.onClick.AddListener(() => OnElementClick(newElement));
-        _list.Add(newElement);
+        _elements.Add(newElement);
         return newElement;
     }
 
@@ -191,7 +191,7 @@ public class UICustomizeBuildingWindow : UIBaseWindow
         var currentSkin = _targetBuilding.GetCurrentBuildingSkin();
         // Every free customization is logged; a paid one is logged only when the building's
         // current skin no longer equals the one captured at open.
-        if (_freeCustomization || (_skinAfter != currentSkin)) {
+        if (_freeCustomization || (_skinAtOpen != currentSkin)) {
             AnalyticsController.Instance.TrackBuildingCustomized(_targetBuilding.buildingName, currentSkin.Name);
         }
     }
