@@ -34,7 +34,7 @@ public class UIPetAnimal : UILockedObject
                 _pCharacter = (PetCharacter)GameController.Instance.GetCharacterByName(Origin.CharacterName);
                 // Subscribed once found (the pet may be unlocked after the tile exists) and removed
                 // in OnDestroy, so the character does not keep calling a destroyed tile.
-                if (_pCharacter != null) _pCharacter.OnEatStateChange += PCharOnOnEatStateChange;
+                if (_pCharacter != null) _pCharacter.OnEatStateChange += OnPetEatStateChange;
             }
 
             return _pCharacter;
@@ -54,7 +54,7 @@ public class UIPetAnimal : UILockedObject
 	{
 		if (PCharacter != null)
 		{
-			PCharacter.OnEatStateChange -= PCharOnOnEatStateChange;
+			PCharacter.OnEatStateChange -= OnPetEatStateChange;
 		}
 	}
 	
@@ -75,7 +75,7 @@ public class UIPetAnimal : UILockedObject
 		}
 	}
 
-	private void PCharOnOnEatStateChange(PetAnimal.EatState state)
+	private void OnPetEatStateChange(PetAnimal.EatState state)
 	{
 		ShowProgressIcon(state);
 	}
@@ -233,11 +233,11 @@ public class UIPetAnimal : UILockedObject
 			petWindow.SetData(pet);
 			// The reward is taken before the popup opens, but it is applied only in the popup's
 			// callback, which is followed by a character refresh.
-			var rew = pet.TakePetReward();
-			petWindow.SetData(rew);
+			var reward = pet.TakePetReward();
+			petWindow.SetData(reward);
 			petWindow.OpenPopup(x => 
 				{
-					pet.ApplyPetReward(rew);
+					pet.ApplyPetReward(reward);
 					if (PCharacter != null)
 						PCharacter.UpdatePetInfo();
 				});

@@ -32,41 +32,41 @@ public class UIPetsContainer : UIContainerWithPool<UILockedObject, BaseLockedObj
     public void UpdateContainer()
     {
         
-        IEnumerable<PetAnimal> pAnimals = GameController.Instance.MagicBox.GetAllPetAnimals();
+        IEnumerable<PetAnimal> pets = GameController.Instance.MagicBox.GetAllPetAnimals();
         
-        bool shouldOpenFirstSkin = true;
+        bool shouldOpenFirstPet = true;
         
-        foreach (var skin in pAnimals)
+        foreach (var pet in pets)
         {
             // Tiles are created only for pets not yet in the pool, and each tile is added to
             // PetAnimals once. Pool elements must be UIPetAnimal for these casts to work.
-            if (!Contains(skin))
-                Add(skin);
+            if (!Contains(pet))
+                Add(pet);
 
-            GetByOrigin(skin).ParentContainer = this;
-           if (!PetAnimals.Contains((UIPetAnimal)GetByOrigin(skin)))
+            GetByOrigin(pet).ParentContainer = this;
+           if (!PetAnimals.Contains((UIPetAnimal)GetByOrigin(pet)))
             {
-                PetAnimals.Add((UIPetAnimal)GetByOrigin(skin));
+                PetAnimals.Add((UIPetAnimal)GetByOrigin(pet));
             }
-            GetByOrigin(skin).UpdateImage();
+            GetByOrigin(pet).UpdateImage();
 
 
             
             // The first pet is reselected on every update, replacing any earlier selection.
-            if (shouldOpenFirstSkin)
+            if (shouldOpenFirstPet)
             {
-                GetByOrigin(skin).OnIconSkinClick();
-                shouldOpenFirstSkin = false;
+                GetByOrigin(pet).OnIconSkinClick();
+                shouldOpenFirstPet = false;
             }
         }
     }
     
     
-    public void SwitchAllPetTabs (UIPetAnimal uiSkin) {
-        foreach (var skin in PetAnimals) {
-            if(skin.Equals(uiSkin))
+    public void SwitchAllPetTabs (UIPetAnimal selectedTab) {
+        foreach (var petTab in PetAnimals) {
+            if(petTab.Equals(selectedTab))
                 continue;	
-            skin.SetState(false);
+            petTab.SetState(false);
         }
     }
     
@@ -75,8 +75,8 @@ public class UIPetsContainer : UIContainerWithPool<UILockedObject, BaseLockedObj
     }
     
     public void RefreshSkinsText () {
-        foreach (var skin in PetAnimals) {
-            skin.SetBottomTextValue();
+        foreach (var petTab in PetAnimals) {
+            petTab.SetBottomTextValue();
         }
     }
 
