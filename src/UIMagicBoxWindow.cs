@@ -23,8 +23,7 @@ public class UIMagicBoxWindow : UIBaseWindow
     {
         var questSystem = QuestSystem.Instance;
         var chapter = questSystem.GetCurrentChapter();
-        var day = chapter.GetCurrentDay();
-        return day;
+        return chapter.GetCurrentDay();
     }
     public UIWardrobeContainer wardrobeContainer;
     public UIPetsContainer petsContainer;

@@ -136,8 +136,7 @@ public class UISceneLoadingScreen : UIBaseWindow
         // hintTextKeys needs at least one entry, because an empty array gives index 0 and the
         // lookup throws.
         var textKey = hintTextKeys[Random.Range(0, hintTextKeys.Length)];
-        var currentText = Language.Get(textKey);
-        hintTextElement.text = currentText;
+        hintTextElement.text = Language.Get(textKey);
     }
 
     public void HideRandomHintText()
