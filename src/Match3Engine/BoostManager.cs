@@ -42,9 +42,9 @@ namespace Match3Engine
                 }
                 if (a.powerup == Chip.PowerupType.Bomb)
                 {
-                    Bomb component = a.GetComponent<Bomb>();
-                    Bomb component2 = b.GetComponent<Bomb>();
-                    if (component.Radius == component2.Radius)
+                    Bomb bombA = a.GetComponent<Bomb>();
+                    Bomb bombB = b.GetComponent<Bomb>();
+                    if (bombA.Radius == bombB.Radius)
                     {
                         // Chip a is moved into b's slot and b is hidden, so the merged bomb
                         // explodes from b's position.
@@ -53,41 +53,41 @@ namespace Match3Engine
                         // Two radius-3 bombs cannot grow further, so they get the board-wide map
                         // with a follow-up power-up and +5 energy. Smaller pairs grow by one, for
                         // example 1+1 gives radius 2 with +1 energy.
-                        if (component.Radius == 3)
+                        if (bombA.Radius == 3)
                         {
-                            component.ExplosionMod = ModifyExplosionMap_3_3;
-                            component.Energy = component.Energy + 5;
+                            bombA.ExplosionMod = ModifyExplosionMap_3_3;
+                            bombA.Energy = bombA.Energy + 5;
                         }
                         else
                         {
-                            component.Radius = component.Radius + 1;
-                            component.Energy = component.Energy + 1;
+                            bombA.Radius = bombA.Radius + 1;
+                            bombA.Energy = bombA.Energy + 1;
                         }
                         SessionAssistant.EventCount++;
                         a.DestroyChip();
                         return true;
                     }
-                    // Mixed pair, for example radii 1 and 2: num=2 selects ModifyExplosionMap_1_2.
-                    // a's radius becomes num, the larger radius, and energy rises by 2.
-                    if (Mathf.Abs(component.Radius - component2.Radius) == 1)
+                    // Mixed pair, for example radii 1 and 2: largerRadius 2 selects
+                    // ModifyExplosionMap_1_2. a's radius becomes largerRadius, and energy rises by 2.
+                    if (Mathf.Abs(bombA.Radius - bombB.Radius) == 1)
                     {
-                        int num = Mathf.Max(component.Radius, component2.Radius);
+                        int largerRadius = Mathf.Max(bombA.Radius, bombB.Radius);
                         b.parentSlot.SetChip(a);
                         b.HideChip();
-                        if (num == 1)
+                        if (largerRadius == 1)
                         {
-                            component.ExplosionMod = ModifyExplosionMap_0_1;
+                            bombA.ExplosionMod = ModifyExplosionMap_0_1;
                         }
-                        else if (num == 2)
+                        else if (largerRadius == 2)
                         {
-                            component.ExplosionMod = ModifyExplosionMap_1_2;
+                            bombA.ExplosionMod = ModifyExplosionMap_1_2;
                         }
-                        else if (num == 3)
+                        else if (largerRadius == 3)
                         {
-                            component.ExplosionMod = ModifyExplosionMap_2_3;
+                            bombA.ExplosionMod = ModifyExplosionMap_2_3;
                         }
-                        component.Radius = num;
-                        component.Energy = component.Energy + 2;
+                        bombA.Radius = largerRadius;
+                        bombA.Energy = bombA.Energy + 2;
                         SessionAssistant.EventCount++;
                         a.DestroyChip();
                         return true;
@@ -104,31 +104,31 @@ namespace Match3Engine
         /// </summary>
         private static bool ModifyExplosionMap_0_1(Bomb bomb, int sx, int sy)
         {
-            int[,] array = Bomb.explosionMap[bomb.Radius];
-            int value = FieldAssistant.fieldWidth;
-            int value2 = bomb.Radius + 1;
-            float num = 0.1f;
-            for (int i = 0; i < array.GetLength(0); i++)
+            int[,] map = Bomb.explosionMap[bomb.Radius];
+            int fieldWidth = FieldAssistant.fieldWidth;
+            int reach = bomb.Radius + 1;
+            float baseDelay = 0.1f;
+            for (int i = 0; i < map.GetLength(0); i++)
             {
-                Slot slot = FieldAssistant.main.GetSlot(sx + array[i, 0], sy + array[i, 1]);
+                Slot slot = FieldAssistant.main.GetSlot(sx + map[i, 0], sy + map[i, 1]);
                 if (slot != null)
                 {
-                    float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                    float time = num + num2 / value2 * 0.15f;
+                    float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                    float time = baseDelay + distance / reach * 0.15f;
                     // Unity's Invoke calls the slot's ProcessExplode by name after the delay, so
                     // slots pop in a wave instead of all at once.
                     slot.Invoke("ProcessExplode", time);
                 }
             }
-            for (int i = 0; i < value; i++)
+            for (int i = 0; i < fieldWidth; i++)
             {
                 if (Mathf.Abs(i - sx) > 2)
                 {
                     Slot slot = FieldAssistant.main.GetSlot(i, sy);
                     if (slot != null)
                     {
-                        float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                        float time = num + num2 / value2 * 0.1f;
+                        float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                        float time = baseDelay + distance / reach * 0.1f;
                         slot.Invoke("ProcessExplode", time);
                     }
                 }
@@ -158,16 +158,16 @@ namespace Match3Engine
             }
             if (Mathf.Abs(bombA.Radius - bombB.Radius) == 1)
             {
-                int num = Mathf.Max(bombA.Radius, bombB.Radius);
-                if (num == 1)
+                int largerRadius = Mathf.Max(bombA.Radius, bombB.Radius);
+                if (largerRadius == 1)
                 {
                     return Bomb.mixExplosionMap[0];
                 }
-                if (num == 2)
+                if (largerRadius == 2)
                 {
                     return Bomb.mixExplosionMap[1];
                 }
-                if (num == 3)
+                if (largerRadius == 3)
                 {
                     return new int[1, 2] { { -1, -1 } };
                 }
@@ -182,18 +182,18 @@ namespace Match3Engine
         /// </summary>
         private static bool ModifyExplosionMap_1_2(Bomb bomb, int sx, int sy)
         {
-            int[,] array = Bomb.explosionMap[bomb.Radius];
+            int[,] map = Bomb.explosionMap[bomb.Radius];
             int fieldWidth = FieldAssistant.fieldWidth;
             int fieldHeight = FieldAssistant.fieldHeight;
-            int value = bomb.Radius + 1;
-            float num = 0.1f;
-            for (int i = 0; i < array.GetLength(0); i++)
+            int reach = bomb.Radius + 1;
+            float baseDelay = 0.1f;
+            for (int i = 0; i < map.GetLength(0); i++)
             {
-                Slot slot = FieldAssistant.main.GetSlot(sx + array[i, 0], sy + array[i, 1]);
+                Slot slot = FieldAssistant.main.GetSlot(sx + map[i, 0], sy + map[i, 1]);
                 if (slot != null)
                 {
-                    float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                    float time = num + num2 / value * 0.15f;
+                    float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                    float time = baseDelay + distance / reach * 0.15f;
                     slot.Invoke("ProcessExplode", time);
                 }
             }
@@ -204,8 +204,8 @@ namespace Match3Engine
                     Slot slot = FieldAssistant.main.GetSlot(i, sy);
                     if (slot != null)
                     {
-                        float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                        float time = num + num2 / value * 0.1f;
+                        float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                        float time = baseDelay + distance / reach * 0.1f;
                         slot.Invoke("ProcessExplode", time);
                     }
                 }
@@ -217,8 +217,8 @@ namespace Match3Engine
                     Slot slot = FieldAssistant.main.GetSlot(sx, i);
                     if (slot != null)
                     {
-                        float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                        float time = num + num2 / value * 0.05f;
+                        float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                        float time = baseDelay + distance / reach * 0.05f;
                         slot.Invoke("ProcessExplode", time);
                     }
                 }
@@ -235,7 +235,7 @@ namespace Match3Engine
         {
             int fieldWidth = FieldAssistant.fieldWidth;
             int fieldHeight = FieldAssistant.fieldHeight;
-            float num = 0.2f;
+            float baseDelay = 0.2f;
             for (int i = 0; i < fieldWidth; i++)
             {
                 for (int j = 0; j < fieldHeight; j++)
@@ -243,8 +243,8 @@ namespace Match3Engine
                     Slot slot = FieldAssistant.main.GetSlot(i, j);
                     if (slot != null)
                     {
-                        float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                        float time = num + num2 / fieldWidth * 0.3f;
+                        float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                        float time = baseDelay + distance / fieldWidth * 0.3f;
                         slot.Invoke("ProcessExplode", time);
                     }
                 }
@@ -257,7 +257,7 @@ namespace Match3Engine
         {
             int fieldWidth = FieldAssistant.fieldWidth;
             int fieldHeight = FieldAssistant.fieldHeight;
-            float num = 0.2f;
+            float baseDelay = 0.2f;
             for (int i = 0; i < fieldWidth; i++)
             {
                 for (int j = 0; j < fieldHeight; j++)
@@ -265,8 +265,8 @@ namespace Match3Engine
                     Slot slot = FieldAssistant.main.GetSlot(i, j);
                     if (slot != null)
                     {
-                        float num2 = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
-                        float time = num + num2 / fieldWidth * 0.3f;
+                        float distance = Mathf.Sqrt(Mathf.Pow(sx - slot.x, 2f) + Mathf.Pow(sy - slot.y, 2f));
+                        float time = baseDelay + distance / fieldWidth * 0.3f;
                         slot.Invoke("ProcessExplode", time);
                     }
                 }
@@ -301,11 +301,11 @@ namespace Match3Engine
             List<Slot> slots = new List<Slot>(FieldAssistant.main.allSlots);
             slots.Sort((Slot sA, Slot sB) =>
             {
-                float num = Mathf.Pow(sA.x - center.x, 2f) + Mathf.Pow(sA.y - center.y, 2f);
-                float num2 = Mathf.Pow(sB.x - center.x, 2f) + Mathf.Pow(sB.y - center.y, 2f);
+                float sqrDistA = Mathf.Pow(sA.x - center.x, 2f) + Mathf.Pow(sA.y - center.y, 2f);
+                float sqrDistB = Mathf.Pow(sB.x - center.x, 2f) + Mathf.Pow(sB.y - center.y, 2f);
                 // Sorts by squared distance from the centre. The float difference is truncated to
                 // int, so slots whose squared distances differ by less than 1 compare as equal.
-                return (int)(num - num2);
+                return (int)(sqrDistA - sqrDistB);
             });
             SessionAssistant.EventCount++;
             // These counters are raised here and lowered only at the end of the routine, so they
@@ -319,7 +319,7 @@ namespace Match3Engine
             slotA.ProcessMatch(false, true, false);
             slotB.ProcessMatch(false, true, false);
             yield return new WaitForSeconds(0.1f);
-            int dest = 1;
+            int maxDistance = 1;
             Object.Destroy(a.gameObject);
             Object.Destroy(b.gameObject);
             // Explodes the slots nearest-first. Each time the Chebyshev distance from slotB passes
@@ -331,9 +331,9 @@ namespace Match3Engine
                 // loop clears it on all of them.
                 s.waitChip = true;
                 int distance = Mathf.Max(Mathf.Abs(s.x - slotB.x), Mathf.Abs(s.y - slotB.y));
-                if (distance > dest)
+                if (distance > maxDistance)
                 {
-                    dest = distance;
+                    maxDistance = distance;
                     yield return new WaitForSeconds(0.03f);
                 }
             }
