@@ -277,10 +277,10 @@ namespace Match3Engine
             for (int i = 0; i < 6; i++)
             {
                 // Per-iteration copy captured by the factories, as with clr above.
-                int i1 = i;
+                int clr = i;
                 BerryCrushEffect_Pools.Add(new UnityPool<ParticleEffectBase>(() =>
                     {
-                        GameObject go = GameObject.Instantiate(BerryCrushEffect_Prototypes[i1]);
+                        GameObject go = GameObject.Instantiate(BerryCrushEffect_Prototypes[clr]);
                         return go.GetComponent<ParticleEffectBase>();
                     }, container, "BerryCrush"+i));
 
@@ -289,7 +289,7 @@ namespace Match3Engine
                 {
                     GrassCrushEffect_Pools.Add(new UnityPool<ParticleEffectBase>(() =>
                         {
-                            GameObject go = GameObject.Instantiate(GrassCrushEffect_Prototypes[i1]);
+                            GameObject go = GameObject.Instantiate(GrassCrushEffect_Prototypes[clr]);
                             return go.GetComponent<ParticleEffectBase>();
                         }, container));
                 }
@@ -299,7 +299,7 @@ namespace Match3Engine
                 {
                     BombCrushEffect_Pools.Add(new UnityPool<ParticleEffectBase>(() =>
                         {
-                            GameObject go = GameObject.Instantiate(BombCrushEffect_Prototypes[i1]);
+                            GameObject go = GameObject.Instantiate(BombCrushEffect_Prototypes[clr]);
                             return go.GetComponent<ParticleEffectBase>();
                         }, container, "BombCrushR" + i));
                 }
@@ -308,7 +308,7 @@ namespace Match3Engine
                 {
                     BombBlotEffect_Pools.Add(new UnityPool<ParticleEffectBase>(() =>
                     {
-                        GameObject go = GameObject.Instantiate(BombBlotEffect_Prototypes[i1]);
+                        GameObject go = GameObject.Instantiate(BombBlotEffect_Prototypes[clr]);
                         return go.GetComponent<ParticleEffectBase>();
                     }, container, "BombBlotR" + i));
                 }
