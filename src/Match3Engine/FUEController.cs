@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using FUEStepData = FUEStepFieldState;
 using System.Collections;
 
 namespace Match3Engine
@@ -127,7 +126,7 @@ namespace Match3Engine
         /// Collects chips at the given grid positions, skipping positions with no slot or an empty
         /// slot, so the result can be shorter than points.
         /// </summary>
-        protected List<Chip> GetChipsFromAvailSlots(FUEStepData.Pos[] points)
+        protected List<Chip> GetChipsFromAvailSlots(FUEStepFieldState.Pos[] points)
         {
             var result = new List<Chip>();
             foreach (var p in points)
@@ -143,9 +142,9 @@ namespace Match3Engine
         /// Loads a step asset from Resources under DATA_FOLDER, e.g. "FUE_Level11" loads
         /// UI/Match3/FUE/FUE_Level11.
         /// </summary>
-        protected FUEStepData LoadFUEStepData(string name)
+        protected FUEStepFieldState LoadFUEStepData(string name)
         {
-            return Resources.Load<FUEStepData>(DATA_FOLDER + name);
+            return Resources.Load<FUEStepFieldState>(DATA_FOLDER + name);
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using FUEStepData = FUEStepFieldState;
 
 namespace Match3Engine
 {
@@ -28,7 +27,7 @@ namespace Match3Engine
             // Hints stay off for the whole routine and are turned back on only at the end.
             SessionAssistant.main.showHint = false;
 
-            FUEStepData data = LoadFUEStepData("FUE_Level101");
+            FUEStepFieldState data = LoadFUEStepData("FUE_Level101");
 
             // lockReplace is set before the field is shown and cleared after the first swap wait,
             // with a null check because chips may have been destroyed by then.

@@ -7,7 +7,6 @@
 using System.Collections;
 using UnityEngine;
 using DG.Tweening;
-using FUEStepData = FUEStepFieldState;
 
 namespace Match3Engine
 {
@@ -24,7 +23,7 @@ namespace Match3Engine
         {
             SessionAssistant.main.showHint = false;
 
-            FUEStepData data = LoadFUEStepData("FUE_Level11");
+            FUEStepFieldState data = LoadFUEStepData("FUE_Level11");
 
             // Colliders go off before the field is shown, so no swap can happen while the intro
             // plays.

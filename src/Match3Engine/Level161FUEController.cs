@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using FUEStepData = FUEStepFieldState;
 
 namespace Match3Engine
 {
@@ -27,7 +26,7 @@ namespace Match3Engine
         {
             SessionAssistant.main.showHint = false;
 
-            FUEStepData data = LoadFUEStepData("FUE_Level161");
+            FUEStepFieldState data = LoadFUEStepData("FUE_Level161");
 
             var lockedChips = GetChipsFromAvailSlots(data.availSlotsPos);
             foreach (var c in lockedChips)
