@@ -179,7 +179,6 @@ namespace Match3Engine
       }
 
       matching = true;
-      var anim = GetComponent<Animation>();
       _chip.animation.Play("Destroy");
       // The sound index is capped at 3, and the effect pools are only used for Radius up to 3,
       // matching the four-entry tables.

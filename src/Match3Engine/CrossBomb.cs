@@ -84,7 +84,6 @@ namespace Match3Engine
       }
 
       matching = true;
-      var anim = GetComponent<Animation>();
 
       chip.animation.Play("Destroy");
       AudioAssistant.Shot(Constants.BombCrushSounds[0]);

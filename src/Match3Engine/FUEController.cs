@@ -166,7 +166,7 @@ namespace Match3Engine
             foreach (GameObject prefab in prefabs)
                 if (prefab.name == name)
                 {
-                    var go = Instantiate(prefab, parent) as GameObject;
+                    var go = Instantiate(prefab, parent);
                     _createdObjects.Add(go);
                     return go;
                 }
