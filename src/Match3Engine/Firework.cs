@@ -249,7 +249,7 @@ namespace Match3Engine
         {
           // Goal id 17 adds random blocks with color >= 0 that are not persistant to the locked
           // list, which is drawn from before plain chips.
-          if (c.id == 17)
+          if (c.id == Constants.COLLECT_BLOCK_ID)
           {
             // block requirement
             var randBlocks = Utils.GetRandomElements(new List<Slot>(FieldAssistant.main.allSlots), x => x.GetBlock() && x.GetBlock().color >= 0 && !x.GetBlock().persistant && !globalSelectedSlots.Contains(x), pointsCount - destSlots.Count);

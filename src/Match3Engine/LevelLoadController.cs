@@ -204,10 +204,10 @@ namespace Match3Engine
             FixLevelTasks(fd);
 
             if (fd.treasures != null && fd.treasures.Length > 0)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", fd.treasures.Length), new KeyValuePair<int,int>(11, fd.treasures.Length));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", fd.treasures.Length), new KeyValuePair<int,int>(Constants.COLLECT_GNOME_ID, fd.treasures.Length));
 
             if (fd.carryChips != null)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fd.carryChips.total), new KeyValuePair<int,int>(8, fd.carryChips.total));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fd.carryChips.total), new KeyValuePair<int,int>(Constants.COLLECT_JAM_ID, fd.carryChips.total));
 
             if (fd.collectChip1 != null)
                 levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[fd.collectChip1.colorId], "Match3", fd.collectChip1.count), new KeyValuePair<int, int>(fd.collectChip1.colorId, fd.collectChip1.count));
@@ -220,10 +220,10 @@ namespace Match3Engine
 
             // Honey clearing has no count, so its target is stored as 0.
             if (fd.plague != null)
-                levelTasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>(16, 0));
+                levelTasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>(Constants.COLLECT_HONEY_ID, 0));
 
             if (fd.jellyfishOptions != null)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fd.jellyfishOptions.squidLevelTarget), new KeyValuePair<int, int>(15, fd.jellyfishOptions.squidLevelTarget));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fd.jellyfishOptions.squidLevelTarget), new KeyValuePair<int, int>(Constants.COLLECT_LIZARD_ID, fd.jellyfishOptions.squidLevelTarget));
 
             // Diamond goals aren't stored as a task; they are counted from cells whose ground text
             // contains DIAMONDS, as a case-sensitive substring.
@@ -237,7 +237,7 @@ namespace Match3Engine
                 }
             }
             if (diamondCount > 0)
-                levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[12], "Match3", diamondCount), new KeyValuePair<int,int>(12, diamondCount));
+                levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[Constants.COLLECT_DIAMOND_ID], "Match3", diamondCount), new KeyValuePair<int,int>(Constants.COLLECT_DIAMOND_ID, diamondCount));
 
             return levelTasks.Count > 0 ? levelTasks : null;
         }
