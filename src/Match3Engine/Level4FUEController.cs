@@ -132,11 +132,11 @@ namespace Match3Engine
 			List<int> collectList = new List<int>();
 			// The cast requires the level logic to be a CollectLevelLogic. Only collected items
 			// with id below 6 are kept.
-			foreach (var item in (SessionAssistant.logic as CollectLevelLogic).Collecting)
+			foreach (var target in (SessionAssistant.logic as CollectLevelLogic).Collecting)
 			{
-				if (item.id < 6)
+				if (target.id < Constants.CHIP_COLORS)
 				{
-					collectList.Add(item.id);
+					collectList.Add(target.id);
 				}
 			}
 			// While this predicate is set, energy is spent only on slots that are unlocked and
@@ -169,9 +169,9 @@ namespace Match3Engine
 			// The first pass picks, in straightSides order, the first unlocked neighbour whose
 			// chip id is in collectList. If none qualifies, the second pass accepts any unlocked
 			// neighbour that holds a chip.
-			foreach (var item in Utils.straightSides)
+			foreach (var side in Utils.straightSides)
 			{
-				nearSlot = centerSlot[item];
+				nearSlot = centerSlot[side];
 				if (nearSlot != null && !FieldAssistant.main.IsSlotLocked(nearSlot, false) && nearSlot.GetChip() && collectList.Contains(nearSlot.GetChip().id))
 				{
 					break;
@@ -183,9 +183,9 @@ namespace Match3Engine
 			}
 			if (nearSlot == null)
 			{
-				foreach (var item in Utils.straightSides)
+				foreach (var side in Utils.straightSides)
 				{
-					nearSlot = centerSlot[item];
+					nearSlot = centerSlot[side];
 					if (nearSlot != null && !FieldAssistant.main.IsSlotLocked(nearSlot, false) && nearSlot.GetChip())
 					{
 						break;
@@ -368,11 +368,11 @@ namespace Match3Engine
 		{
 			// The first bomb with Radius 2 and a chip whose id is 23 is returned. Callers test the
 			// result as a bool, and null means there is none yet.
-			foreach (var item in FieldAssistant.main.allBombs)
+			foreach (var bomb in FieldAssistant.main.allBombs)
 			{
-				if (item && item.Radius == 2 && item.GetChip() && item.GetChip().id == 23)
+				if (bomb && bomb.Radius == 2 && bomb.GetChip() && bomb.GetChip().id == 23)
 				{
-					return item;
+					return bomb;
 				}
 			}
 			return null;
@@ -380,13 +380,13 @@ namespace Match3Engine
 
 		private Rainbow GetRainbowPowerup()
 		{
-			foreach (var item in FieldAssistant.main.allRainbows)
+			foreach (var rainbow in FieldAssistant.main.allRainbows)
 			{
 				// Only a rainbow whose chip has a parentSlot is returned, because the caller reads
 				// parentSlot.slot to find its board position.
-				if (item && item.GetChip() && item.GetChip().parentSlot)
+				if (rainbow && rainbow.GetChip() && rainbow.GetChip().parentSlot)
 				{
-					return item;
+					return rainbow;
 				}
 			}
 			return null;
