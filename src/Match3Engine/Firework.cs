@@ -197,11 +197,11 @@ namespace Match3Engine
       if (destSlots.Count < pointsCount)
       {
         // any flowerbeds
-        var grounds = FieldAssistant.main.GetCachedItems(typeof(Flowerbed));
-        if (grounds != null && grounds.Count > 0)
+        var flowerbeds = FieldAssistant.main.GetCachedItems(typeof(Flowerbed));
+        if (flowerbeds != null && flowerbeds.Count > 0)
         {
           List<Slot> flowerbedSlots = new List<Slot>();
-          foreach (Flowerbed f in grounds)
+          foreach (Flowerbed f in flowerbeds)
           {
             if (!globalSelectedSlots.Contains(f.slot))
             {
@@ -219,11 +219,11 @@ namespace Match3Engine
       if (destSlots.Count < pointsCount)
       {
         // any bottles
-        var grounds = FieldAssistant.main.GetCachedItems(typeof(Bottle));
-        if (grounds != null && grounds.Count > 0)
+        var bottles = FieldAssistant.main.GetCachedItems(typeof(Bottle));
+        if (bottles != null && bottles.Count > 0)
         {
           List<Slot> bottleSlots = new List<Slot>();
-          foreach (Bottle f in grounds)
+          foreach (Bottle f in bottles)
           {
             if (!globalSelectedSlots.Contains(f.slot))
             {
