@@ -108,13 +108,13 @@ namespace Match3Engine
         /// </summary>
         public virtual void StartTutor()
         {
-            bool fue1FB = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue");
-            bool fue2FB = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue_v2");
-            if (!fue1FB || !fue2FB)
+            bool fue1Scheduled = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue");
+            bool fue2Scheduled = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue_v2");
+            if (!fue1Scheduled || !fue2Scheduled)
             {
-                if (!fue1FB)
+                if (!fue1Scheduled)
                     MonoSingleton<GameController>.Instance.FUE.ScheduleFUE("match3_fue");
-                if (!fue2FB)
+                if (!fue2Scheduled)
                     MonoSingleton<GameController>.Instance.FUE.ScheduleFUE("match3_fue_v2");
                 var level = MonoSingleton<GameController>.Instance.GetMatch3Level();
                 if (FUEController.fues.ContainsKey(level))

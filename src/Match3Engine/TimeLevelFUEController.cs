@@ -27,10 +27,10 @@ namespace Match3Engine
             yield return new WaitUntil(() => FieldCamera.Instance.IsFieldShown);
             HUDController.DisableButtons();
 
-            RectTransform movesRect = HUDController.Instance.ProgressPanel.TimeLeftLabel.rectTransform;
+            RectTransform timeLeftRect = HUDController.Instance.ProgressPanel.TimeLeftLabel.rectTransform;
             // The point 40 local units below the label's centre goes to world space, then to the
             // screen through the field camera.
-            Vector3 maskPos = movesRect.TransformPoint(movesRect.rect.center + (Vector2.down * 40));
+            Vector3 maskPos = timeLeftRect.TransformPoint(timeLeftRect.rect.center + (Vector2.down * 40));
             maskPos = FieldCamera.Instance.camera.WorldToScreenPoint(maskPos);
             
             // The first slot and any one neighbour are used only to measure cell spacing.
