@@ -69,13 +69,13 @@ namespace Match3Engine
             GameObject arrow = FindPrefabAndInstantiate("Arrow_Show", data.prefabs, UIMainController.Instance.windowsRoot);
             if (arrow)
             {
-                // The arrow sits a quarter of the way from the cell toward the popup. 57.29578
+                // The arrow sits a quarter of the way from the cell toward the popup. Rad2Deg
                 // turns Atan2 radians into degrees, and 180 is added on top. For example, a cell
                 // straight right of the popup gives 0 + 180 = 180.
                 Vector3 vec = centerSlotPos - popup.transform.position;
 
                 arrow.transform.position = Vector3.Lerp(centerSlotPos, popup.transform.position, 0.25f);
-                arrow.transform.localEulerAngles = new Vector3(0, 0, Mathf.Atan2(vec.y, vec.x) * 57.29578f + 180);
+                arrow.transform.localEulerAngles = new Vector3(0, 0, Mathf.Atan2(vec.y, vec.x) * Mathf.Rad2Deg + 180);
                 arrow.GetComponent<RectTransform>().SetAsLastSibling();
             }
 
