@@ -100,7 +100,7 @@ namespace Match3Engine
 			HUDController.EnableButtons();
 			SessionAssistant.main.showHint = true;
 
-			// The current tutorial is cleared, level 5.1 is scheduled, and the change is saved
+			// The current tutorial is cleared, level 51 is scheduled, and the change is saved
 			// immediately.
 			GameController.Instance.FUE.ClearScheduledFUE("match3_fue_level41");
 			GameController.Instance.FUE.ScheduleFUE("match3_fue_level51");
