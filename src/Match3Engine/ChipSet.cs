@@ -18,9 +18,9 @@ namespace Match3Engine
             _weights.Clear();
         }
 
-        public static void AddChip(int num, int probability)
+        public static void AddChip(int id, int probability)
         {
-            _ids.Add(num);
+            _ids.Add(id);
             _weights.Add(Math.Max(0, probability));
         }
 

@@ -178,7 +178,7 @@ namespace Match3Engine
             // this level then adds its own number and probability.
             ChipSet.Clear();
             foreach (Match3Level.Chip chip in fieldData.chipSet)
-                ChipSet.AddChip(chip.num, chip.probability);
+                ChipSet.AddChip(chip.number, chip.probability);
 
             FieldAssistant.main.CreateField(field, fieldData);
         }

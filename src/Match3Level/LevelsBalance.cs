@@ -101,7 +101,7 @@ namespace Match3Level
     public class Chip
     {
         [XmlAttribute("number")]
-        public int num = 0;
+        public int number = 0;
         [XmlAttribute("probability")]
         public int probability = 0;
     }
