@@ -54,7 +54,7 @@ namespace Match3Engine
                 // In sequence mode the first position is opened through the SeqLevelTasks window;
                 // otherwise GameController supplies the number and the task panel is shown right
                 // after loading.
-                int s = 1;
+                int level = 1;
                 if (SequenceMode != LevelSequenceMod.None &&
                     _levelSequence != null &&
                     _levelSequence.Length > 0)
@@ -63,9 +63,9 @@ namespace Match3Engine
                 }
                 else
                 {
-                    s = GameController.Instance.GetMatch3Level();
-                    LoadLevel(s);
-                    HUDController.ShowTaskPanel(s, GetLevelTasks(s), .3f);
+                    level = GameController.Instance.GetMatch3Level();
+                    LoadLevel(level);
+                    HUDController.ShowTaskPanel(level, GetLevelTasks(level), .3f);
                 }
             }
         }
@@ -127,14 +127,14 @@ namespace Match3Engine
             return CurrSequenceLength - _levelSequence.Length + 1;
         }
 
-        public static bool LoadLevelFromSequence(int num)
+        public static bool LoadLevelFromSequence(int position)
         {
             // Positions are 1-based. The index below subtracts the untracked head of the run, so
             // position 9 with length 10 and four entries reads _levelSequence[9 - 1 - 6], which is
             // index 2.
-            if (SequenceMode != LevelSequenceMod.None && num > 0 && num <= CurrSequenceLength)
+            if (SequenceMode != LevelSequenceMod.None && position > 0 && position <= CurrSequenceLength)
             {
-                CurrSequenceNum = num;
+                CurrSequenceNum = position;
                 LoadedLevelNum = _levelSequence[CurrSequenceNum-1 - (CurrSequenceLength - _levelSequence.Length)];
                 // No board is built here; only the window opens, and LoadCurrLevel later builds
                 // whatever LoadedLevelNum holds.
