@@ -100,8 +100,7 @@ namespace Match3Engine
       matching = false;
       chip.ParentRemove();
 
-      WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
-      yield return wait_anim;
+      yield return new WaitWhile(() => anim.isPlaying);
 
       Despawn();
     }
