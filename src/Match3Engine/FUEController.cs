@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using FUEStepData = FUEStepFieldState;
 using System.Collections;
 
 namespace Match3Engine
@@ -109,13 +108,13 @@ namespace Match3Engine
         /// </summary>
         public virtual void StartTutor()
         {
-            bool fue1FB = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue");
-            bool fue2FB = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue_v2");
-            if (!fue1FB || !fue2FB)
+            bool fue1Scheduled = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue");
+            bool fue2Scheduled = MonoSingleton<GameController>.Instance.FUE.IsFUEScheduled("match3_fue_v2");
+            if (!fue1Scheduled || !fue2Scheduled)
             {
-                if (!fue1FB)
+                if (!fue1Scheduled)
                     MonoSingleton<GameController>.Instance.FUE.ScheduleFUE("match3_fue");
-                if (!fue2FB)
+                if (!fue2Scheduled)
                     MonoSingleton<GameController>.Instance.FUE.ScheduleFUE("match3_fue_v2");
                 var level = MonoSingleton<GameController>.Instance.GetMatch3Level();
                 if (FUEController.fues.ContainsKey(level))
@@ -127,7 +126,7 @@ namespace Match3Engine
         /// Collects chips at the given grid positions, skipping positions with no slot or an empty
         /// slot, so the result can be shorter than points.
         /// </summary>
-        protected List<Chip> GetChipsFromAvailSlots(FUEStepData.Pos[] points)
+        protected List<Chip> GetChipsFromAvailSlots(FUEStepFieldState.Pos[] points)
         {
             var result = new List<Chip>();
             foreach (var p in points)
@@ -143,9 +142,9 @@ namespace Match3Engine
         /// Loads a step asset from Resources under DATA_FOLDER, e.g. "FUE_Level11" loads
         /// UI/Match3/FUE/FUE_Level11.
         /// </summary>
-        protected FUEStepData LoadFUEStepData(string name)
+        protected FUEStepFieldState LoadFUEStepData(string name)
         {
-            return Resources.Load<FUEStepData>(DATA_FOLDER + name);
+            return Resources.Load<FUEStepFieldState>(DATA_FOLDER + name);
         }
 
         /// <summary>
@@ -167,7 +166,7 @@ namespace Match3Engine
             foreach (GameObject prefab in prefabs)
                 if (prefab.name == name)
                 {
-                    var go = Instantiate(prefab, parent) as GameObject;
+                    var go = Instantiate(prefab, parent);
                     _createdObjects.Add(go);
                     return go;
                 }

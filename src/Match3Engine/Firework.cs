@@ -111,8 +111,7 @@ namespace Match3Engine
       matching = false;
       chip.ParentRemove();
 
-      WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
-      yield return wait_anim;
+      yield return new WaitWhile(() => anim.isPlaying);
 
       Despawn();
     }
@@ -197,11 +196,11 @@ namespace Match3Engine
       if (destSlots.Count < pointsCount)
       {
         // any flowerbeds
-        var grounds = FieldAssistant.main.GetCachedItems(typeof(Flowerbed));
-        if (grounds != null && grounds.Count > 0)
+        var flowerbeds = FieldAssistant.main.GetCachedItems(typeof(Flowerbed));
+        if (flowerbeds != null && flowerbeds.Count > 0)
         {
           List<Slot> flowerbedSlots = new List<Slot>();
-          foreach (Flowerbed f in grounds)
+          foreach (Flowerbed f in flowerbeds)
           {
             if (!globalSelectedSlots.Contains(f.slot))
             {
@@ -219,11 +218,11 @@ namespace Match3Engine
       if (destSlots.Count < pointsCount)
       {
         // any bottles
-        var grounds = FieldAssistant.main.GetCachedItems(typeof(Bottle));
-        if (grounds != null && grounds.Count > 0)
+        var bottles = FieldAssistant.main.GetCachedItems(typeof(Bottle));
+        if (bottles != null && bottles.Count > 0)
         {
           List<Slot> bottleSlots = new List<Slot>();
-          foreach (Bottle f in grounds)
+          foreach (Bottle f in bottles)
           {
             if (!globalSelectedSlots.Contains(f.slot))
             {
@@ -249,7 +248,7 @@ namespace Match3Engine
         {
           // Goal id 17 adds random blocks with color >= 0 that are not persistant to the locked
           // list, which is drawn from before plain chips.
-          if (c.id == 17)
+          if (c.id == Constants.COLLECT_BLOCK_ID)
           {
             // block requirement
             var randBlocks = Utils.GetRandomElements(new List<Slot>(FieldAssistant.main.allSlots), x => x.GetBlock() && x.GetBlock().color >= 0 && !x.GetBlock().persistant && !globalSelectedSlots.Contains(x), pointsCount - destSlots.Count);

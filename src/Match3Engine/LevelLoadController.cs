@@ -54,7 +54,7 @@ namespace Match3Engine
                 // In sequence mode the first position is opened through the SeqLevelTasks window;
                 // otherwise GameController supplies the number and the task panel is shown right
                 // after loading.
-                int s = 1;
+                int level = 1;
                 if (SequenceMode != LevelSequenceMod.None &&
                     _levelSequence != null &&
                     _levelSequence.Length > 0)
@@ -63,9 +63,9 @@ namespace Match3Engine
                 }
                 else
                 {
-                    s = GameController.Instance.GetMatch3Level();
-                    LoadLevel(s);
-                    HUDController.ShowTaskPanel(s, GetLevelTasks(s), .3f);
+                    level = GameController.Instance.GetMatch3Level();
+                    LoadLevel(level);
+                    HUDController.ShowTaskPanel(level, GetLevelTasks(level), .3f);
                 }
             }
         }
@@ -127,14 +127,14 @@ namespace Match3Engine
             return CurrSequenceLength - _levelSequence.Length + 1;
         }
 
-        public static bool LoadLevelFromSequence(int num)
+        public static bool LoadLevelFromSequence(int position)
         {
             // Positions are 1-based. The index below subtracts the untracked head of the run, so
             // position 9 with length 10 and four entries reads _levelSequence[9 - 1 - 6], which is
             // index 2.
-            if (SequenceMode != LevelSequenceMod.None && num > 0 && num <= CurrSequenceLength)
+            if (SequenceMode != LevelSequenceMod.None && position > 0 && position <= CurrSequenceLength)
             {
-                CurrSequenceNum = num;
+                CurrSequenceNum = position;
                 LoadedLevelNum = _levelSequence[CurrSequenceNum-1 - (CurrSequenceLength - _levelSequence.Length)];
                 // No board is built here; only the window opens, and LoadCurrLevel later builds
                 // whatever LoadedLevelNum holds.
@@ -178,7 +178,7 @@ namespace Match3Engine
             // this level then adds its own number and probability.
             ChipSet.Clear();
             foreach (Match3Level.Chip chip in fieldData.chipSet)
-                ChipSet.AddChip(chip.num, chip.probability);
+                ChipSet.AddChip(chip.number, chip.probability);
 
             FieldAssistant.main.CreateField(field, fieldData);
         }
@@ -204,10 +204,10 @@ namespace Match3Engine
             FixLevelTasks(fd);
 
             if (fd.treasures != null && fd.treasures.Length > 0)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", fd.treasures.Length), new KeyValuePair<int,int>(11, fd.treasures.Length));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", fd.treasures.Length), new KeyValuePair<int,int>(Constants.COLLECT_GNOME_ID, fd.treasures.Length));
 
             if (fd.carryChips != null)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fd.carryChips.total), new KeyValuePair<int,int>(8, fd.carryChips.total));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fd.carryChips.total), new KeyValuePair<int,int>(Constants.COLLECT_JAM_ID, fd.carryChips.total));
 
             if (fd.collectChip1 != null)
                 levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[fd.collectChip1.colorId], "Match3", fd.collectChip1.count), new KeyValuePair<int, int>(fd.collectChip1.colorId, fd.collectChip1.count));
@@ -220,10 +220,10 @@ namespace Match3Engine
 
             // Honey clearing has no count, so its target is stored as 0.
             if (fd.plague != null)
-                levelTasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>(16, 0));
+                levelTasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>(Constants.COLLECT_HONEY_ID, 0));
 
             if (fd.jellyfishOptions != null)
-                levelTasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fd.jellyfishOptions.squidLevelTarget), new KeyValuePair<int, int>(15, fd.jellyfishOptions.squidLevelTarget));
+                levelTasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fd.jellyfishOptions.squidLevelTarget), new KeyValuePair<int, int>(Constants.COLLECT_LIZARD_ID, fd.jellyfishOptions.squidLevelTarget));
 
             // Diamond goals aren't stored as a task; they are counted from cells whose ground text
             // contains DIAMONDS, as a case-sensitive substring.
@@ -237,7 +237,7 @@ namespace Match3Engine
                 }
             }
             if (diamondCount > 0)
-                levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[12], "Match3", diamondCount), new KeyValuePair<int,int>(12, diamondCount));
+                levelTasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_BERRY_LOC[Constants.COLLECT_DIAMOND_ID], "Match3", diamondCount), new KeyValuePair<int,int>(Constants.COLLECT_DIAMOND_ID, diamondCount));
 
             return levelTasks.Count > 0 ? levelTasks : null;
         }
