@@ -146,13 +146,13 @@ public class InterfaceTests
                 UIMainController ui = EnterGarden(run);
                 Transform goals = ui.GetWindow<UIMatch3TaskWindow>("TasksForLevel").tasksContainer;
                 Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
-                Assert.Equal("Collect the red fruits 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Assert.Equal("Collect the red fruits 25", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
                 Tap("back");
                 Tap("UIRoot/GameUI OnSettingsButtonClick");
                 Tap("UIRoot/GameUI/Settings/Russian set_isOn True");
                 Tap("back");
                 Tap("UIRoot/GameUI OnStartMatch3ButtonClick");
-                Assert.Equal("Соберите красные фрукты 10", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
+                Assert.Equal("Соберите красные фрукты 25", goals.GetComponentInChildren<TMPro.TMP_Text>().text);
                 Tap("back");
                 Tap("UIRoot/GameUI OpenMagicBox");
                 Tap("UIRoot/MagicBox OpenPetsTab true");

@@ -153,7 +153,7 @@ public class Match3Tests
             Assert.Equal("2", panel.LevelNumLabel.text);
             Assert.Equal("25", panel.MovesCountLabel.text);
             Assert.Equal("1", panel.GetSlot(11).countText.text);
-            Assert.Equal("15", panel.GetSlot(1).countText.text);
+            Assert.Equal("50", panel.GetSlot(1).countText.text);
             Assert.Equal(GameController.Instance.GetHearts().ToString(), HUDController.Instance.heartsCountTextElement.text);
 
             Start.Taps.Apply("UIRoot/Match3UI/SettingsPanel OnPauseValueChanged True");

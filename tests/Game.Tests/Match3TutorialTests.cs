@@ -100,8 +100,9 @@ public class Match3TutorialTests
         return best;
     }
 
-    /// <summary>Plays the level's tutorial by taps (clicking each mask as it shows) until its key is cleared and input is back.</summary>
-    private static void Play(int level)
+    /// <summary>Plays the level's tutorial by taps (clicking each mask as it shows, or, for a player who reads, leaving it until it
+    /// goes) until its key is cleared and input is back.</summary>
+    private static void Play(int level, bool read = false)
     {
         bool outside = false;
         int still = 0;
@@ -109,7 +110,8 @@ public class Match3TutorialTests
         for (int frame = 0; frame < 5000 && !done; frame++)
         {
             Player.RunFrames(1);
-            foreach (UIImageMaskController mask in Object.FindObjectsOfType<UIImageMaskController>())
+            Assert.True(FieldAssistant.main != null, "level " + level + " was left before its tutorial ended");
+            foreach (UIImageMaskController mask in read ? new UIImageMaskController[0] : Object.FindObjectsOfType<UIImageMaskController>())
             {
                 mask.OnPointerClick(null);
             }
@@ -198,14 +200,19 @@ public class Match3TutorialTests
         }
     }
 
-    /// <summary>A new player enters that level (the first session schedules its tutorial) and the board is still.</summary>
-    private static GameRun Enter(int level)
+    /// <summary>A new player enters that level (the first session schedules its tutorial; a seed other than 0 sets the board's
+    /// random sequence) and the board is still.</summary>
+    private static GameRun Enter(int level, int seed = 0)
     {
         ForgetStepAssets();
         var run = new GameRun();
         run.StartGame();
         Assert.True(run.RunUntil(GameRun.GardenReady));
         StorageController.Instance.Progress.Match3Level = level;
+        if (seed != 0)
+        {
+            Random.InitState(seed);
+        }
         SceneLoader.Instance.TryStartMatch3();
         Assert.True(run.RunUntil(() => SessionAssistant.main != null && SessionAssistant.main.isPlaying && FieldCamera.Instance.IsFieldShown && SessionAssistant.main.CanIWait()));
         return run;
@@ -224,6 +231,22 @@ public class Match3TutorialTests
             || (free = SessionAssistant.main.CanIWait() && FieldAssistant.main.allSlots.TrueForAll(On) ? free + 1 : 0) >= 10, 600);
         Assert.True(free >= 10 || Object.FindObjectOfType<UIImageMaskController>() != null, "the tutorial is stuck");
         return Object.FindObjectOfType<UIImageMaskController>();
+    }
+
+    /// <summary>Under these seeds the guided moves' cascades met the level's former goals (level 1: 10 fruits of colour 0 with its one
+    /// swap; level 2: the gnome and 15 fruits of colour 1 by its third swap; level 3: 20 fruits of colour 2 and the 7 jewels), and the
+    /// level was won and left before the tutorial's last message scheduled the next level's tutorial.</summary>
+    [Theory]
+    [InlineData(1, 221733)]
+    [InlineData(2, 316762)]
+    [InlineData(3, 8679227)]
+    public void TutorialGoesOnToItsLastMessageAndSchedulesTheNextWhenItsGuidedMovesCascade(int level, int seed)
+    {
+        using (var run = Enter(level, seed))
+        {
+            Play(level, read: true);
+            Assert.True(GameController.Instance.FUE.IsFUEScheduled(Key(level + 1)));
+        }
     }
 
     [Fact]
